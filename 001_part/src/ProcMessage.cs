@@ -1,0 +1,5 @@
+//! for communication between the procs
+public class ProcMessage
+{
+    public ProcMessage() { }
+}

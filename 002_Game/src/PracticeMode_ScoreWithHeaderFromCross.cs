@@ -1,0 +1,12 @@
+using UnityEngine;
+using Game;
+
+public class PracticeMode_ScoreWithHeaderFromCross : PracticeModeSwitch
+{
+	public override void OnSet( ProcThread pthread, OnPitchOptions.Response func, GameObject g )
+	{
+		// The drill is started only on the on edge, and the response reports its progress.
+		if( on )
+			pthread.SendMessage( PracticeModes.@_, new Game.Messages.PracticeMode_ScoreWithHeaderFromCross( func ) );
+	}
+}

@@ -1,4 +1,4 @@
-using Configuration;
+using static Configuration;
 using System;
 
 /// <summary>

@@ -4,7 +4,7 @@ public class MenuState {
 	public ScreenTransition transitionFrom; // The type of transition we did to move between screens
 	public string screenState;				// State data that the incoming screen sent from last time it was on
 
-	public MenuState(ScreenID prev, ScreenTransition prevTransit, string state) {
+	public MenuState(ScreenID prev, ScreenTransition prevTransit, string state = "") {
 		this.from = prev;
 		this.transitionFrom = prevTransit;
 		this.screenState = state;

@@ -1,0 +1,4 @@
+/// Difficulty of the computer's outfield players and keeper.
+public enum AISkillLevel {
+	Amateur
+}

@@ -1,0 +1,16 @@
+/// A kit colour scheme: one rule each in TeamColors, named by its main and second colour.
+public enum ColorID {
+	BLACK, BLACK_BLUE, BLACK_RED, BLACK_WHITE,
+	BLUE, BLUE_BLACK, BLUE_RED, BLUE_WHITE, BLUE_YELLOW,
+	GREEN, GREEN_RED, GREEN_WHITE,
+	GREY, GREY_BLUE,
+	RED, RED_BLACK, RED_BLUE, RED_GREEN, RED_WHITE, RED_YELLOW,
+	WHITE, WHITE_BLACK, WHITE_BLUE, WHITE_GREEN, WHITE_RED,
+	YELLOW, YELLOW_BLACK, YELLOW_BLUE, YELLOW_GREEN, YELLOW_RED,
+	KEEPER1, KEEPER2, KEEPER3, KEEPER4, KEEPER5, KEEPER6, KEEPER7, KEEPER8
+}
+
+/// How dark a kit is, for picking a readable HUD colour against it.
+public enum ColorShade {
+	DARK, NORMAL, BRIGHT
+}

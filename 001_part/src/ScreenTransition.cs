@@ -1,0 +1,7 @@
+/// How one menu screen gives way to the next.
+public enum ScreenTransition {
+	None,
+	Fade,
+	SlideLeft,
+	SlideRight
+}

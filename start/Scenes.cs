@@ -1,0 +1,45 @@
+// The scenes the game loads, built as the Unity scene files would hold them: the objects, their
+// components and the inspector values the code needs. Art that is missing is a blank object.
+using System.Collections.Generic;
+using System.IO;
+using StandIn;
+using UnityEngine;
+
+namespace Start
+{
+    public static class Scenes
+    {
+        /// A pad name that UInput keeps.
+        public const string DefaultPad = "Controller (XBOX 360 For Windows)";
+        public const int BootScene = 0, MenuScene = 1;
+
+        /// Print each change of the open menu screen (--show).
+        public static bool show;
+
+        public static void Register()
+        {
+            Engine.RegisterScene(BootScene, "Boot", Boot);
+            Engine.RegisterScene(MenuScene, "Menu", Menu);
+        }
+
+        /// Scene 0: PreInitialisation copies the settings file and loads scene 1.
+        static void Boot()
+        {
+            new GameObject("PreInitialisation").AddComponent<PreInitialisation>();
+        }
+
+        /// Scene 1: the menu scene.
+        static void Menu()
+        {
+        }
+
+        /// Writes the settings file with the registered defaults, through Configuration.Manager.Serialise.
+        public static void WriteDefaultConfiguration(string path)
+        {
+            Configuration.Manager.configData = new Dictionary<string, Configuration.Manager.Parameter>();
+            Configuration.Manager.RegisterOther();
+            using (var bw = new BinaryWriter(File.Create(path)))
+                Configuration.Manager.Serialise(bw);
+        }
+    }
+}

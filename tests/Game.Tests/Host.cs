@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// Runs the game as the start program does, in a fresh working directory, and keeps its log.
+    public sealed class Host : IDisposable
+    {
+        static readonly string repoAssets = FindAssets();
+        readonly string previousDir = Directory.GetCurrentDirectory();
+        public readonly string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+        public readonly List<string> log = new List<string>();
+
+        public Host()
+        {
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            Directory.CreateDirectory(dir);
+            Directory.SetCurrentDirectory(dir);
+            Engine.Reset();
+            Log.echo = false;
+            Application.dataPath = repoAssets;
+            Application.persistentDataPath = Path.Combine(dir, "persistent");
+            Application.logMessageReceived += Collect;
+            Configuration.Manager.configData = null;
+            Start.Scenes.Register();
+        }
+
+        void Collect(string text, string stack, LogType type) => log.Add(text);
+
+        public void Boot() => Engine.LoadSceneNow(Start.Scenes.BootScene);
+
+        public void Run(int frames)
+        {
+            for (int i = 0; i < frames && !Engine.quitRequested; i++) Engine.Frame();
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= Collect;
+            Engine.Reset();
+            Directory.SetCurrentDirectory(previousDir);
+            try { Directory.Delete(dir, true); } catch (IOException) { }
+        }
+
+        static string FindAssets()
+        {
+            for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+                if (Directory.Exists(Path.Combine(d.FullName, "Assets", "StreamingAssets")))
+                    return Path.Combine(d.FullName, "Assets");
+            throw new DirectoryNotFoundException("Assets/ not found above " + AppContext.BaseDirectory);
+        }
+    }
+}

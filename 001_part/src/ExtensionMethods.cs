@@ -3,6 +3,21 @@ using System;
 using System.Runtime.InteropServices;
 
 public static class ExtensionMethods {
+  public static Vec3 ToVec3(this Vector3 v) {
+    return v;
+  }
+
+  public static Vector3 ToVector3(this Vec3 v) {
+    return v;
+  }
+
+  /// <summary>
+  /// The vector rotated by the quaternion.
+  /// </summary>
+  public static Vec3 QuatAppliedTo(this Vector3 v, Quat q) {
+    return q * (Vec3)v;
+  }
+
   // Calculates unit angle (pi relative angle) of Vector3 v ignoring Y coordinate
   public static float UnitAngle(this Vector3 v) {
     // Returns a value between -1 and 1, where 0 is +Z and 0.5 is +X.

@@ -31,6 +31,16 @@ namespace Start
         /// Scene 1: the menu scene.
         static void Menu()
         {
+            AddTactics();
+        }
+
+        /// The tactic text assets (Assets/Tactics), held across scenes by UTactic.
+        static void AddTactics()
+        {
+            var tactics = new GameObject("Tactics").AddComponent<UTactic>();
+            tactics.tactics = new List<TextAsset>();
+            foreach (string file in Directory.GetFiles(Path.Combine(Application.dataPath, "Tactics"), "*.txt"))
+                tactics.tactics.Add(new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) });
         }
 
         /// Writes the settings file with the registered defaults, through Configuration.Manager.Serialise.

@@ -9,6 +9,10 @@ using UnityEngine;
 public enum TeamID
 {
 	/// <summary>
+	/// No team chosen; outside the table.
+	/// </summary>
+	Unknown = -1,
+	/// <summary>
 	/// The first 24 entries (Austria through Wales) are the only ones that set the pitch marker
 	/// names, and their strength ratings have varied per-team values in every field.
 	/// </summary>
@@ -89,7 +93,12 @@ public enum TeamID
 	/// NewZealand is the 60th value, which matches the size of the data array. A new team needs a
 	/// new value here and one more entry in data, with the array size raised to match.
 	/// </summary>
-	NewZealand
+	NewZealand,
+	/// <summary>
+	/// The neutral side whose ratings online and tutorial matches use, so that both sides start
+	/// equal.
+	/// </summary>
+	CustomTeam
 }
 
 /// <summary>
@@ -219,7 +228,7 @@ public class TeamDatabase
 	/// number too. The field is public, static and not readonly, so any code can replace the whole
 	/// array or single entries at run time.
 	/// </summary>
-	public static Team[] data = new Team[60]
+	public static Team[] data = new Team[61]
 	{
 		new Team()
 		{
@@ -2763,6 +2772,46 @@ public class TeamDatabase
 			ta_shooting = .18f,
 			ta_tackling = .18f,
 			ta_keeping = .18f,
+			ta_average = .50f,
+			
+			tactic = "442"
+		},
+
+		new Team()
+		{
+			ID = TeamID.CustomTeam,
+			
+			name = "Custom Team",
+			countryCode = "CUS",
+			mainColor = ColorID.WHITE_BLUE,
+			altColor = ColorID.RED_WHITE,
+			
+			keeperMainColor = ColorID.KEEPER1,
+			keeperAltColor = ColorID.KEEPER2,
+			
+			playerKitHome = "custom_home",
+			playerKitAway = "custom_away",
+			
+			keeperKitHome = "keeper1",
+			keeperKitAway = "keeper2",
+			
+			kitSpriteHome = "custom_home",
+			kitSpriteAway = "custom_away",
+			
+			flagTexture = "custom",
+			flagTextureVita = "custom_static",
+			
+			crowdTextureHome = "custom_home",
+			crowdTextureAway = "custom_away",
+			
+			ta_pace = .50f,
+			ta_stamina = .50f,
+			ta_aggression = .50f,
+			ta_resilience = .50f,
+			ta_passing = .50f,
+			ta_shooting = .50f,
+			ta_tackling = .50f,
+			ta_keeping = .50f,
 			ta_average = .50f,
 			
 			tactic = "442"

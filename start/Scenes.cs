@@ -32,6 +32,36 @@ namespace Start
         static void Menu()
         {
             AddTactics();
+            new GameObject("Input").AddComponent<UInput>();
+        }
+
+        /// The inspector values of Tunables that the match reads.
+        public static Tunables AddTunables()
+        {
+            var t = new GameObject("Tunables").AddComponent<Tunables>();
+            t.input = new Tunables.InputTunables
+            {
+                stickAngularVelocityAverage = new MovingAverage_fixed(4, 0f),
+                stickAngularVelocityAverage2 = new MovingAverage_fixed(8, 0f),
+                stick0MovingAverage = new MovingAverage_Vec3_Polar(3),
+                stick1MovingAverage = new MovingAverage_Vec3_Polar(3),
+                zeroPointAverage = new MovingAverage_Vec3(30, Vector3.zero),
+                deadZone = 0.15f,
+                deadZoneVita = 0.15f,
+                deadZoneVelocityThreshold = 0.1f,
+            };
+            t.player = new Tunables.PlayerTunables { aftertouchFrames = 10 };
+            t.ai = new Tunables.AITunables
+            {
+                searches = new[]
+                {
+                    new Tunables.AIShape { name = "BestSafeDribble", areaSweep = new NTSF(0.3f, 1f, 12f) },
+                    new Tunables.AIShape { name = "BestDribble", areaSweep = new NTSF(0.1f, 1f, 16f) },
+                },
+                aiStickSimulationEase = new NTSF(0.2f),
+                aiTacticsInterpolation = new NTSF(0.3f),
+            };
+            return t;
         }
 
         /// The tactic text assets (Assets/Tactics), held across scenes by UTactic.

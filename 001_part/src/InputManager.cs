@@ -7,7 +7,8 @@ using System.Collections.Generic;
 /// </summary>
 public class InputManager {
     public enum Config {
-        Local, Netplay, Playback
+        Local, Netplay, Playback,
+        Normal = Local, Recording = Netplay, PlaybackFromRecorder = Playback
     };
 
     Config currentConfig;

@@ -268,7 +268,9 @@ public class UInput : MonoBehaviour, InputPlatform
 
 	public enum ControllerLayout{
 		RightHanded,
-		LeftHanded
+		LeftHanded,
+		RightyNoStrafe = RightHanded,
+		Lefty = LeftHanded
 	}
 
 	/// <summary>
@@ -297,6 +299,7 @@ public class UInput : MonoBehaviour, InputPlatform
 	List<MappingModifiers> modifiers = new List<MappingModifiers>();
 
     public static UInput _;
+    public static UInput instance { get { return _; } }
 
     void Awake()
     {

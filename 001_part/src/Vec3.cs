@@ -50,8 +50,8 @@ namespace UnityEngine {
 
 		public static implicit operator Vector3(Vec3 v) { return new Vector3(v.x, v.y, v.z); }
 		public static implicit operator Vec3(Vector3 v) { return new Vec3(v.x, v.y, v.z); }
-		/// <summary>The ground-plane part (x, z), as a stick reads.</summary>
-		public static implicit operator Vector2(Vec3 v) { return new Vector2(v.x, v.z); }
+		/// <summary>The x and y parts, as Vector3's conversion gives.</summary>
+		public static implicit operator Vector2(Vec3 v) { return new Vector2(v.x, v.y); }
 
 		public override string ToString() { return ((Vector3)this).ToString(); }
 	}

@@ -13,7 +13,7 @@ public class DebugActionHandler : MonoBehaviour
   {
     if(MenuMaster._ != null)
     { // MENU
-      for (int c = 0; c < UInput._.menuInputs.Count; c++)
+      for (int c = 0; c < UInput._.menuInputs.Length; c++)
       {
         MenuInput controller = UInput._.menuInputs[c];
         CheckAndPerform(controller != null && controller.CheckDebugSequence());

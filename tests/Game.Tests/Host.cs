@@ -29,8 +29,14 @@ namespace Game.Tests
             Application.persistentDataPath = Path.Combine(dir, "persistent");
             Application.logMessageReceived += Collect;
             Configuration.Manager.configData = null;
+            // The engine reset destroyed Factotum's updater with the other kept objects; registering
+            // makes it again, so UniversalTime goes on ticking.
+            Factotum.RegisterForUpdate(KeepAlive);
+            VirtualPad.SetPads(Start.Scenes.DefaultPad);
             Start.Scenes.Register();
         }
+
+        static void KeepAlive() { }
 
         void Collect(string text, string stack, LogType type) => log.Add(text);
 

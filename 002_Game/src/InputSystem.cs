@@ -14,7 +14,7 @@ public static class InputSystem
         /// </summary>
         public static void ClearChannels()
         {
-            TurnBasedInputChannel._.Reset();
+            TurnBasedInputChannel.Reset();
             inputManagers = new List<InputManager>();
         }
 

@@ -1,6 +1,5 @@
-// Namespaces that files of both parts import, from libraries of the studio that are not part of
-// this source. Nothing the files use is declared in them; they are declared here so that the
-// imports bind.
+// Namespaces that files of both parts import, from libraries that are not part of this source.
+// Nothing the files use is declared in them; they are declared here so that the imports bind.
 namespace Centre.Serialization { }
 namespace Game.SolveActions { }
 namespace GeneralUtils { }
@@ -20,3 +19,4 @@ namespace Torteren.Platform.Unity.Types { }
 namespace TournamentLoaderEntities { }
 namespace VectorVectorTypes { }
 namespace pru.managed { }
+namespace SonyNP { }

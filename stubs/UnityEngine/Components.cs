@@ -83,6 +83,9 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }
+        /// Activates a pass for immediate-mode drawing; there is nothing to draw with.
+        public bool SetPass(int pass) => true;
+        public void SetInt(string name, int value) { }
     }
 
     public class Mesh : Object

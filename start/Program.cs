@@ -14,7 +14,7 @@ namespace Start
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             int frames = int.MaxValue;
-            string input = null, writeConfig = null;
+            string input = null, writeConfig = null, writeAnimDB = null;
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -23,8 +23,9 @@ namespace Start
                     case "--input": input = args[++i]; break;
                     case "--show": Scenes.show = true; break;
                     case "--write-config": writeConfig = args[++i]; break;
+                    case "--write-animdb": writeAnimDB = args[++i]; break;
                     default:
-                        Console.Error.WriteLine("usage: Start [--frames N] [--input FILE] [--show] | --write-config FILE");
+                        Console.Error.WriteLine("usage: Start [--frames N] [--input FILE] [--show] | --write-config FILE | --write-animdb FILE");
                         return 2;
                 }
             }
@@ -32,6 +33,12 @@ namespace Start
             {
                 Scenes.WriteDefaultConfiguration(writeConfig);
                 Console.WriteLine("wrote " + writeConfig);
+                return 0;
+            }
+            if (writeAnimDB != null)
+            {
+                AnimationDatabase.Write(writeAnimDB);
+                Console.WriteLine("wrote " + writeAnimDB);
                 return 0;
             }
             Engine.Reset();

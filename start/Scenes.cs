@@ -2,8 +2,11 @@
 // components and the inspector values the code needs. Art that is missing is a blank object.
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using StandIn;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Start
 {
@@ -20,6 +23,7 @@ namespace Start
         {
             Engine.RegisterScene(BootScene, "Boot", Boot);
             Engine.RegisterScene(MenuScene, "Menu", Menu);
+            Engine.RegisterScene(-1, MatchStarter.matchScene, Match);
         }
 
         /// Scene 0: PreInitialisation copies the settings file and loads scene 1.
@@ -35,10 +39,219 @@ namespace Start
             new GameObject("Input").AddComponent<UInput>();
         }
 
-        /// The inspector values of Tunables that the match reads.
+        /// The match scene: Global and everything its step drives. Awake runs in this order, so
+        /// Tunables and the ball exist before the captains spawn their players.
+        static void Match()
+        {
+            AddTactics();
+            new GameObject("Input").AddComponent<UInput>();
+            AddTunables();
+            new GameObject("DynSkew");
+            Blank(new GameObject("AudioManager").AddComponent<AudioManager>());
+
+            var global = new GameObject("Global").AddComponent<Global>();
+            global.practicePoints = new GameObject("PracticePoints");
+            Child(global.practicePoints, "PracticeTrackTarget");
+            global.practiceBarriers = new GameObject("PracticeBarriers");
+            global.targetCursor = Prefab(new GameObject("TargetCursor"));
+            new GameObject("TacticEditor");
+            new GameObject("Master").AddComponent<Game.Master>();
+
+            var ball = Blank(new GameObject("Ball").AddComponent<UBall>());
+            // On the centre spot, resting on the grass (Game.Ball.radius).
+            ball.transform.position = new Vector3(0f, 0.11f, 0f);
+            var barriers = new GameObject("Barriers", typeof(BoxCollider));
+            barriers.tag = "BarrierSet";
+            new GameObject("AnimationData", typeof(Animator)).AddComponent<AnimationDataTool>();
+            // Every contact of the database open to the keeper's search.
+            new GameObject("AnimData").AddComponent<UAnimData>().enabled = Enumerable.Repeat(true, AnimationDatabase.Build().contacts.Count).ToArray();
+            new GameObject("ContactPointMarker");
+            new GameObject("AimMarker");
+
+            GameObject player = Prefab(PlayerObject());
+            for (int side = 0; side < 2; side++)
+            {
+                var captain = new GameObject(side == 0 ? "Home" : "Away").AddComponent<UCaptain>();
+                captain.away = side == 1;
+                captain.playerPrefab = player;
+                captain.playerMaterial = new Material((Shader)null);
+                captain.keeperMaterial = new Material((Shader)null);
+                captain.gestureMaterials = new[] { new Material((Shader)null) };
+            }
+
+            // The main camera and the five shots of the start, half-time and goal sequences.
+            var camera = new GameObject("Main Camera", typeof(Camera));
+            camera.tag = "MainCamera";
+            var cameras = new List<Camera> { camera.GetComponent<Camera>() };
+            for (int i = 1; i <= 5; i++) cameras.Add(new GameObject("Camera " + i, typeof(Camera)).GetComponent<Camera>());
+            camera.AddComponent<UCamera>().cameras = cameras.ToArray();
+            new GameObject("Clock").AddComponent<UClock>();
+            Blank(new GameObject("Referee").AddComponent<UReferee>());
+            for (int end = -1; end <= 1; end += 2) GoalNet(end);
+
+            var canvas = new GameObject("Canvas", typeof(Canvas));
+            var hud = new GameObject("GameHUD").AddComponent<GameHUD>();
+            hud.hud = Child(canvas, "HUD");
+            hud.homeScore = Child(hud.hud, "HomeScore", typeof(Text)).GetComponent<Text>();
+            hud.awayScore = Child(hud.hud, "AwayScore", typeof(Text)).GetComponent<Text>();
+            hud.clock = Child(hud.hud, "Clock", typeof(Text)).GetComponent<Text>();
+            hud.commentary = Child(hud.hud, "Commentary", typeof(Text)).GetComponent<Text>();
+            Child(canvas, "RecordIcon").AddComponent<RecordIcon>().icon = Child(canvas, "ReplayMark");
+            var screen = Child(canvas, "EndTimeScreen", typeof(CanvasGroup));
+            var endTime = screen.AddComponent<EndTimeScreen>();
+            foreach (string button in new[] { "Skip", "Quit" })
+            {
+                var b = Child(screen, button, typeof(Image));
+                Child(b, "Label", typeof(Text));
+                if (button == "Skip") endTime.skipButton = b; else endTime.quitButton = b;
+            }
+            Blank(endTime);
+            new GameObject("Environment").AddComponent<EnvironmentScaler>();
+        }
+
+        /// The player prefab: the two rigs UPlayer looks for and its markers, blank.
+        static GameObject PlayerObject()
+        {
+            var go = new GameObject("Player");
+            foreach (string rig in new[] { "player-humanoid", "player-generic" })
+                Child(Child(go, rig, typeof(Animator)), "mesh", typeof(SkinnedMeshRenderer));
+            var p = go.AddComponent<UPlayer>();
+            p.startingProc = string.Empty;
+            p.circleMarkerHome = Child(go, "CircleHome", typeof(MeshRenderer));
+            p.circleMarkerAway = Child(go, "CircleAway", typeof(MeshRenderer));
+            foreach (var r in go.GetComponentsInChildren<MeshRenderer>(true)) r.materials = new[] { new Material((Shader)null) };
+            Blank(p);
+            return go;
+        }
+
+        /// A goal net at one end (end = -1 or 1): the back of the goal as a grid of quads, pinned
+        /// along the frame by a box collider.
+        static void GoalNet(int end)
+        {
+            var go = new GameObject(end < 0 ? "GoalNetBottom" : "GoalNetTop", typeof(MeshFilter));
+            go.transform.position = new Vector3(0f, 0f, end * (Tunables.pitchLength + Tunables.goalDepth));
+            const int cols = 8, rows = 4;
+            var vertices = new List<Vector3>();
+            var quads = new List<int>();
+            for (int r = 0; r <= rows; r++)
+                for (int c = 0; c <= cols; c++)
+                {
+                    vertices.Add(new Vector3((c * 2f / cols - 1f) * Tunables.goalHalfWidth, r * Tunables.goalHeight / rows, 0f));
+                    if (r < rows && c < cols)
+                        quads.AddRange(new[] { r * (cols + 1) + c, r * (cols + 1) + c + 1, (r + 1) * (cols + 1) + c + 1, (r + 1) * (cols + 1) + c });
+                }
+            var mesh = go.GetComponent<MeshFilter>().mesh;
+            mesh.vertices = vertices.ToArray();
+            mesh.SetIndices(quads.ToArray(), MeshTopology.Quads, 0);
+            var frame = Child(go, "Frame", typeof(BoxCollider)).GetComponent<BoxCollider>();
+            frame.size = new Vector3(Tunables.goalHalfWidth * 2f + 0.2f, 0.2f, 0.2f);
+            frame.center = new Vector3(0f, Tunables.goalHeight, 0f);
+            go.AddComponent<GoalNet>();
+        }
+
+        static GameObject Child(GameObject parent, string name, params System.Type[] components)
+        {
+            var go = new GameObject(name, components);
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+
+        static GameObject Prefab(GameObject go)
+        {
+            Engine.MakeAsset(go);
+            return go;
+        }
+
+        /// Fills each object, engine component, text, asset and asset-list field left empty with a
+        /// blank one (a child of that name for objects and components): the art, sound and UI
+        /// pieces of the scene that are not in the repository.
+        static T Blank<T>(T component) where T : Component
+        {
+            foreach (FieldInfo f in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (f.GetValue(component) != null) continue;
+                System.Type t = f.FieldType;
+                if (t == typeof(GameObject))
+                    f.SetValue(component, Child(component.gameObject, f.Name, typeof(MeshRenderer)));
+                else if (t == typeof(Transform))
+                    f.SetValue(component, Child(component.gameObject, f.Name).transform);
+                else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (t.Assembly == typeof(Component).Assembly || t == typeof(LocalizedText)))
+                    f.SetValue(component, Child(component.gameObject, f.Name, t).GetComponent(t));
+                else if (IsAsset(t))
+                    f.SetValue(component, NewAsset(t));
+                else if (t.IsArray && IsAsset(t.GetElementType()))
+                {
+                    var list = System.Array.CreateInstance(t.GetElementType(), 1);
+                    list.SetValue(NewAsset(t.GetElementType()), 0);
+                    f.SetValue(component, list);
+                }
+            }
+            return component;
+        }
+
+        static object NewAsset(System.Type t) =>
+            t == typeof(Material) ? new Material((Shader)null) : System.Activator.CreateInstance(t, true);
+
+        /// Engine assets: sounds, materials, textures, sprites.
+        static bool IsAsset(System.Type t) =>
+            typeof(Object).IsAssignableFrom(t) && !typeof(Component).IsAssignableFrom(t) && t != typeof(GameObject)
+            && t.Assembly == typeof(Object).Assembly && !t.IsAbstract;
+
+        /// The inspector values of Tunables that the match reads. Speeds are in pitch units a second
+        /// (a player runs at about 15, Player.SetPace); a curve NTSF(k, inputScale, outputScale).
         public static Tunables AddTunables()
         {
             var t = new GameObject("Tunables").AddComponent<Tunables>();
+            t.animation = new Tunables.AnimationTunables
+            {
+                movementVelocityAverage = new MovingAverage_Vec3(4, Vector3.zero),
+                facingAverage = new MovingAverage_Vec3_Polar(4),
+            };
+            t.camera = new Tunables.CameraTunables
+            {
+                distance = 60f, angle = 55f, spin = 0f, environmentScale = Vector3.one,
+                horizontalPosTrack = new NTSF(0f, 1f, 0.6f),
+                verticalPosTrack = new NTSF(0f, 1f, 0.8f),
+                // A tenth of the way a step.
+                trackCurve = new NTSF(0f, 20f, 2f),
+                aimZoomCurve = new NTSF(0f),
+                aimingOffsetSmoothing = new MovingAverage_Vec3(10, Vector3.zero),
+                zoomInSize = 25f, zoomOutSize = 35f,
+            };
+            t.player = new Tunables.PlayerTunables
+            {
+                useFaceVelThreshold = 1f, speedFactor = 15f, aftertouchFrames = 10, aftertouchStart = 0.1f,
+                dribbleKickCurve = new NTSF(0f, 1f, 20f),
+                dribbleKickCurveY = new NTSF(0f, 15f, 1f),
+                playerInputSpeedCurve = new NTSF(0f),
+                aftertouchResponseXZ = new NTSF(0f),
+                aftertouchResponseY = new NTSF(0f),
+                dipPowerCurve = new NTSF(0f),
+                dipHeightCurve = new NTSF(0f),
+                dipStrengthCurve = new NTSF(0f),
+                aimDistanceCurve = new NTSF(0f, 1f, 30f),
+                shotPowerCurve = new NTSF(0f, 1f, 40f),
+                shotPowerCurveY = new NTSF(0f, 1f, 10f),
+                turningSlowDownCurve = new NTSF(0f),
+                turningSlowDownCurveLag = new MovingAverage_fixed(4, 0f),
+                kickStrengthSpeedLag = new MovingAverage_fixed(4, 0f),
+                angularVelocityAverage = new MovingAverage_fixed(8, 0f),
+            };
+            // Distance and intercept time count alike for every player (the curves are flat past
+            // zero); the stick direction decides.
+            t.joysticker = new Tunables.JoystickerTunables
+            {
+                hysterisis = 0.1f, doNotSwitchBallDistance = 2f,
+                A = new NTSF(0f, 0.001f), ADAF = new NTSF(0f, 0.001f), B = new NTSF(0f, 0.001f),
+                C = new NTSF(0f, 0.001f), D = new NTSF(0f), DDAF = new NTSF(0f),
+            };
+            t.dribbling = new Tunables.DribblingTunables
+            {
+                speedFactor = 15f, magnetCentreCorrection = 0.2f, magnetForwardDistance = 1f,
+                magnetForwardDistanceStill = 0.5f, magnetHeight = 0.11f, magnetForce = 0.3f, magnetDamp = 0.5f,
+                magnetPlayerSpeedFactor = 1f, stickySpinDamping = 0.8f, stickyCosAngle = 0.7f, stickyDistance = 1.5f,
+                stickySpeed = 3f, verticalDribbleKickHeightThreshold = 0.5f, disengageDistance = 3f, tapSpinFactor = 0.1f,
+            };
             t.input = new Tunables.InputTunables
             {
                 stickAngularVelocityAverage = new MovingAverage_fixed(4, 0f),
@@ -50,7 +263,6 @@ namespace Start
                 deadZoneVita = 0.15f,
                 deadZoneVelocityThreshold = 0.1f,
             };
-            t.player = new Tunables.PlayerTunables { aftertouchFrames = 10 };
             t.ai = new Tunables.AITunables
             {
                 searches = new[]
@@ -61,6 +273,7 @@ namespace Start
                 aiStickSimulationEase = new NTSF(0.2f),
                 aiTacticsInterpolation = new NTSF(0.3f),
             };
+            t.net = new Tunables.NetworkTunables { smoothing = new MovingAverage_Vec3(4, Vector3.zero) };
             return t;
         }
 
@@ -73,11 +286,11 @@ namespace Start
                 tactics.tactics.Add(new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) });
         }
 
-        /// Writes the settings file with the registered defaults, through Configuration.Manager.Serialise.
+        /// Writes the settings file with the defaults GameConfiguration.Init registers, through Configuration.Manager.Serialise.
         public static void WriteDefaultConfiguration(string path)
         {
-            Configuration.Manager.configData = new Dictionary<string, Configuration.Manager.Parameter>();
-            Configuration.Manager.RegisterOther();
+            Configuration.Manager.configData = null;
+            GameConfiguration.Init();
             using (var bw = new BinaryWriter(File.Create(path)))
                 Configuration.Manager.Serialise(bw);
         }

@@ -93,6 +93,13 @@ public class AnimDB
     /// </summary>
     public class ContactInfo
     {
+        /// <summary>
+        /// Bits of flags beside the contact type (1 and 2 the foot, 4 a touch that does not hold
+        /// the ball, 8 the release): DEFLECTION marks a contact that can only parry, scored behind
+        /// the catches; VESTIGIAL one the keeper's search leaves out.
+        /// </summary>
+        public enum Flag { DEFLECTION = 16, VESTIGIAL = 32 }
+
         public int animIdx;
         public float time;
         public Vector3 position;

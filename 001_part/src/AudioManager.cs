@@ -33,6 +33,7 @@ public class AudioManager : MonoBehaviour {
 		AmbientEffect,
 		AmbientTransition,
 		AmbientExcited,
+		ExcitedCrowd = AmbientExcited,
 
 		KickBall,
 		BallGround,

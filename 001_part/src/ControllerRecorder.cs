@@ -24,6 +24,15 @@ public class ControllerRecorder : IController {
 	bool playing;
 	int position = -1;
 
+	/// <summary>The controller number and side this channel carries.</summary>
+	public int controllerIndex { get; private set; }
+	public Bridge.Side side { get; private set; }
+
+	public void Info(int controllerIndex, Bridge.Side side) {
+		this.controllerIndex = controllerIndex;
+		this.side = side;
+	}
+
 	/// <summary>Starts recording the given controller, from an empty recording.</summary>
 	public void Record(IController source) {
 		this.source = source;

@@ -19,6 +19,7 @@ public class CupManager {
     /// <summary>
     /// Singleton property, allows quick access to manager instance.
     /// </summary>
+    public static CupManager instance { get { return _; } }
     public static CupManager _ {
         get {
             // Created lazily on first access; the constructor is private so this is the only

@@ -209,7 +209,7 @@ public class EuroCupFinalsScreen : MenuScreen1P
 				groupStageInfo.DisplayGroupStats(CupManager._.cup.GetGroupFromSlot(lastPlayed.homeSlot));
 			}
 		}
-		else if (targetPhase >= CupPhase.RoundOf16 && targetPhase <= CupPhase.Semifinal)
+		else if (targetPhase >= CupPhase.RoundOf16 && targetPhase <= CupPhase.SemiFinals)
 		{
 			finalsStageInfo.LoadData(targetPhase);
 		}
@@ -250,7 +250,7 @@ public class EuroCupFinalsScreen : MenuScreen1P
 			// at 0.3 s.
 			groupStageInfo.Show(hideDuration, showDuration + hideDuration);
 		}
-		else if (phase >= CupPhase.RoundOf16 && phase <= CupPhase.Semifinal)
+		else if (phase >= CupPhase.RoundOf16 && phase <= CupPhase.SemiFinals)
 		{
 			ShowStats(hideDuration, showDuration);
 			// Only the first knockout round swaps panels; later rounds animate inside the finals

@@ -167,6 +167,10 @@ public static class ExtensionMethods {
     A.z = Mathf.RoundToInt(A.z * p) / p;
   }
 
+  public static float Round(this float v) {
+    return Mathf.Round(v);
+  }
+
   public static float Round(this float v, float p) {
     return Mathf.RoundToInt(v * p) / p;
   }

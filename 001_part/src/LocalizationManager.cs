@@ -45,6 +45,12 @@ public class LocalizationManager {
 		return table.TryGetValue(key, out text) ? text : key;
 	}
 
+	/// <summary>The HUD font of the current language's alphabet, from the GameFonts asset in Resources.</summary>
+	public Font GetHUDFont() {
+		var fonts = Resources.Load<GameFonts>("GameFonts");
+		return fonts != null ? fonts.fonts.GetHUDFont(GameFonts.GetAlphabet(language)) : null;
+	}
+
 	public string GetLocalizedFormatedText(string key, params object[] args) {
 		return string.Format(GetLocalizedText(key), args);
 	}

@@ -308,7 +308,10 @@ public class ProcThread
 				if (s.iterator != it) break;
 				if (!more)
 				{
-					RemoveFrom(stack.IndexOf(s), true);
+					// Only the finished proc goes: one it added from its own body stays and runs on.
+					stack.Remove(s);
+					s.removed = true;
+					Exit(s, true);
 					continue;
 				}
 				object y = s.iterator.Current;

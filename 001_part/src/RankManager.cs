@@ -50,4 +50,13 @@ public static class RankManager {
     /// Kept only as a shared value; nothing here reads it.
     /// </summary>
     public static int netplayStatus = 0;
+
+    /// <summary>
+    /// The netplayStatus values by name: an opponent found (the match is on, 1), and the local
+    /// player quitting it (3, which the end-of-match ranking update scores as a 3-0 result).
+    /// </summary>
+    public static class NetplayStatus {
+        public const int OPPONENT_FOUND = 1;
+        public const int QUIT_GAME = 3;
+    }
 }

@@ -21,6 +21,9 @@ public class Tutorial {
         FreeKick,
         Formations,
         OfferFriendly,
+        PracLonger,
+        ee_ball_practice,
+        TargetArea,
         /// <summary>
         /// Kept last so it stays the final entry; saved progress stores these values as integers,
         /// so reordering earlier entries would remap saves.

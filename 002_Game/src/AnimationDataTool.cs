@@ -40,7 +40,7 @@ public class AnimationDataTool : MonoBehaviour
 		// coroutine.
 		if( slow )
 			_ = this;
-		calibFile = Application.dataPath + "/StreamingAssets/configuration.bin";
+		calibFile = Application.dataPath + "/StreamingAssets/animation.bin";
 	}
 
 	void Start () 

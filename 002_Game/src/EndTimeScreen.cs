@@ -90,7 +90,8 @@ public class EndTimeScreen : MonoBehaviour
         netplayPause,
         shootOut,
         tutorial,
-        tutorialResult
+        tutorialResult,
+        tutorialSkill
     }
 
     private void Awake()
@@ -215,7 +216,7 @@ public class EndTimeScreen : MonoBehaviour
 
     public void ShowDisconnection(string info)
     {
-        Debug.Log("ShowDisconnection called with info " + info);
+        UnityEngine.Debug.Log("ShowDisconnection called with info " + info);
 
         if (m_canvas == null || m_group == null)
         {
@@ -267,7 +268,7 @@ public class EndTimeScreen : MonoBehaviour
 
     public void Show(MessageScreenTypes type, System.Action exitCallback)
     {
-        Debug.Log("Show called with type " + type);
+        UnityEngine.Debug.Log("Show called with type " + type);
 
         if (m_canvas == null || m_group == null)
         {

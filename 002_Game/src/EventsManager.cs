@@ -27,7 +27,7 @@ public static class EventsManager
 	{
 		// A second event overwrites the pending one.
 		if (eventMessage != null)
-			Debug.LogWarning("Adding an event while a previous one has not been used yet!");
+			UnityEngine.Debug.LogWarning("Adding an event while a previous one has not been used yet!");
 
 		eventMessage = msg;
 	}

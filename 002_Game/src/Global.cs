@@ -11,6 +11,7 @@ public class Global : ProcBehaviour
 	private bool firstTime = true;
 
 	public static Global _;
+	public static Global instance { get { return _; } }
 
 	public GameObject practicePoints;
 	public GameObject practiceBarriers;

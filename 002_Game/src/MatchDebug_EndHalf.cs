@@ -8,7 +8,7 @@ public class MatchDebug_EndHalf : PracticeModeSwitch
 		if( on ) 
 		{
 			// A score of -1 is reported with onGoing false, so the pad resets at once.
-			Clock.ForceTime( ClockEvent.HalfEndReg );
+			Clock.ForceTime( (int)ClockEvent.HalfEndReg );
 			func.Invoke( null, false, -1 );
 		}
 	}

@@ -143,7 +143,7 @@ public static class RecorderManager
                 catch
                 {
                     // The error is logged and then rethrown, so the caller still sees the failure.
-                    Debug.LogError(" Could not load replay configuration: "+path);
+                    UnityEngine.Debug.LogError(" Could not load replay configuration: "+path);
                     throw;
                 }
             }
@@ -166,7 +166,7 @@ public static class RecorderManager
         }
         catch (Exception e)
         {
-            Debug.LogError(" Could not load replay file: " + path + "\n" + e.Message);
+            UnityEngine.Debug.LogError(" Could not load replay file: " + path + "\n" + e.Message);
             return false;
         }
         return true;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Game;
+using static AnimDB;
 
 public class UAnimData : MonoBehaviour
 {

@@ -112,7 +112,7 @@ public class UCaptain : MonoBehaviour, CaptainPlatform
     void Update()
     {
         // workaround to avoid playing before an object is created
-        if (Camera.main == null)
+        if (UnityEngine.Camera.main == null)
             return;
 
         gesture.Update();
@@ -355,7 +355,7 @@ public class UCaptain : MonoBehaviour, CaptainPlatform
                 return;
 
             float size = 0.03f;
-            Vector3 p = Camera.current.WorldToViewportPoint(pos);
+            Vector3 p = UnityEngine.Camera.current.WorldToViewportPoint(pos);
 
             // Height is scaled by the aspect ratio so the quad comes out square on screen.
             Vector3 sz = new Vector3(size, size * Screen.width / Screen.height, 0);

@@ -52,7 +52,26 @@ namespace UnityEngine
             => new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : string.Empty };
     }
 
-    public class Font : Object { }
+    public struct CharacterInfo
+    {
+        public int index, advance, minX, maxX, minY, maxY, glyphWidth, glyphHeight, bearing;
+        public Vector2 uvBottomLeft, uvBottomRight, uvTopLeft, uvTopRight;
+    }
+
+    /// A font: a fixed-size glyph per character (no real glyph data), and the material it draws with.
+    public class Font : Object
+    {
+        public Material material { get; set; }
+        public int fontSize { get; set; } = 16;
+
+        public bool GetCharacterInfo(char ch, out CharacterInfo info) => GetCharacterInfo(ch, out info, 0);
+        public bool GetCharacterInfo(char ch, out CharacterInfo info, int size)
+        {
+            int s = size > 0 ? size : fontSize;
+            info = new CharacterInfo { index = ch, advance = s / 2, minX = 0, maxX = s / 2, minY = 0, maxY = s, glyphWidth = s / 2, glyphHeight = s };
+            return true;
+        }
+    }
 
     public class TextAsset : Object
     {
@@ -83,19 +102,38 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }
+        readonly System.Collections.Generic.Dictionary<string, object> properties = new System.Collections.Generic.Dictionary<string, object>();
         /// Activates a pass for immediate-mode drawing; there is nothing to draw with.
         public bool SetPass(int pass) => true;
-        public void SetInt(string name, int value) { }
+        public void SetInt(string name, int value) => properties[name] = value;
+        public void SetColor(string name, Color value) { properties[name] = value; if (name == "_Color") color = value; }
+        public void SetTexture(string name, Texture value) { properties[name] = value; if (name == "_MainTex") mainTexture = value; }
+        public Texture GetTexture(string name) => properties.TryGetValue(name, out var v) ? v as Texture : null;
+        public void SetTextureOffset(string name, Vector2 value) => properties[name + "_ST_offset"] = value;
+        public void SetTextureScale(string name, Vector2 value) => properties[name + "_ST_scale"] = value;
     }
+
+    public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
 
     public class Mesh : Object
     {
+        readonly System.Collections.Generic.List<(int[] indices, MeshTopology topology)> subMeshes = new System.Collections.Generic.List<(int[], MeshTopology)> { (new int[0], MeshTopology.Triangles) };
         public Vector3[] vertices { get; set; } = new Vector3[0];
-        public int[] triangles { get; set; } = new int[0];
+        public int[] triangles { get => subMeshes[0].indices; set => subMeshes[0] = (value ?? new int[0], MeshTopology.Triangles); }
+        public int subMeshCount
+        {
+            get => subMeshes.Count;
+            set { while (subMeshes.Count < value) subMeshes.Add((new int[0], MeshTopology.Triangles)); while (subMeshes.Count > value && value > 0) subMeshes.RemoveAt(subMeshes.Count - 1); }
+        }
+        public void SetTriangles(int[] tris, int submesh) => subMeshes[submesh] = (tris ?? new int[0], MeshTopology.Triangles);
+        public void SetTriangles(System.Collections.Generic.List<int> tris, int submesh) => SetTriangles(tris.ToArray(), submesh);
+        public void SetIndices(int[] indices, MeshTopology topology, int submesh) => subMeshes[submesh] = (indices ?? new int[0], topology);
+        public int[] GetIndices(int submesh) => (int[])subMeshes[submesh].indices.Clone();
+        public MeshTopology GetTopology(int submesh) => subMeshes[submesh].topology;
         public Vector2[] uv { get; set; } = new Vector2[0];
         public Color32[] colors32 { get; set; } = new Color32[0];
         public Color[] colors { get; set; } = new Color[0];
-        public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; colors = new Color[0]; colors32 = new Color32[0]; }
+        public void Clear() { vertices = new Vector3[0]; subMeshes.Clear(); subMeshes.Add((new int[0], MeshTopology.Triangles)); uv = new Vector2[0]; colors = new Color[0]; colors32 = new Color32[0]; }
     }
 
     // ---- rendering ----
@@ -111,6 +149,20 @@ namespace UnityEngine
         public Material sharedMaterial { get => material; set => material = value; }
         public Material[] materials { get => m_Materials; set => m_Materials = value ?? new Material[0]; }
         public Material[] sharedMaterials { get => m_Materials; set => m_Materials = value ?? new Material[0]; }
+        public int sortingOrder { get; set; }
+        /// The world-space box: the mesh's vertices (a unit box without a mesh) through the transform.
+        public Bounds bounds
+        {
+            get
+            {
+                Vector3[] v = GetComponent<MeshFilter>()?.mesh?.vertices;
+                if (v == null || v.Length == 0)
+                    v = new[] { new Vector3(-0.5f, -0.5f, -0.5f), new Vector3(0.5f, 0.5f, 0.5f) };
+                var b = new Bounds(transform.TransformPoint(v[0]), Vector3.zero);
+                foreach (var p in v) b.Encapsulate(transform.TransformPoint(p));
+                return b;
+            }
+        }
     }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
@@ -121,8 +173,10 @@ namespace UnityEngine
     }
     public class MeshFilter : Component
     {
-        public Mesh mesh;
-        public Mesh sharedMesh { get => mesh; set => mesh = value; }
+        [SerializeField] Mesh m_Mesh;
+        /// As in Unity, reading mesh gives the filter a mesh of its own when it has none.
+        public Mesh mesh { get => m_Mesh ?? (m_Mesh = new Mesh()); set => m_Mesh = value; }
+        public Mesh sharedMesh { get => m_Mesh; set => m_Mesh = value; }
     }
 
     public class TextMesh : Component
@@ -168,6 +222,29 @@ namespace UnityEngine
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public int cullingMask = -1;
 
+        Matrix4x4? customProjection;
+        /// The projection from the field of view (or orthographic size), aspect and clip planes, unless one is set.
+        public Matrix4x4 projectionMatrix
+        {
+            get => customProjection ?? (orthographic
+                ? Matrix4x4.Ortho(-orthographicSize * aspect, orthographicSize * aspect, -orthographicSize, orthographicSize, nearClipPlane, farClipPlane)
+                : Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane));
+            set => customProjection = value;
+        }
+        public void ResetProjectionMatrix() => customProjection = null;
+
+        /// The ray from the camera through a viewport point.
+        public Ray ViewportPointToRay(Vector3 position)
+        {
+            if (orthographic)
+            {
+                Vector3 origin = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+                return new Ray(origin, transform.forward);
+            }
+            Vector3 through = ViewportToWorldPoint(new Vector3(position.x, position.y, 1f));
+            return new Ray(transform.position, through - transform.position);
+        }
+
         /// The first enabled camera tagged "MainCamera".
         public static Camera main
             => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
@@ -212,16 +289,39 @@ namespace UnityEngine
         public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z);
     }
 
+    public struct Ray
+    {
+        Vector3 m_Direction;
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; m_Direction = direction.normalized; }
+        public Vector3 origin { get; set; }
+        public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
+        public Vector3 GetPoint(float distance) => origin + m_Direction * distance;
+    }
+
     // ---- physics shapes (no simulation) ----
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
+        /// The world-space box around the collider: a unit box scaled by the transform.
+        public virtual Bounds bounds => WorldBounds(Vector3.zero, Vector3.one);
+
+        protected Bounds WorldBounds(Vector3 center, Vector3 size)
+        {
+            var b = new Bounds(transform.TransformPoint(center), Vector3.zero);
+            for (int i = 0; i < 8; i++)
+            {
+                var corner = new Vector3((i & 1) == 0 ? -0.5f : 0.5f, (i & 2) == 0 ? -0.5f : 0.5f, (i & 4) == 0 ? -0.5f : 0.5f);
+                b.Encapsulate(transform.TransformPoint(center + Vector3.Scale(corner, size)));
+            }
+            return b;
+        }
     }
     public class BoxCollider : Collider
     {
         public Vector3 center;
         public Vector3 size = Vector3.one;
+        public override Bounds bounds => WorldBounds(center, size);
     }
 
     // ---- animation, audio, particles ----
@@ -250,13 +350,36 @@ namespace UnityEngine
         public void Play(string stateName) => Play(StringToHash(stateName), -1, 0f);
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { playingHash = stateNameHash; playingTime = normalizedTime; }
         public void CrossFade(int stateNameHash, float transitionDuration, int layer = -1, float normalizedTime = 0f) => Play(stateNameHash, layer, normalizedTime);
-        public void SetFloat(string name, float value) => floats[StringToHash(name)] = value;
+        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
+        public void SetFloat(int id, float value) => floats[id] = value;
         public float GetFloat(string name) => floats.TryGetValue(StringToHash(name), out float v) ? v : 0f;
-        public void SetBool(string name, bool value) => bools[StringToHash(name)] = value;
+        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
+        public void SetBool(int id, bool value) => bools[id] = value;
         public bool GetBool(string name) => bools.TryGetValue(StringToHash(name), out bool v) && v;
         public void SetTrigger(string name) => bools[StringToHash(name)] = true;
         public void Update(float deltaTime) { playingTime += deltaTime * speed; }
+        public AnimatorCullingMode cullingMode { get; set; }
+        public AnimatorUpdateMode updateMode { get; set; }
+        public bool applyRootMotion { get; set; }
+        /// Clips are not played: a state is complete as soon as it is entered.
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo(playingHash, 1f);
+        /// There is no rig; the humanoid bones are not found.
+        public Transform GetBoneTransform(HumanBodyBones bone) => null;
+        public Vector3 bodyPosition => transform.position;
     }
+
+    public struct AnimatorStateInfo
+    {
+        public AnimatorStateInfo(int hash, float normalizedTime) { shortNameHash = fullPathHash = hash; this.normalizedTime = normalizedTime; }
+        public int shortNameHash { get; }
+        public int fullPathHash { get; }
+        public float normalizedTime { get; }
+        public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash;
+    }
+
+    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
+    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
+    public enum HumanBodyBones { Hips = 0, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, LeftFoot, RightFoot, Spine, Chest, Neck, Head }
 
     /// Holds its clip and settings; plays no sound.
     public class AudioSource : Behaviour

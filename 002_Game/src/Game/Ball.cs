@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 namespace Game {
- using Messages;
+ using static Messages;
 
  /// <summary>
  /// Single ball whose flight is an analytic trajectory. positionZero, velocityZero and swerve,
@@ -19,6 +19,7 @@ namespace Game {
   /// other code reach the ball through this field.
   /// </summary>
   public static Ball    _;
+  public static Ball    instance { get { return _; } }
   public float          mass = 0.43f;
   public float          gravity = -9.81f;
   public float          radius = 0.11f;
@@ -165,6 +166,11 @@ namespace Game {
     public override NetMask netMask { 
       get { return NetMask.pos; } 
     }
+    public override Vector3 facing {
+      get { return Vector3x.Z; }
+      set { }
+    }
+
     public override Vector3 vel {
       get { return velocityNow; }
       set {

@@ -9,6 +9,7 @@ namespace Game {
 		/// Refers to the most recently constructed camera.
 		/// </summary>
 		public static Camera _;
+		public static Camera instance { get { return _; } }
 
 		public Camera(CameraPlatform c) {
 			_ = this;
@@ -21,6 +22,8 @@ namespace Game {
 		Vector3 _pos;
 		public override Vector3 pos { get { return _pos; } set { _pos = value; } }
 		public override NetMask netMask { get { return NetMask.pos; } }
+		public override Vector3 vel { get { return Vector3.zero; } set { } }
+		public override Vector3 facing { get { return Vector3x.Z; } set { } }
 
 		const float camBorderX = 20.0f;
 		const float camBorderZ = 20.0f;

@@ -109,7 +109,7 @@ namespace Game {
             }
         }
 
-        public void ClearJoyPlayer(bool notify = true)
+        public void ClearJoyPlayer(bool notify = true, bool keepFrameCaches = false)
         {
             if(!isHuman && joyPlayer != null)
             {

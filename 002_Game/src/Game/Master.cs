@@ -13,6 +13,7 @@ namespace Game
 	{
 		// singleton
 		public static Master @_;
+		public static Master instance { get { return @_; } }
 
 		Player possessor;
 		static int debugCount;
@@ -37,7 +38,7 @@ namespace Game
 		/// True only when the point is inside both pairs of lines, with the same margin applied to
 		/// each.
 		/// </summary>
-		public static bool WithinPitchBounds( Vector3 p, float margin )
+		public static bool WithinPitchBounds( Vector3 p, float margin = 0 )
 		{
 			return !BeyondSideLines( p, margin ) && !BeyondGoalLines( p, margin );
 		}

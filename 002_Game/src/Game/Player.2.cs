@@ -4,7 +4,7 @@ using System.Collections;
 using System;
 using Vectrosity;
 
-using Messages;
+using static Game.Messages;
 using System.Diagnostics;
 
 namespace Game {

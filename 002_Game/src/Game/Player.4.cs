@@ -588,7 +588,7 @@ namespace Game
 							if (Vector3.Dot (intercept.normalized, vel.normalized) > 0.5f) {
 								Vector3 bp = Ball._.pos;
 								if (bp.y > 2f) {
-									yield return _Header_ ();
+									yield return _Header_ (true);
 								} else if (Master._.currentPossessor == null
 								           || Vector3.Distance (Ball._.pos, Master._.currentPossessor.pos) > 0.5f
 								           || Platform.rand () < 0.5f) {
@@ -596,7 +596,7 @@ namespace Game
 									if (Master._.currentPossessor == null
 									    || (Vector3.Dot (-ballV.normalized, (Master._.currentPossessor.pos - Ball._.pos).normalized) < 0f || Platform.rand () < 0.5f)) {
 										// If opposition possessor is behind the ball, always do, or 50% of the time in-front
-										yield return _Slide_ ();
+										yield return _Slide_ (true);
 									}
 								}
 							}

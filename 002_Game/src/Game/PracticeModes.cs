@@ -858,7 +858,7 @@ namespace Game {
                             // kick.
                             if(Ball._.vel.magnitude > 17f)
                             {
-                                Debug.Log("vel " + Ball._.vel);
+                                UnityEngine.Debug.Log("vel " + Ball._.vel);
                                 func(successStr, false, 1);
                             } else {
                                 func(tooSlow, false, 0);

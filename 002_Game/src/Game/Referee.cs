@@ -11,6 +11,7 @@ namespace Game
   {
     public RefereeAttributes currentReferee;
     public static Referee _;
+    public static Referee instance { get { return _; } }
 
     public RefereeAttributes[] attributes = new RefereeAttributes[] {
       new RefereeAttributes("ALAN K WREN", 15.0f, 6.0f, 4.0f, 80.0f),
@@ -1372,7 +1373,7 @@ namespace Game
 
       bool endScreenDone = false;
 
-      Game.GameHUD._.ShowMatchFlowScreen(true, Game.EndTimeScreen.MessageScreenTypes.halfTime, delegate
+      Game.GameHUD._.ShowMatchFlowScreen(true, EndTimeScreen.MessageScreenTypes.halfTime, delegate
       {
         endScreenDone = true;
       });
@@ -1392,7 +1393,7 @@ namespace Game
 
       bool endScreenDone = false;
 
-      Game.GameHUD._.ShowEndTimeScreen(true, Game.EndTimeScreen.MessageScreenTypes.tutorial, delegate
+      Game.GameHUD._.ShowEndTimeScreen(true, EndTimeScreen.MessageScreenTypes.tutorial, delegate
       {
         endScreenDone = true;
       });
@@ -1427,7 +1428,7 @@ namespace Game
 
       bool endScreenDone = false;
 
-      Game.GameHUD._.ShowMatchFlowScreen(true, Game.EndTimeScreen.MessageScreenTypes.fullTime, delegate
+      Game.GameHUD._.ShowMatchFlowScreen(true, EndTimeScreen.MessageScreenTypes.fullTime, delegate
       {
         endScreenDone = true;
       });
@@ -1451,7 +1452,7 @@ namespace Game
 
       bool endScreenDone = false;
 
-      Game.GameHUD._.ShowMatchFlowScreen(true, Game.EndTimeScreen.MessageScreenTypes.extraTimeStart, delegate
+      Game.GameHUD._.ShowMatchFlowScreen(true, EndTimeScreen.MessageScreenTypes.extraTimeStart, delegate
       {
         endScreenDone = true;
       });
@@ -1486,7 +1487,7 @@ namespace Game
 
       bool endScreenDone = false;
 
-      Game.GameHUD._.ShowMatchFlowScreen(true, Game.EndTimeScreen.MessageScreenTypes.extraTimeHalfTime, delegate
+      Game.GameHUD._.ShowMatchFlowScreen(true, EndTimeScreen.MessageScreenTypes.extraTimeHalfTime, delegate
       {
         endScreenDone = true;
       });
@@ -1536,7 +1537,7 @@ namespace Game
 
       bool endScreenDone = false;
 
-      Game.GameHUD._.ShowMatchFlowScreen(true, Game.EndTimeScreen.MessageScreenTypes.shootOut, delegate
+      Game.GameHUD._.ShowMatchFlowScreen(true, EndTimeScreen.MessageScreenTypes.shootOut, delegate
       {
         endScreenDone = true;
       });
@@ -2367,7 +2368,7 @@ namespace Game
       ProcExec();
     }
 
-    internal void SetLastTouch(Player player, bool force, bool deliberate)
+    internal void SetLastTouch(Player player, bool force = true, bool deliberate = true)
     {
       // During a set play, touches are ignored unless forced, so placing the ball does not change
       // who touched it last.

@@ -1,0 +1,133 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Game {
+	/// <summary>
+	/// The match HUD: score, clock, commentary line and tactic feedback, and the screens between
+	/// the phases of play (through EndTimeScreen). A match-flow screen that has no countdown of its
+	/// own (full time) moves on by itself after flowScreenTime seconds; so does any screen when the
+	/// scene has no EndTimeScreen to show it.
+	/// </summary>
+	public class GameHUD : MonoBehaviour {
+		public static GameHUD _;
+		public static GameHUD instance { get { return _; } }
+
+		public GameObject hud;
+		public Text homeScore, awayScore, clock, commentary, tacticHome, tacticAway;
+		/// <summary>Seconds a match-flow screen without its own countdown stays up.</summary>
+		public float flowScreenTime = 10f;
+
+		Action flowCallback;
+		float flowCallbackAt = -1f;
+		float commentaryUntil = -1f;
+		int framesResolved, framesDropped, frameErrors;
+
+		void Awake() {
+			_ = this;
+		}
+
+		public void FirstUpdate() {
+			ShowHUD(true);
+			Refresh();
+		}
+
+		public void StepUpdate() {
+			Refresh();
+			if (commentary != null && commentaryUntil >= 0f && Platform.gameTime > commentaryUntil) {
+				commentary.text = string.Empty;
+				commentaryUntil = -1f;
+			}
+			if (EndTimeScreen._ != null) EndTimeScreen._.StepUpdate();
+			if (flowCallback != null && Platform.gameTime >= flowCallbackAt) {
+				if (EndTimeScreen._ != null) EndTimeScreen._.Hide();
+				Callback();
+			}
+		}
+
+		void Refresh() {
+			if (Referee._ != null) {
+				if (homeScore != null) homeScore.text = Referee._.scoreHome.ToString();
+				if (awayScore != null) awayScore.text = Referee._.scoreAway.ToString();
+			}
+			if (clock != null) clock.text = ClockText();
+		}
+
+		/// <summary>The clock as the HUD shows it: minutes and seconds left (added time with a plus).</summary>
+		public static string ClockText() {
+			float t = Clock.time;
+			int secs = Mathf.Abs(Mathf.CeilToInt(t));
+			return (t < 0f ? "+" : "") + (secs / 60) + ":" + (secs % 60).ToString("00");
+		}
+
+		public void ShowHUD(bool show) {
+			if (hud != null) hud.SetActive(show);
+		}
+
+		public void ShowPauseScreen(bool show, Action onResume) {
+			if (EndTimeScreen._ == null) return;
+			if (show) EndTimeScreen._.Show(EndTimeScreen.MessageScreenTypes.pause, onResume);
+			else EndTimeScreen._.Hide();
+		}
+
+		public void ShowEndTimeScreen(bool show, EndTimeScreen.MessageScreenTypes type, Action callback = null) {
+			if (!show) {
+				if (EndTimeScreen._ != null) EndTimeScreen._.Hide();
+				return;
+			}
+			if (EndTimeScreen._ == null) {
+				if (callback != null) callback();
+				return;
+			}
+			EndTimeScreen._.Show(type, callback);
+		}
+
+		/// <summary>Shows a screen between phases of play; the callback runs once when the screen moves on.</summary>
+		public void ShowMatchFlowScreen(bool show, EndTimeScreen.MessageScreenTypes type, Action callback) {
+			if (!show) {
+				ShowEndTimeScreen(false, type);
+				return;
+			}
+			flowCallback = callback;
+			Action once = Callback;
+			if (EndTimeScreen._ != null) EndTimeScreen._.Show(type, once);
+			// Full time has no countdown on the screen; without a screen nothing counts down at all.
+			bool timed = EndTimeScreen._ != null && type != EndTimeScreen.MessageScreenTypes.fullTime;
+			flowCallbackAt = timed ? float.MaxValue : Platform.gameTime + flowScreenTime;
+		}
+
+		void Callback() {
+			Action cb = flowCallback;
+			flowCallback = null;
+			flowCallbackAt = -1f;
+			if (cb != null) cb();
+		}
+
+		public void ShowDisconnectionScreen(string info) {
+			if (EndTimeScreen._ != null) EndTimeScreen._.ShowDisconnection(info);
+		}
+
+		public void SetCommentaryMessage(string message, float seconds) {
+			if (commentary != null) commentary.text = message;
+			commentaryUntil = Platform.gameTime + seconds;
+		}
+
+		/// <summary>Counts the netplay steps: resolved, dropped for want of remote input, or failed (code 2).</summary>
+		public void RegisterFrameResolution(bool finished, int code) {
+			if (code == 2) frameErrors++;
+			else if (finished) framesResolved++;
+			else framesDropped++;
+		}
+
+		/// <summary>Flashes the side's tactic name: its alpha follows t (0 hides it).</summary>
+		public void TacticSelectionFeedback(float t, bool home) {
+			Text label = home ? tacticHome : tacticAway;
+			if (label == null) return;
+			Tactic tactic = home ? TacticsManager.home : TacticsManager.away;
+			label.text = tactic != null ? tactic.name : string.Empty;
+			Color c = label.color;
+			c.a = Mathf.Clamp01(t);
+			label.color = c;
+		}
+	}
+}

@@ -44,7 +44,7 @@ namespace Start
             Engine.Reset();
             VirtualPad.SetPads(Scenes.DefaultPad);
             if (input != null) InputScript.Load(File.ReadAllLines(input));
-            Engine.sceneLoaded += s => Console.WriteLine("SCENE LOADED " + s.buildIndex + " " + s.name);
+            Engine.sceneLoaded += s => Console.WriteLine("SCENE LOADED " + s.buildIndex + " " + s.name + " at frame " + Engine.frame);
             Scenes.Register();
             Engine.LoadSceneNow(0);
             int frame = 0;

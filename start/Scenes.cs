@@ -14,7 +14,7 @@ namespace Start
     {
         /// A pad name that UInput keeps.
         public const string DefaultPad = "Controller (XBOX 360 For Windows)";
-        public const int BootScene = 0, MenuScene = 1;
+        public const int BootScene = 0, MenuScene = 1, MatchScene = 2, TutorialScene = 3, CupScene = 4;
 
         /// Print each change of the open menu screen (--show).
         public static bool show;
@@ -22,8 +22,10 @@ namespace Start
         public static void Register()
         {
             Engine.RegisterScene(BootScene, "Boot", Boot);
-            Engine.RegisterScene(MenuScene, "Menu", Menu);
-            Engine.RegisterScene(-1, MatchStarter.matchScene, Match);
+            Engine.RegisterScene(MenuScene, "MainScreen", () => Menu(ScreenID.Main));
+            Engine.RegisterScene(MatchScene, MatchStarter.matchScene, Match);
+            Engine.RegisterScene(TutorialScene, "Tutorial", () => Menu(ScreenID.Tutorial));
+            Engine.RegisterScene(CupScene, "EuroCupFinals", () => Menu(ScreenID.EuroCupFinals));
         }
 
         /// Scene 0: PreInitialisation copies the settings file and loads scene 1.
@@ -32,11 +34,22 @@ namespace Start
             new GameObject("PreInitialisation").AddComponent<PreInitialisation>();
         }
 
-        /// Scene 1: the menu scene.
-        static void Menu()
+        /// Seconds the menus wait before the attract mode starts a computer match.
+        public const float AttractTime = 30f;
+
+        /// The menu scenes, each opening its screen: scene 1 (MainScreen), and the two others the
+        /// match returns to by name.
+        static void Menu(ScreenID firstScreen)
         {
+            new GameObject("InitGame").AddComponent<InitGame>();
             AddTactics();
             new GameObject("Input").AddComponent<UInput>();
+            Blank(new GameObject("AudioManager").AddComponent<AudioManager>());
+            new GameObject("Menus").AddComponent<MenuScreenManager>().firstScreen = firstScreen;
+            Blank(new GameObject("DialogBox").AddComponent<DialogBox>());
+            var attract = new GameObject("Attract").AddComponent<Reloader>();
+            attract.startMatch = true;
+            attract.time = AttractTime;
         }
 
         /// The match scene: Global and everything its step drives. Awake runs in this order, so
@@ -286,11 +299,19 @@ namespace Start
                 tactics.tactics.Add(new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) });
         }
 
-        /// Writes the settings file with the defaults GameConfiguration.Init registers, through Configuration.Manager.Serialise.
+        /// Fixed steps a frame of a live match once its fast start is over.
+        public const float PlaySpeed = 2f;
+
+        /// Writes the settings file with the defaults GameConfiguration.Init registers, but for the
+        /// play speed, through Configuration.Manager.Serialise.
         public static void WriteDefaultConfiguration(string path)
         {
             Configuration.Manager.configData = null;
             GameConfiguration.Init();
+            // With play speed 1 the match paces its steps by the wall clock (Global, as with
+            // vsync); this player runs frames without waiting, so a live match runs a fixed number
+            // of steps a frame instead.
+            Configuration.Manager.Data.playSpeed = PlaySpeed;
             using (var bw = new BinaryWriter(File.Create(path)))
                 Configuration.Manager.Serialise(bw);
         }

@@ -79,6 +79,8 @@ public class ProcThread
 	readonly Queue<ProcMessage> queued = new Queue<ProcMessage>();
 	readonly State idle = new State();
 	State active;
+	// The proc whose body is being advanced, if any.
+	State advancing;
 	int stepCount;
 
 	public ProcThread()
@@ -152,11 +154,14 @@ public class ProcThread
 
 	// ---- the stack ----
 
-	/// <summary>Pushes a proc on top of the stack and runs its set-up now.</summary>
+	/// <summary>
+	/// Pushes a proc on top of the stack and runs its set-up now; one added from the body of a
+	/// running proc starts when that proc next waits or ends.
+	/// </summary>
 	public void AddProc(IEnumerable proc)
 	{
 		State s = Push(proc);
-		Run(stack.IndexOf(s));
+		if (advancing == null) Run(stack.IndexOf(s));
 	}
 
 	/// <summary>Runs a thread beside the proc running now; it is stepped with this thread and ends with that proc.</summary>
@@ -302,7 +307,11 @@ public class ProcThread
 				if (s.waitStep == stepCount) break;
 				active = s;
 				IEnumerator it = s.iterator;
-				bool more = it.MoveNext();
+				State outer = advancing;
+				advancing = s;
+				bool more;
+				try { more = it.MoveNext(); }
+				finally { advancing = outer; }
 				if (s.removed) continue;
 				// ReplaceMyself: the new proc starts at the next step.
 				if (s.iterator != it) break;

@@ -25,6 +25,8 @@ namespace Game.Tests
             Directory.SetCurrentDirectory(dir);
             Engine.Reset();
             Log.echo = false;
+            // The teams of a new save are drawn with UnityEngine.Random, seeded apart from the match.
+            UnityEngine.Random.InitState(1);
             Application.dataPath = repoAssets;
             Application.persistentDataPath = Path.Combine(dir, "persistent");
             Application.logMessageReceived += Collect;

@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
 using StandIn;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -8,7 +11,7 @@ namespace Game.Tests
     {
         /// Starts the match scene with the settings a preset wrote, as MatchStarter hands it on,
         /// with a fixed seed; after the fast start each frame runs playSpeed steps.
-        static void LoadMatch(Host host, System.Action preset, float playSpeed = 100f)
+        static void LoadMatch(Host host, Action preset, float playSpeed = 100f)
         {
             GameConfiguration.Init();
             preset();
@@ -16,6 +19,33 @@ namespace Game.Tests
             Configuration.Manager.Data.seed = 1234;
             Configuration.Manager.Serialise();
             Engine.LoadSceneNow(MatchStarter.matchScene);
+        }
+
+        static bool RunUntil(Host host, Func<bool> done, int maxFrames)
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (done()) return true;
+                host.Run(1);
+            }
+            return done();
+        }
+
+        /// Runs a computer match at one step a frame until open play, the clock running.
+        static void ToOpenPlay(Host host)
+        {
+            LoadMatch(host, () => ConfigurationModes.CvC(true), 1.01f);
+            Assert.True(RunUntil(host, () => Game.Referee._ != null && Game.Referee._.lastTouch != null && !Game.Clock.paused
+                                             && !Game.Referee._.setPlayInAction && Game.Frame.frameCount > 1200, 3000));
+        }
+
+        /// The ball, last touched by player, moving fast along dir from a place half a metre inside a line.
+        static Game.Player Kick(Game.Player player, Vector3 from, Vector3 dir)
+        {
+            Game.Referee._.SetLastTouch(player);
+            Game.Ball._.Stop(from);
+            Game.Ball._.SetVelocity(dir * 20f);
+            return player;
         }
 
         [Fact]
@@ -42,6 +72,138 @@ namespace Game.Tests
                 Assert.Contains(possessors, p => p.captain == Game.Captain.home);
                 Assert.Contains(possessors, p => p.captain == Game.Captain.away);
                 Assert.True(passes >= 1, "passes: " + passes);
+            }
+        }
+
+        [Fact]
+        public void TheAttractModePlaysAComputerMatchToFullTimeAndReturnsToTheMenus()
+        {
+            using (var host = new Host())
+            {
+                host.Boot();
+                host.Run(3);
+                Configuration.Manager.Data.playSpeed = 100f;
+                Assert.True(RunUntil(host, () => SceneManager.GetActiveScene().name == MatchStarter.matchScene, 2000));
+                Assert.True(RunUntil(host, () => SceneManager.GetActiveScene().name == "MainScreen", 3000));
+                int kickOff = host.log.FindIndex(l => l.StartsWith("HUD kick-off, period 1"));
+                int halfTime = host.log.FindIndex(l => l.StartsWith("HUD halfTime"));
+                int fullTime = host.log.FindIndex(l => l.StartsWith("HUD fullTime"));
+                Assert.True(kickOff >= 0 && kickOff < halfTime && halfTime < fullTime, string.Join("\n", host.log));
+                Assert.Equal("HUD fullTime, home " + Game.Referee._.scoreHome + " - " + Game.Referee._.scoreAway + " away", host.log[fullTime]);
+            }
+        }
+
+        [Fact]
+        public void ALocalTwoPlayerMatchIsRefusedWithOnePadAndStartsWithTwo()
+        {
+            using (var host = new Host())
+            {
+                host.Boot();
+                host.Run(3);
+                Assert.False(MatchStarter.StartLocalPvP(false));
+                host.Run(1);
+                Assert.True(DialogBox._.isShown);
+                Assert.Equal("MainScreen", SceneManager.GetActiveScene().name);
+
+                VirtualPad.SetPads(Start.Scenes.DefaultPad, Start.Scenes.DefaultPad);
+                host.Run(2);
+                Assert.True(MatchStarter.StartLocalPvP(true));
+                host.Run(2);
+                Assert.Equal(MatchStarter.matchScene, SceneManager.GetActiveScene().name);
+                Assert.True(Game.Captain.home.isHuman && Game.Captain.away.isHuman);
+                Assert.True(Configuration.penaltyShootOut);
+            }
+        }
+
+        [Fact]
+        public void AShootOutMatchEndsWithAShootOutWinner()
+        {
+            using (var host = new Host())
+            {
+                LoadMatch(host, () => { ConfigurationModes.CvC(true); Configuration.Manager.Data.penaltyShootOut = true; });
+                Assert.True(RunUntil(host, () => host.log.Exists(l => l.StartsWith("HUD fullTime")), 1000));
+                Assert.Equal(Game.Referee._.scoreHome, Game.Referee._.scoreAway);
+                Assert.NotEqual(Game.Referee._.penaltiesHome, Game.Referee._.penaltiesAway);
+            }
+        }
+
+        [Fact]
+        public void AGoalGivesTheKickOffToTheSideThatConceded()
+        {
+            using (var host = new Host())
+            {
+                ToOpenPlay(host);
+                // Home plays upwards: a home player's shot crossing the top goal line.
+                Game.Player scorer = Kick(Game.Captain.home.team[9], new Vector3(0f, 1f, Tunables.pitchLength - 0.5f), Vector3.forward);
+                Assert.True(RunUntil(host, () => Game.Referee._.scoreHome == 1, 60));
+                Assert.True(RunUntil(host, () => Game.Referee._.lastTouch != scorer, 3000));
+                Assert.Same(Game.Captain.away, Game.Referee._.lastTouch.captain);
+                Assert.Equal(0, Game.Referee._.scoreAway);
+            }
+        }
+
+        [Fact]
+        public void AFoulGivesAFreeKickToTheOtherSide()
+        {
+            using (var host = new Host())
+            {
+                ToOpenPlay(host);
+                Game.Captain fouled = Game.Master._.currentPossessor != null ? Game.Master._.currentPossessor.captain.other : Game.Captain.away;
+                Game.Player victim = fouled.team[5], perpetrator = fouled.other.team[5];
+                float foulTime = Platform.gameTime;
+                // A tackle from behind, which the referee always sees.
+                victim.SendMessage(victim, new Game.Messages.SlideTackled(perpetrator, true, -1f));
+                Assert.True(RunUntil(host, () => Game.Referee._.setPlayInAction, 600));
+                Assert.True(RunUntil(host, () => !Game.Referee._.setPlayInAction && Game.Referee._.lastTouchTime > foulTime + 3f, 3000));
+                Assert.Same(fouled, Game.Referee._.lastTouch.captain);
+            }
+        }
+
+        [Fact]
+        public void TheBallOverTheTouchLineGivesAThrowInToTheOtherSide()
+        {
+            using (var host = new Host())
+            {
+                ToOpenPlay(host);
+                Game.Player last = Kick(Game.Captain.home.team[7], new Vector3(Tunables.pitchWidth - 0.5f, 0.11f, 0f), Vector3.right);
+                Assert.True(RunUntil(host, () => Game.Referee._.lastTouch != last, 3000));
+                Assert.Same(Game.Captain.away, Game.Referee._.lastTouch.captain);
+            }
+        }
+
+        [Fact]
+        public void AHumanOnPadZeroMovesTheControlledPlayerAndShoots()
+        {
+            using (var host = new Host())
+            {
+                host.Boot();
+                host.Run(3);
+                // As the cup's fixture starts a match: its preset, then MatchStarter.
+                ConfigurationModes.PvC(true, 0, true);
+                Configuration.Manager.Data.seed = 1234;
+                MatchStarter.StartMatch(true);
+                Assert.True(RunUntil(host, () => Game.Captain.home != null && Game.Captain.home.joyPlayer != null
+                                                 && Game.Master._.currentPossessor == Game.Captain.home.joyPlayer, 3000));
+                Game.Player player = Game.Captain.home.joyPlayer;
+                Vector3 start = player.pos;
+                VirtualPad.At(Engine.frame + 1, "J0A0", 1f);
+                host.Run(8);
+                Assert.True(player.pos.x - start.x > 1f, "moved " + (player.pos - start));
+                float press = Platform.gameTime;
+                VirtualPad.At(Engine.frame + 1, "C0B0", 1f);
+                VirtualPad.At(Engine.frame + 4, "C0B0", 0f);
+                float fastest = 0f;
+                bool left = false;
+                for (int i = 0; i < 30; i++)
+                {
+                    host.Run(1);
+                    fastest = Mathf.Max(fastest, Game.Ball._.vel.magnitude);
+                    left |= Game.Master._.currentPossessor != player;
+                }
+                // The tap was taken as a kick: the ball left the player, faster than he runs.
+                Assert.True(Game.Captain.home.input.lastShoot > press);
+                Assert.True(left);
+                Assert.True(fastest > player.pace, "ball speed " + fastest);
             }
         }
     }

@@ -18,6 +18,11 @@ namespace Game {
 		/// <summary>Seconds a match-flow screen without its own countdown stays up.</summary>
 		public float flowScreenTime = 10f;
 
+		/// <summary>Periods kicked off so far: 1 and 2 the halves, 3 and 4 those of extra time.</summary>
+		int period;
+		bool clockRunning;
+		int shownHome, shownAway;
+
 		Action flowCallback;
 		float flowCallbackAt = -1f;
 		float commentaryUntil = -1f;
@@ -34,6 +39,7 @@ namespace Game {
 
 		public void StepUpdate() {
 			Refresh();
+			ReportPlay();
 			if (commentary != null && commentaryUntil >= 0f && Platform.gameTime > commentaryUntil) {
 				commentary.text = string.Empty;
 				commentaryUntil = -1f;
@@ -51,6 +57,41 @@ namespace Game {
 				if (awayScore != null) awayScore.text = Referee._.scoreAway.ToString();
 			}
 			if (clock != null) clock.text = ClockText();
+		}
+
+		/// <summary>
+		/// Logs what the HUD shows as play goes on: each kick-off of a period (the clock starting
+		/// from full) and each goal with the minute of the match it came in.
+		/// </summary>
+		void ReportPlay() {
+			bool running = !Clock.paused;
+			if (running && !clockRunning && Clock.timeNormalized >= 1f) {
+				period++;
+				UnityEngine.Debug.Log("HUD kick-off, period " + period + ", " + Score());
+			}
+			clockRunning = running;
+			if (Referee._ == null) return;
+			if (Referee._.scoreHome != shownHome || Referee._.scoreAway != shownAway) {
+				string side = Referee._.scoreHome != shownHome ? "home" : "away";
+				shownHome = Referee._.scoreHome;
+				shownAway = Referee._.scoreAway;
+				UnityEngine.Debug.Log("HUD goal " + side + ", minute " + Minute() + ", " + Score());
+			}
+		}
+
+		/// <summary>The minute of the match: halves of 45, periods of extra time of 15.</summary>
+		int Minute() {
+			int length = period > 2 ? 15 : 45;
+			int start = period > 2 ? 90 + (period - 3) * 15 : (period - 1) * 45;
+			return start + Mathf.Max(1, Mathf.CeilToInt((1f - Clock.timeNormalized) * length));
+		}
+
+		static string Score() {
+			if (Referee._ == null) return string.Empty;
+			string score = "home " + Referee._.scoreHome + " - " + Referee._.scoreAway + " away";
+			if (Referee._.penaltiesHome > 0 || Referee._.penaltiesAway > 0)
+				score += " (penalties " + Referee._.penaltiesHome + " - " + Referee._.penaltiesAway + ")";
+			return score;
 		}
 
 		/// <summary>The clock as the HUD shows it: minutes and seconds left (added time with a plus).</summary>
@@ -88,6 +129,7 @@ namespace Game {
 				ShowEndTimeScreen(false, type);
 				return;
 			}
+			UnityEngine.Debug.Log("HUD " + type + ", " + Score());
 			flowCallback = callback;
 			Action once = Callback;
 			if (EndTimeScreen._ != null) EndTimeScreen._.Show(type, once);

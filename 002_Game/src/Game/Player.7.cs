@@ -80,6 +80,8 @@ namespace Game
 		/// Flags owned by procs are reset by their exit handlers; back in the base nothing owns them,
 		/// so a flag still set is stale (and _RunToTacticalPosition_ refuses to run with it).
 		/// </summary>
+		bool startSetPlayPending;
+
 		void ClearStaleFlags()
 		{
 			busy = false;
@@ -109,6 +111,10 @@ namespace Game
 			On(typeof(Messages.Player_GoToBaseState), m => { TerminateSubProc(); return true; });
 
 			On(typeof(Messages.ChaseBall), m => SwitchTo(_ChaseBall_()));
+
+			// The keeper still finishing a catch when the referee starts its kick out: kept for
+			// _KeeperHasBall_.
+			On(typeof(Messages.GameFlow_StartSetPlay), m => { startSetPlayPending = true; return true; });
 
 			On(typeof(Messages.ReceivePass), m =>
 			{
@@ -666,7 +672,8 @@ namespace Game
 		/// </summary>
 		IEnumerable _KeeperHasBall_()
 		{
-			bool go = false;
+			bool go = startSetPlayPending && Referee._.setPlayInAction;
+			startSetPlayPending = false;
 
 			On(typeof(Messages.GameFlow_StartSetPlay), m => {
 				go = true;

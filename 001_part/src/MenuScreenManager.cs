@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Switches the screens of a menu scene. The screens are the INavigable components under this
+/// object; the one on show is active, the others inactive. On Start it loads the settings file (as
+/// Global does in the match scene), so the menus and the matches they start carry its values, then
+/// opens firstScreen.
+/// </summary>
+public class MenuScreenManager : MonoBehaviour
+{
+    public static MenuScreenManager _;
+
+    public ScreenID firstScreen = ScreenID.Main;
+
+    public INavigable current { get; private set; }
+
+    readonly Dictionary<ScreenID, INavigable> screens = new Dictionary<ScreenID, INavigable>();
+
+    void Awake()
+    {
+        _ = this;
+    }
+
+    void Start()
+    {
+        Configuration.Manager.Deserialise();
+        foreach (MonoBehaviour b in GetComponentsInChildren<MonoBehaviour>(true))
+        {
+            INavigable screen = b as INavigable;
+            if (screen == null) continue;
+            screens[screen.screenID] = screen;
+            b.gameObject.SetActive(false);
+            screen.Init();
+        }
+        LoadMenu(firstScreen, ScreenTransition.None);
+    }
+
+    void Update()
+    {
+        AudioManager._.StepUpdate();
+    }
+
+    /// <summary>Closes the screen on show and opens the one with this ID; an unknown ID does nothing.</summary>
+    public void LoadMenu(ScreenID id, ScreenTransition transition)
+    {
+        INavigable to;
+        if (!screens.TryGetValue(id, out to) || to == current) return;
+        INavigable from = current;
+
+        if (from != null) from.OnWillClose(to, transition);
+        ((MonoBehaviour)to).gameObject.SetActive(true);
+        to.OnWillOpen(from, transition);
+        if (from != null) from.OnSwitchOut(to, transition);
+        to.OnSwitchIn(from, transition);
+        if (from != null)
+        {
+            from.OnClose(to, transition);
+            ((MonoBehaviour)from).gameObject.SetActive(false);
+        }
+        current = to;
+        to.OnOpen(from, transition);
+    }
+
+    /// <summary>Returns to the screen that opened the one on show, with the opposite slide.</summary>
+    public void GoBack()
+    {
+        if (current == null || current.menuState == null || current.menuState.from == ScreenID.None) return;
+        ScreenTransition back = current.menuState.transitionFrom;
+        if (back == ScreenTransition.SlideRight) back = ScreenTransition.SlideLeft;
+        else if (back == ScreenTransition.SlideLeft) back = ScreenTransition.SlideRight;
+        LoadMenu(current.menuState.from, back);
+    }
+}

@@ -51,6 +51,7 @@ namespace Start
             while (!Engine.quitRequested && frame < frames)
             {
                 Engine.Frame();
+                Scenes.ShowChanges();
                 frame++;
             }
             Console.WriteLine(Engine.quitRequested ? "QUIT at frame " + frame : "STOPPED after " + frame + " frames");

@@ -18,6 +18,35 @@ namespace Start
 
         /// Print each change of the open menu screen (--show).
         public static bool show;
+        static object shownScreen, shownSelection;
+        static string shownLabel;
+
+        /// After a frame, with --show: a line for a new menu screen with the texts it shows, and one
+        /// for a new cursor selection, or a new label on it, with its label.
+        public static void ShowChanges()
+        {
+            if (!show || MenuScreenManager._ == null) return;
+            INavigable screen = MenuScreenManager._.current;
+            if (screen != null && screen != shownScreen)
+            {
+                shownScreen = screen;
+                System.Console.WriteLine("SCREEN " + screen.screenID + ": " + Texts(((Component)screen).gameObject));
+            }
+            KOCursorTarget selected = KOCursorManager._ != null ? KOCursorManager._.GetSelected(InputSource.Player1) : null;
+            string label = selected != null ? Texts(selected.gameObject) : null;
+            if (selected != null && (selected != shownSelection || label != shownLabel))
+            {
+                shownSelection = selected;
+                shownLabel = label;
+                System.Console.WriteLine("SELECT " + label);
+            }
+        }
+
+        /// The non-empty texts of the active UI under an object, in order.
+        static string Texts(GameObject root) =>
+            string.Join(" | ", root.GetComponentsInChildren<Text>().Select(t => Cut(t.text.Replace("\n", " "))).Where(t => !string.IsNullOrEmpty(t)));
+
+        static string Cut(string text) => text.Length > 60 ? text.Substring(0, 60) + "..." : text;
 
         public static void Register()
         {
@@ -38,18 +67,175 @@ namespace Start
         public const float AttractTime = 30f;
 
         /// The menu scenes, each opening its screen: scene 1 (MainScreen), and the two others the
-        /// match returns to by name.
+        /// match returns to by name. A new game opens on the Disclaimer.
         static void Menu(ScreenID firstScreen)
         {
             new GameObject("InitGame").AddComponent<InitGame>();
             AddTactics();
             new GameObject("Input").AddComponent<UInput>();
             Blank(new GameObject("AudioManager").AddComponent<AudioManager>());
-            new GameObject("Menus").AddComponent<MenuScreenManager>().firstScreen = firstScreen;
-            Blank(new GameObject("DialogBox").AddComponent<DialogBox>());
+            new GameObject("MenuMaster").AddComponent<MenuMaster>();
+            new GameObject("Cursors").AddComponent<KOCursorManager>();
+            var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
+            AddNavBar(canvas);
+            AddDialog(canvas);
+
+            var menus = UI(canvas, "Menus", 0, 0).AddComponent<MenuScreenManager>();
+            menus.firstScreen = firstScreen == ScreenID.Main ? ScreenID.Disclaimer : firstScreen;
+
+            var disclaimer = Screen<DisclaimerScreen>(menus, "Disclaimer");
+            disclaimer.version = UI(disclaimer.gameObject, "Version", 0, 100, typeof(Text)).GetComponent<Text>();
+            disclaimer.platformText = Label(disclaimer.gameObject, "Text", 0, 0, string.Empty);
+            Loader(disclaimer.gameObject, ScreenID.Main, ScreenTransition.Fade);
+
+            var main = Screen<MainScreen>(menus, "Main");
+            var list = Buttons(main);
+            Button(list, "MenuButtonPlay", b => main.CheckBeforePlay(Loader(b, ScreenID.Play, ScreenTransition.Fade)));
+            Button(list, "MenuButtonPractice", b => main.CheckBeforePractice(b.AddComponent<MatchStarterExecutor>()));
+            Button(list, "MenuButtonTutorial", b => Loader(b, ScreenID.Tutorial, ScreenTransition.SlideRight).ExecuteSelf());
+            Button(list, "MenuButtonCredits", b => Loader(b, ScreenID.Credits, ScreenTransition.SlideRight).ExecuteSelf());
+            Button(list, "Quit", b => main.QuitGame());
+
+            var play = Screen<PlayScreen>(menus, "Play");
+            list = Buttons(play);
+            Button(list, "MenuButtonMatch", b => Loader(b, ScreenID.PlayType, ScreenTransition.Fade).ExecuteSelf());
+            Button(list, "MenuButtonEuroCup", b => Loader(b, ScreenID.EuroCupHome, ScreenTransition.SlideRight).ExecuteSelf());
+            Button(list, "MenuButtonOnline", b => Loader(b, ScreenID.NetPlay, ScreenTransition.Fade).ExecuteSelf());
+
+            var playType = Screen<PlayTypeScreen>(menus, "PlayType");
+            list = Buttons(playType);
+            Button(list, "PlayType1PMatch", b => playType.ChooseMatch(Loader(b, ScreenID.TeamSelection1P, ScreenTransition.SlideRight)));
+            Button(list, "PlayType2PMatch", b => playType.ChooseMatch(Loader(b, ScreenID.TeamSelection2P, ScreenTransition.SlideRight)));
+            Button(list, "PlayType1PShootout", b => playType.ChooseShootout(Loader(b, ScreenID.TeamSelection1P, ScreenTransition.SlideRight)));
+            Button(list, "PlayType2PShootout", b => playType.ChooseShootout(Loader(b, ScreenID.TeamSelection2P, ScreenTransition.SlideRight)));
+
+            var credits = Screen<CreditsScreen>(menus, "Credits");
+            credits.scroller = UI(credits.gameObject, "Scroller", 0, 0, typeof(ScrollRect)).GetComponent<ScrollRect>();
+            credits.content = UI(credits.scroller.gameObject, "Content", 0, 0, typeof(Text)).GetComponent<Text>();
+            credits.scroller.content = credits.content.rectTransform;
+
+            var oneP = Screen<TeamSelectionScreen1P>(menus, "TeamSelection1P");
+            oneP.homeTeam = TeamPicker(oneP.gameObject, "Home", -200, TeamSelectionHandler.Side.Home, false);
+            oneP.awayTeam = TeamPicker(oneP.gameObject, "Away", 200, TeamSelectionHandler.Side.Away, false);
+
+            var twoP = Screen<TeamSelectionScreen2P>(menus, "TeamSelection2P");
+            twoP.homeTeam = TeamPicker(twoP.gameObject, "Home", -200, TeamSelectionHandler.Side.Home, true);
+            twoP.awayTeam = TeamPicker(twoP.gameObject, "Away", 200, TeamSelectionHandler.Side.Away, true);
+
+            new GameObject("DebugActions").AddComponent<DebugActionHandler>();
             var attract = new GameObject("Attract").AddComponent<Reloader>();
             attract.startMatch = true;
             attract.time = AttractTime;
+        }
+
+        /// A screen under the menus' object, with a blank background.
+        static T Screen<T>(MenuScreenManager menus, string name) where T : MenuScreen
+        {
+            var screen = UI(menus.gameObject, name, 0, 0).AddComponent<T>();
+            screen.background = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
+            return screen;
+        }
+
+        static MenuButtonList Buttons(MenuScreen screen) => UI(screen.gameObject, "Buttons", 0, 0).AddComponent<MenuButtonList>();
+
+        /// A menu button at the bottom of its list; its click runs click with the button's object.
+        static void Button(MenuButtonList list, string key, System.Action<GameObject> click)
+        {
+            var go = UI(list.gameObject, key, 0, -60 * list.transform.childCount);
+            var button = go.AddComponent<ExtendedButton>();
+            button.label = Label(go, "Label", 0, 0, key).textComponent;
+            button.onClick.AddListener(() => click(go));
+        }
+
+        static MenuLoader Loader(GameObject go, ScreenID target, ScreenTransition transition)
+        {
+            var loader = go.GetComponent<MenuLoader>() ?? go.AddComponent<MenuLoader>();
+            loader.targetScreen = target;
+            loader.transition = transition;
+            return loader;
+        }
+
+        /// A team picker: the list the cursor enters (the picker's own object), the team's name, flag
+        /// and kit, and on the two-player screen a ready button below.
+        static TeamSelectionHandler TeamPicker(GameObject screen, string name, float x, TeamSelectionHandler.Side side, bool ready)
+        {
+            var go = UI(screen, name, x, 0);
+            var picker = go.AddComponent<TeamSelectionHandler>();
+            picker.side = side;
+            picker.countries = go.AddComponent<ModalListControler>();
+            picker.teamName = Label(go, "Team", 0, 0, string.Empty);
+            picker.flag = UI(go, "Flag", 0, 60).AddComponent<AnimatedFlagImage>();
+            picker.kit = UI(go, "Kit", 0, -60, typeof(Image)).GetComponent<Image>();
+            if (ready)
+            {
+                var button = UI(go, "Ready", 0, -150);
+                picker.readyButton = button.AddComponent<ReadyButton>();
+                picker.readyButton.label = Label(button, "Label", 0, 0, "Ready").textComponent;
+                picker.readyButton.countDownText = UI(button, "CountDown", 0, -30, typeof(Text)).GetComponent<Text>();
+                picker.readyMark = UI(go, "ReadyMark", 0, 100);
+            }
+            return picker;
+        }
+
+        /// The navigation bar along the bottom: Back, and the screen's primary and secondary actions
+        /// on the pad's B, A and Y.
+        static void AddNavBar(GameObject canvas)
+        {
+            var go = UI(canvas, "NavBar", 0, -400);
+            NavButtonData Nav(string name, float x, InputActions shortcut)
+            {
+                var b = UI(go, name, x, 0);
+                var data = new NavButtonData { button = b.AddComponent<NavButton>(), shortcut = shortcut };
+                data.button.label = Label(b, "Label", 0, 0, string.Empty);
+                data.button.icon = UI(b, "Icon", -40, 0, typeof(Image)).GetComponent<Image>();
+                return data;
+            }
+            var back = Nav("Back", -300, InputActions.UICancel);
+            var primary = Nav("Primary", 300, InputActions.UISubmit);
+            // Row 6 of the action tables: the Y button.
+            var secondary = Nav("Secondary", 100, (InputActions)6);
+            var bar = go.AddComponent<NavBar>();
+            bar._backButton = back;
+            bar._primaryActionButton = primary;
+            bar._secondaryActionButton = secondary;
+        }
+
+        /// The dialog: a panel with the message, and the confirming and cancelling buttons.
+        static void AddDialog(GameObject canvas)
+        {
+            var go = UI(canvas, "DialogBox", 0, 0);
+            var dialog = go.AddComponent<DialogBox>();
+            dialog.panel = UI(go, "Panel", 0, 0);
+            dialog.window = dialog.panel.AddComponent<ModalWindow>();
+            dialog.window.allowed = InputSource.Player1 | InputSource.Player2;
+            dialog.window.overrideBackButton = true;
+            dialog.title = Label(dialog.panel, "Title", 0, 80, string.Empty);
+            dialog.content = Label(dialog.panel, "Content", 0, 40, string.Empty);
+            var confirm = UI(dialog.panel, "Confirm", -100, -40).AddComponent<ExtendedButton>();
+            dialog.confirmLabel = Label(confirm.gameObject, "Label", 0, 0, "OK");
+            confirm.onClick.AddListener(dialog.Confirm);
+            var cancel = UI(dialog.panel, "Cancel", 100, -40).AddComponent<ExtendedButton>();
+            dialog.cancelLabel = Label(cancel.gameObject, "Label", 0, 0, "Cancel");
+            cancel.onClick.AddListener(dialog.Cancel);
+            dialog.cancelButton = cancel.gameObject;
+            dialog.window.m_firstChild = confirm.cursorTarget;
+        }
+
+        /// A UI object under parent at (x, y).
+        static GameObject UI(GameObject parent, string name, float x, float y, params System.Type[] components)
+        {
+            var go = new GameObject(name, new[] { typeof(RectTransform) }.Concat(components).ToArray());
+            go.transform.SetParent(parent.transform, false);
+            go.transform.localPosition = new Vector3(x, y, 0f);
+            return go;
+        }
+
+        /// A text showing a string table key.
+        static LocalizedText Label(GameObject parent, string name, float x, float y, string key)
+        {
+            var label = UI(parent, name, x, y, typeof(Text)).AddComponent<LocalizedText>();
+            if (key.Length > 0) label.key = key;
+            return label;
         }
 
         /// The match scene: Global and everything its step drives. Awake runs in this order, so
@@ -299,8 +485,9 @@ namespace Start
                 tactics.tactics.Add(new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) });
         }
 
-        /// Fixed steps a frame of a live match once its fast start is over.
-        public const float PlaySpeed = 2f;
+        /// Fixed steps a frame of a live match once its fast start is over: one, and one more every
+        /// hundred frames. At exactly 1 the match paces its steps by the wall clock instead.
+        public const float PlaySpeed = 1.01f;
 
         /// Writes the settings file with the defaults GameConfiguration.Init registers, but for the
         /// play speed, through Configuration.Manager.Serialise.
@@ -309,8 +496,8 @@ namespace Start
             Configuration.Manager.configData = null;
             GameConfiguration.Init();
             // With play speed 1 the match paces its steps by the wall clock (Global, as with
-            // vsync); this player runs frames without waiting, so a live match runs a fixed number
-            // of steps a frame instead.
+            // vsync); this player runs frames without waiting, so a live match runs a fixed step a
+            // frame instead.
             Configuration.Manager.Data.playSpeed = PlaySpeed;
             using (var bw = new BinaryWriter(File.Create(path)))
                 Configuration.Manager.Serialise(bw);

@@ -1,7 +1,8 @@
 /// <summary>
 /// One action's button over time, sampled once a step by Exec: whether it is down, was pressed
 /// this step, has been held for a while, or was tapped (pressed and released quickly). Times are
-/// Platform.gameTime.
+/// Platform.gameTime; how long it has been held is counted in samples, so a hold also completes
+/// while the match is paused (its in-pause buttons are sampled once a frame then).
 /// </summary>
 public class ButtonHistory {
 	public readonly InputActions action;
@@ -10,6 +11,7 @@ public class ButtonHistory {
 
 	bool down;
 	bool pressedNow;
+	int heldSamples;
 	float pressTime = -1f;
 	float tapPressTime = -1f, tapReleaseTime = -1f;
 
@@ -24,6 +26,7 @@ public class ButtonHistory {
 		float now = Platform.gameTime;
 		pressedNow = sample && !down;
 		if (pressedNow) pressTime = now;
+		heldSamples = sample ? heldSamples + 1 : 0;
 		if (!sample && down) {
 			tapPressTime = pressTime;
 			tapReleaseTime = now;
@@ -33,6 +36,7 @@ public class ButtonHistory {
 
 	public void Reset() {
 		down = pressedNow = false;
+		heldSamples = 0;
 		pressTime = tapPressTime = tapReleaseTime = -1f;
 	}
 
@@ -43,7 +47,7 @@ public class ButtonHistory {
 	public bool CheckPressed() { return pressedNow; }
 
 	/// <summary>Held without a break for at least the given seconds.</summary>
-	public bool CheckHold(float seconds) { return down && Platform.gameTime - pressTime >= seconds; }
+	public bool CheckHold(float seconds) { return down && (heldSamples - 1) * Platform.fixedDeltaTime >= seconds; }
 
 	/// <summary>The press time of the last tap (held no longer than window, released within window ago), or -1.</summary>
 	public float CheckTap(float window) {

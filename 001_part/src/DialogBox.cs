@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The menu scene's message dialog. Show opens it with its content and the buttons of its box
 /// type; Confirm (OK, Yes, Retry) and Cancel (No, Cancel, Skip) close it and run the callbacks
-/// set by SetCallbacks. A Simple box has only the confirming button.
+/// set by SetCallbacks. A Simple box has only the confirming button. While it is up the cursor is
+/// held on its buttons (B cancels), and goes back where it was when it closes.
 /// </summary>
 public class DialogBox : MonoBehaviour {
 	public enum MsgType { Info, Warning, Error }
@@ -18,8 +19,11 @@ public class DialogBox : MonoBehaviour {
 	public LocalizedText cancelLabel;
 	public GameObject panel;
 	public GameObject cancelButton;
+	/// <summary>The panel's modal window: Player1's cursor is held in it while the box is up.</summary>
+	public ModalWindow window;
 
 	Action m_onConfirm, m_onCancel;
+	KOCursorTarget m_returnTo;
 
 	public bool isShown { get { return panel != null && panel.activeSelf; } }
 	public MsgType msgType { get; private set; }
@@ -47,6 +51,11 @@ public class DialogBox : MonoBehaviour {
 		if (cancelLabel != null) cancelLabel.key = box == BoxType.YesNo ? "No" : (box == BoxType.RetrySkip ? "Skip" : "Cancel");
 		if (cancelButton != null) cancelButton.SetActive(box != BoxType.Simple);
 		if (panel != null) panel.SetActive(true);
+		if (window != null && KOCursorManager._ != null) {
+			m_returnTo = KOCursorManager._.GetSelected(InputSource.Player1);
+			window.onCanceled = w => Cancel();
+			KOCursorManager._.GetCursor(InputSource.Player1).NavigateTo(window, true);
+		}
 		Debug.Log("DIALOG " + type + " " + box + ": " + (content != null ? content.textComponent.text : string.Empty));
 	}
 
@@ -61,6 +70,8 @@ public class DialogBox : MonoBehaviour {
 
 	void Close(Action callback) {
 		if (panel != null) panel.SetActive(false);
+		if (m_returnTo != null && KOCursorManager._ != null) KOCursorManager._.SetSelected(m_returnTo, InputSource.Player1, true);
+		m_returnTo = null;
 		m_onConfirm = m_onCancel = null;
 		if (callback != null) callback();
 	}

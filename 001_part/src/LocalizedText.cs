@@ -9,6 +9,10 @@ using UnityEngine.UI;
 public class LocalizedText : MonoBehaviour {
 	[SerializeField] string m_key = string.Empty;
 	Text m_text;
+	object[] m_args;
+
+	/// <summary>The text set is shown as it is, and the key is not looked up when the text starts.</summary>
+	public bool doNotLocalize;
 
 	public Text textComponent {
 		get {
@@ -21,22 +25,27 @@ public class LocalizedText : MonoBehaviour {
 		get { return m_key; }
 		set {
 			m_key = value ?? string.Empty;
+			m_args = null;
 			textComponent.text = LocalizationManager._ != null ? LocalizationManager._.GetLocalizedText(m_key) : m_key;
 		}
 	}
 
 	public string text {
 		get { return textComponent.text; }
-		set { m_key = string.Empty; textComponent.text = value; }
+		set { m_key = string.Empty; m_args = null; textComponent.text = value; }
 	}
 
 	/// Shows the key's text with the arguments put in its {0}, {1}... places.
 	public void Format(string key, params object[] args) {
 		m_key = key ?? string.Empty;
+		m_args = args;
 		textComponent.text = LocalizationManager._ != null ? LocalizationManager._.GetLocalizedFormatedText(m_key, args) : string.Format(m_key, args);
 	}
 
-	void Start() {
-		if (!string.IsNullOrEmpty(m_key)) key = m_key;
+	/// <summary>The text is looked up again whenever it is shown, in case the language changed.</summary>
+	void OnEnable() {
+		if (doNotLocalize || string.IsNullOrEmpty(m_key)) return;
+		if (m_args != null) Format(m_key, m_args);
+		else key = m_key;
 	}
 }

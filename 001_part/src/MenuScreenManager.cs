@@ -5,7 +5,7 @@ using UnityEngine;
 /// Switches the screens of a menu scene. The screens are the INavigable components under this
 /// object; the one on show is active, the others inactive. On Start it loads the settings file (as
 /// Global does in the match scene), so the menus and the matches they start carry its values, then
-/// opens firstScreen.
+/// opens the menu that was open when the last match started, or firstScreen.
 /// </summary>
 public class MenuScreenManager : MonoBehaviour
 {
@@ -25,15 +25,18 @@ public class MenuScreenManager : MonoBehaviour
     void Start()
     {
         Configuration.Manager.Deserialise();
+        // Each screen sets itself up while still active (a button screen looks for its lists);
+        // then all are put away until opened.
         foreach (MonoBehaviour b in GetComponentsInChildren<MonoBehaviour>(true))
         {
             INavigable screen = b as INavigable;
             if (screen == null) continue;
             screens[screen.screenID] = screen;
-            b.gameObject.SetActive(false);
             screen.Init();
         }
-        LoadMenu(firstScreen, ScreenTransition.None);
+        foreach (INavigable screen in screens.Values) ((MonoBehaviour)screen).gameObject.SetActive(false);
+        ScreenID last = Configuration.Manager.Data.lastLoadedMenu;
+        LoadMenu(screens.ContainsKey(last) ? last : firstScreen, ScreenTransition.None);
     }
 
     void Update()
@@ -41,7 +44,10 @@ public class MenuScreenManager : MonoBehaviour
         AudioManager._.StepUpdate();
     }
 
-    /// <summary>Closes the screen on show and opens the one with this ID; an unknown ID does nothing.</summary>
+    /// <summary>
+    /// Closes the screen on show and opens the one with this ID; an unknown ID does nothing. The
+    /// switch is immediate whatever the transition.
+    /// </summary>
     public void LoadMenu(ScreenID id, ScreenTransition transition)
     {
         INavigable to;
@@ -51,6 +57,11 @@ public class MenuScreenManager : MonoBehaviour
         if (from != null) from.OnWillClose(to, transition);
         ((MonoBehaviour)to).gameObject.SetActive(true);
         to.OnWillOpen(from, transition);
+        if (NavBar._ != null)
+        {
+            NavBar._.ControlBackStatus(to);
+            NavBar._.Show();
+        }
         if (from != null) from.OnSwitchOut(to, transition);
         to.OnSwitchIn(from, transition);
         if (from != null)

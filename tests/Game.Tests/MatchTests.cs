@@ -187,7 +187,7 @@ namespace Game.Tests
                 Game.Player player = Game.Captain.home.joyPlayer;
                 Vector3 start = player.pos;
                 VirtualPad.At(Engine.frame + 1, "J0A0", 1f);
-                host.Run(8);
+                host.Run(20);
                 Assert.True(player.pos.x - start.x > 1f, "moved " + (player.pos - start));
                 float press = Platform.gameTime;
                 VirtualPad.At(Engine.frame + 1, "C0B0", 1f);

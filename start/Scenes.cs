@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 namespace Start
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         /// A pad name that UInput keeps.
         public const string DefaultPad = "Controller (XBOX 360 For Windows)";
@@ -123,6 +123,8 @@ namespace Start
             twoP.awayTeam = TeamPicker(twoP.gameObject, "Away", 200, TeamSelectionHandler.Side.Away, true);
 
             new GameObject("DebugActions").AddComponent<DebugActionHandler>();
+            AddCupScreens(menus);
+
             var attract = new GameObject("Attract").AddComponent<Reloader>();
             attract.startMatch = true;
             attract.time = AttractTime;

@@ -601,26 +601,21 @@ public class Cup : ISavable
         }
         else
         {
-            // Each sort is applied only while the top two are still tied on points. The
-            // goal-difference and goals-for sorts reorder the whole list but keep checking points,
-            // not the criterion just used.
-            statsList.Sort(CupStats.SortByPoints);
-            if (statsList[0].points == statsList[1].points)
-                statsList.Sort(CupStats.SortByGoalDiff);
-            if (statsList[0].points == statsList[1].points)
-                statsList.Sort(CupStats.SortByGoalsFor);
+            // Points first, then goal difference, then goals for.
+            Comparison<CupStats> order = (a, b) => a.points != b.points ? CupStats.SortByPoints(a, b)
+                : a.goalDiff != b.goalDiff ? CupStats.SortByGoalDiff(a, b) : CupStats.SortByGoalsFor(a, b);
+            statsList.Sort(order);
 
             // On a remaining tie, the candidate with the lowest CupSlotID enum value wins, giving
             // a fixed result independent of sort stability.
-            if (statsList[0].points == statsList[1].points)
+            if (order(statsList[0], statsList[1]) == 0)
             {
                 best = statsList[0].team;
                 for (int i = 1; i < statsList.Count; i++)
                 {
                     TeamID competitor = statsList[i].team;
-                    // Every remaining candidate is compared here, including any below the tied
-                    // pair.
-                    if (mapping[competitor] < mapping[best])
+                    // Only the candidates level with the best on all three are compared.
+                    if (order(statsList[i], statsList[0]) == 0 && mapping[competitor] < mapping[best])
                         best = competitor;
                 }
             }
@@ -855,14 +850,19 @@ public class Cup : ISavable
             return sorted;
         }
 
-        // Any tie still left is ordered by CupSlotID enum value, giving a fixed order. This also
-        // reorders the caller's list in place.
+        // Any tie still left is ordered by CupSlotID enum value, giving a fixed order; a split the
+        // criteria made is kept.
         if (repartition.Count != equalities.Count)
         {
-            // Take the teams in a deterministic order => alphabetical order
+            // Take the teams in a deterministic order => alphabetical order within each part
             //  to make the behaviour as fair as a ready-to-go solution as possible
-            equalities.Sort();
-            return equalities;
+            List<CupSlotID> ordered = new List<CupSlotID>();
+            foreach (var r in repartition)
+            {
+                r.Sort();
+                ordered.AddRange(r);
+            }
+            return ordered;
         }
 
         List<CupSlotID> result = new List<CupSlotID>();

@@ -53,13 +53,18 @@ public class CupSlot {
         // replace it.
         if (valueSet) return team;
 
-        // A null slot from the cup means the assigner could not resolve a team yet.
+        // A null slot from the cup means the assigner could not resolve a team yet; it is asked
+        // again next time.
         CupSlot slot = cup.FetchValue(algo);
+        if (slot == null) {
+            // When unresolved, control falls back to P1 rather than CPU, so the slot is treated as
+            // human-controlled.
+            control = SlotControl.P1;
+            return TeamID.Unknown;
+        }
 
-        value = slot != null ? slot.team : TeamID.Unknown;
-        // When unresolved, control falls back to P1 rather than CPU, so the slot is treated as
-        // human-controlled.
-        control = slot != null ? slot.control : SlotControl.P1;
+        value = slot.team;
+        control = slot.control;
 
         return value;
     }

@@ -402,7 +402,8 @@ public class EuroCupFinalsScreen : MenuScreen1P
 		{
 			ResolveMatch(f);
 			yield return new WaitForSeconds(1);
-			f = CupManager._.cup.FindNextFixture();
+			// Resolving the final finishes the cup, which is then gone.
+			f = CupManager._.cup != null ? CupManager._.cup.FindNextFixture() : null;
 		}
 
 		if (f != null)

@@ -202,10 +202,9 @@ public class EuroCupGroupsScreen : MenuScreen1P
 
 			for (int i = 0; i < slots.Length; ++i)
 			{
-				// Add throws on duplicate keys, so this must run only once, against the empty
-				// dictionaries from Init.
-				m_slotsMapping.Add(slots[i], group[i]);
-				m_teamsMapping.Add(CupManager._.cup.GetTeamBySlot(slots[i]), group[i]);
+				// Set, not Add: this runs on every open.
+				m_slotsMapping[slots[i]] = group[i];
+				m_teamsMapping[CupManager._.cup.GetTeamBySlot(slots[i])] = group[i];
 			}
 		}
 

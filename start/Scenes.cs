@@ -19,18 +19,20 @@ namespace Start
         /// Print each change of the open menu screen (--show).
         public static bool show;
         static object shownScreen, shownSelection;
-        static string shownLabel;
+        static string shownLabel, shownTexts;
 
-        /// After a frame, with --show: a line for a new menu screen with the texts it shows, and one
-        /// for a new cursor selection, or a new label on it, with its label.
+        /// After a frame, with --show: a line for a new menu screen, or new texts on it, with the
+        /// texts it shows, and one for a new cursor selection, or a new label on it, with its label.
         public static void ShowChanges()
         {
             if (!show || MenuScreenManager._ == null) return;
             INavigable screen = MenuScreenManager._.current;
-            if (screen != null && screen != shownScreen)
+            string texts = screen != null ? Texts(((Component)screen).gameObject) : null;
+            if (screen != null && (screen != shownScreen || texts != shownTexts))
             {
                 shownScreen = screen;
-                System.Console.WriteLine("SCREEN " + screen.screenID + ": " + Texts(((Component)screen).gameObject));
+                shownTexts = texts;
+                System.Console.WriteLine("SCREEN " + screen.screenID + ": " + texts);
             }
             KOCursorTarget selected = KOCursorManager._ != null ? KOCursorManager._.GetSelected(InputSource.Player1) : null;
             string label = selected != null ? Texts(selected.gameObject) : null;
@@ -125,7 +127,9 @@ namespace Start
             new GameObject("DebugActions").AddComponent<DebugActionHandler>();
             AddCupScreens(menus);
 
-            var attract = new GameObject("Attract").AddComponent<Reloader>();
+            // The attract mode: a computer match after the first screen has been left alone for
+            // its time (the reloader runs only while that screen is on show).
+            var attract = UI(disclaimer.gameObject, "Attract", 0, 0).AddComponent<Reloader>();
             attract.startMatch = true;
             attract.time = AttractTime;
         }

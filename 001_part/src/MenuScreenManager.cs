@@ -16,6 +16,7 @@ public class MenuScreenManager : MonoBehaviour
     public INavigable current { get; private set; }
 
     readonly Dictionary<ScreenID, INavigable> screens = new Dictionary<ScreenID, INavigable>();
+    readonly HashSet<ScreenID> initialised = new HashSet<ScreenID>();
 
     void Awake()
     {
@@ -25,16 +26,15 @@ public class MenuScreenManager : MonoBehaviour
     void Start()
     {
         Configuration.Manager.Deserialise();
-        // Each screen sets itself up while still active (a button screen looks for its lists);
-        // then all are put away until opened.
+        // The screens are put away until opened; each sets itself up the first time it opens,
+        // when what it shows exists (the cup's screens need a cup).
         foreach (MonoBehaviour b in GetComponentsInChildren<MonoBehaviour>(true))
         {
             INavigable screen = b as INavigable;
             if (screen == null) continue;
             screens[screen.screenID] = screen;
-            screen.Init();
+            b.gameObject.SetActive(false);
         }
-        foreach (INavigable screen in screens.Values) ((MonoBehaviour)screen).gameObject.SetActive(false);
         ScreenID last = Configuration.Manager.Data.lastLoadedMenu;
         LoadMenu(screens.ContainsKey(last) ? last : firstScreen, ScreenTransition.None);
     }
@@ -56,6 +56,7 @@ public class MenuScreenManager : MonoBehaviour
 
         if (from != null) from.OnWillClose(to, transition);
         ((MonoBehaviour)to).gameObject.SetActive(true);
+        if (initialised.Add(id)) to.Init();
         to.OnWillOpen(from, transition);
         if (NavBar._ != null)
         {

@@ -4,7 +4,7 @@ using UnityEngine;
 /// The menu scene's master: MenuMaster._ is set while the menus are loaded, so code shared with the
 /// match scene can tell which one it runs in. It sets up what the menus read, as Global does for a
 /// match: the settings, the platform timers, the save, and once the profile is loaded the string
-/// table and the team data. Menu time is the engine's, and the menus start with their input unlocked.
+/// table, the team data and the tutorial progress. Menu time is the engine's, and the menus start with their input unlocked.
 /// </summary>
 public class MenuMaster : MonoBehaviour {
 	public static MenuMaster _ { get; private set; }
@@ -21,6 +21,7 @@ public class MenuMaster : MonoBehaviour {
 		SessionData.Init(() => {
 			LocalizationManager.Init(SessionData.useDefaultLanguage, SessionData.language);
 			DataManager.LoadData();
+			TutorialManager.Init();
 		});
 	}
 

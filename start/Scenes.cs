@@ -126,6 +126,7 @@ namespace Start
 
             new GameObject("DebugActions").AddComponent<DebugActionHandler>();
             AddCupScreens(menus);
+            AddTutorialScreen(menus);
 
             // The attract mode: a computer match after the first screen has been left alone for
             // its time (the reloader runs only while that screen is on show).

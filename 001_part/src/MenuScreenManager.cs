@@ -39,17 +39,29 @@ public class MenuScreenManager : MonoBehaviour
         LoadMenu(screens.ContainsKey(last) ? last : firstScreen, ScreenTransition.None);
     }
 
+    System.Action m_endOfSwitch;
+    int m_switchFrame;
+
     void Update()
     {
         AudioManager._.StepUpdate();
+        if (Time.frameCount > m_switchFrame) EndSwitch();
+    }
+
+    void EndSwitch()
+    {
+        System.Action end = m_endOfSwitch;
+        m_endOfSwitch = null;
+        if (end != null) end();
     }
 
     /// <summary>
     /// Closes the screen on show and opens the one with this ID; an unknown ID does nothing. The
-    /// switch is immediate whatever the transition.
+    /// switch takes a frame whatever the transition.
     /// </summary>
     public void LoadMenu(ScreenID id, ScreenTransition transition)
     {
+        EndSwitch();
         INavigable to;
         if (!screens.TryGetValue(id, out to) || to == current) return;
         INavigable from = current;
@@ -65,13 +77,19 @@ public class MenuScreenManager : MonoBehaviour
         }
         if (from != null) from.OnSwitchOut(to, transition);
         to.OnSwitchIn(from, transition);
-        if (from != null)
-        {
-            from.OnClose(to, transition);
-            ((MonoBehaviour)from).gameObject.SetActive(false);
-        }
         current = to;
-        to.OnOpen(from, transition);
+        m_switchFrame = Time.frameCount;
+        // The switch ends at the next frame, when its animation (none here) would have played:
+        // the objects the screen made on opening have started by then.
+        m_endOfSwitch = () =>
+        {
+            if (from != null)
+            {
+                from.OnClose(to, transition);
+                ((MonoBehaviour)from).gameObject.SetActive(false);
+            }
+            to.OnOpen(from, transition);
+        };
     }
 
     /// <summary>Returns to the screen that opened the one on show, with the opposite slide.</summary>

@@ -31,6 +31,13 @@ namespace Game.Tests
             Application.persistentDataPath = Path.Combine(dir, "persistent");
             Application.logMessageReceived += Collect;
             Configuration.Manager.configData = null;
+            // What a new run of the game starts without: the profile, the tutorial progress, the
+            // cup in memory, the once-a-run tutorial question.
+            Fresh(typeof(SessionData), "profile", null);
+            typeof(SessionData).GetProperty("loadingFailed").SetValue(null, false);
+            Fresh(typeof(TutorialManager), "instance", null);
+            Fresh(typeof(CupManager), "sm_instance", null);
+            Fresh(typeof(MainScreen), "tutorialPopupShown", false);
             // The engine reset destroyed Factotum's updater with the other kept objects; registering
             // makes it again, so UniversalTime goes on ticking.
             Factotum.RegisterForUpdate(KeepAlive);
@@ -39,6 +46,9 @@ namespace Game.Tests
         }
 
         static void KeepAlive() { }
+
+        static void Fresh(Type type, string field, object value) =>
+            type.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, value);
 
         void Collect(string text, string stack, LogType type) => log.Add(text);
 

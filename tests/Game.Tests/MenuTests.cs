@@ -23,7 +23,7 @@ namespace Game.Tests
         static void ToPlay(Host host)
         {
             host.Boot();
-            host.Run(3);
+            host.Run(10);
             Assert.Equal(ScreenID.Disclaimer, Open);
             Press(host, "C0B0");
             Assert.Equal(ScreenID.Main, Open);

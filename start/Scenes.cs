@@ -256,11 +256,8 @@ namespace Start
             Blank(new GameObject("AudioManager").AddComponent<AudioManager>());
 
             var global = new GameObject("Global").AddComponent<Global>();
-            global.practicePoints = new GameObject("PracticePoints");
-            Child(global.practicePoints, "PracticeTrackTarget");
-            global.practiceBarriers = new GameObject("PracticeBarriers");
+            AddPracticePitch(global);
             global.targetCursor = Prefab(new GameObject("TargetCursor"));
-            new GameObject("TacticEditor");
             new GameObject("Master").AddComponent<Game.Master>();
 
             var ball = Blank(new GameObject("Ball").AddComponent<UBall>());

@@ -49,9 +49,12 @@ public static class MatchStarter
         StartMatch(true);
     }
 
-    public static void StartPractice(bool homeUpwards)
+    /// A practice pitch (the away side has no players; the drills shoot at the top goal), or a
+    /// shoot-out against its keeper.
+    public static void StartPractice(bool shootout)
     {
-        ConfigurationModes.PvK(homeUpwards, 0);
+        ConfigurationModes.PvK(true, 0);
+        Configuration.Manager.Data.penaltyShootOut = shootout;
         StartMatch(true);
     }
 

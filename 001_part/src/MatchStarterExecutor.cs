@@ -5,6 +5,6 @@ public class MatchStarterExecutor : MonoBehaviour
 {
     public void StartPractice()
     {
-        MatchStarter.StartPractice(true);
+        MatchStarter.StartPractice(false);
     }
 }

@@ -303,11 +303,13 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        /// The world-space box around the collider: a unit box scaled by the transform.
+        /// The world-space box around the collider: a unit box scaled by the transform. Empty
+        /// (at the origin) while the collider is disabled or its object inactive, as in Unity.
         public virtual Bounds bounds => WorldBounds(Vector3.zero, Vector3.one);
 
         protected Bounds WorldBounds(Vector3 center, Vector3 size)
         {
+            if (!enabled || !gameObject.activeInHierarchy) return new Bounds(Vector3.zero, Vector3.zero);
             var b = new Bounds(transform.TransformPoint(center), Vector3.zero);
             for (int i = 0; i < 8; i++)
             {

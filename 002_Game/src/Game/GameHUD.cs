@@ -22,6 +22,7 @@ namespace Game {
 		int period;
 		bool clockRunning;
 		int shownHome, shownAway;
+		string shownCommentary = string.Empty;
 
 		Action flowCallback;
 		float flowCallbackAt = -1f;
@@ -150,6 +151,10 @@ namespace Game {
 		}
 
 		public void SetCommentaryMessage(string message, float seconds) {
+			// A new message is logged; one that only counts on (a drill's time and score) is not.
+			if (System.Text.RegularExpressions.Regex.Replace(message, "[0-9]", "") != System.Text.RegularExpressions.Regex.Replace(shownCommentary, "[0-9]", ""))
+				UnityEngine.Debug.Log("HUD commentary: " + message);
+			shownCommentary = message;
 			if (commentary != null) commentary.text = message;
 			commentaryUntil = Platform.gameTime + seconds;
 		}

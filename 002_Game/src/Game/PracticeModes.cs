@@ -792,7 +792,7 @@ namespace Game {
             GameObject go = GameObject.Find("PracticePoints");
             GameObject target = go.transform.Find("PracticeTrackTarget").gameObject;
             GameObject barrierObj = go.transform.Find("PracticeBarrier").gameObject;
-            PracticeBarrier barrier = barrierObj.GetComponentInChildren<PracticeBarrier>();
+            PracticeBarrier barrier = barrierObj.GetComponentInChildren<PracticeBarrier>(true);
             // The start spot is captured before initialised, so it is where the ball sat when the
             // drill was queued.
             Vector3 point = Ball._.pos;
@@ -922,7 +922,7 @@ namespace Game {
             GameObject go = GameObject.Find("PracticePoints");
             GameObject target = go.transform.Find("PracticeTrackTarget").gameObject;
             GameObject barrierObj = go.transform.Find("PracticeBarrier").gameObject;
-            PracticeBarrier barrier = barrierObj.GetComponentInChildren<PracticeBarrier>();
+            PracticeBarrier barrier = barrierObj.GetComponentInChildren<PracticeBarrier>(true);
             OnExit(delegate
             {
                 Captain.away.passiveKeeper = false;

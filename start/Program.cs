@@ -1,8 +1,10 @@
 // The start program: plays the part of Unity's player. It registers the scene builders with the
 // engine stand-in, loads scene 0 and runs frames until the game quits or the frame limit is hit.
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Threading;
 using StandIn;
 
 namespace Start
@@ -15,6 +17,7 @@ namespace Start
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             int frames = int.MaxValue;
             string input = null, writeConfig = null, writeAnimDB = null;
+            bool realtime = false;
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -22,10 +25,13 @@ namespace Start
                     case "--frames": frames = int.Parse(args[++i]); break;
                     case "--input": input = args[++i]; break;
                     case "--show": Scenes.show = true; break;
+                    case "--realtime": realtime = true; break;
                     case "--write-config": writeConfig = args[++i]; break;
                     case "--write-animdb": writeAnimDB = args[++i]; break;
+                    case "--set": Scenes.settings.Add(args[++i]); break;
+                    case "--scene": Scenes.first = args[++i]; break;
                     default:
-                        Console.Error.WriteLine("usage: Start [--frames N] [--input FILE] [--show] | --write-config FILE | --write-animdb FILE");
+                        Console.Error.WriteLine("usage: Start [--frames N] [--input FILE] [--show] [--realtime] [--set KEY=VALUE]... [--scene NAME] | --write-config FILE | --write-animdb FILE");
                         return 2;
                 }
             }
@@ -48,8 +54,13 @@ namespace Start
             Scenes.Register();
             Engine.LoadSceneNow(0);
             int frame = 0;
+            // --realtime: a frame every 1/60 s of the clock, as a display's vertical sync paces
+            // Unity's frames (a netplay match paces its steps by the clock).
+            var clock = Stopwatch.StartNew();
             while (!Engine.quitRequested && frame < frames)
             {
+                double wait = frame / 60.0 - clock.Elapsed.TotalSeconds;
+                if (realtime && wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
                 Engine.Frame();
                 Scenes.ShowChanges();
                 frame++;

@@ -50,13 +50,43 @@ namespace Start
 
         static string Cut(string text) => text.Length > 60 ? text.Substring(0, 60) + "..." : text;
 
+        /// The scene the boot opens (build index 1; --scene): the menus, or a scene that trades
+        /// places with them in the build list.
+        public static string first = "MainScreen";
+        /// Settings the boot's copy of the settings file takes before the first scene reads it
+        /// (--set KEY=VALUE).
+        public static readonly List<string> settings = new List<string>();
+
         public static void Register()
         {
             Engine.RegisterScene(BootScene, "Boot", Boot);
-            Engine.RegisterScene(MenuScene, "MainScreen", () => Menu(ScreenID.Main));
-            Engine.RegisterScene(MatchScene, MatchStarter.matchScene, Match);
-            Engine.RegisterScene(TutorialScene, "Tutorial", () => Menu(ScreenID.Tutorial));
-            Engine.RegisterScene(CupScene, "EuroCupFinals", () => Menu(ScreenID.EuroCupFinals));
+            var scenes = new List<(int index, string name, System.Action build)>
+            {
+                (MenuScene, "MainScreen", () => Menu(ScreenID.Main)),
+                (MatchScene, MatchStarter.matchScene, Match),
+                (TutorialScene, "Tutorial", () => Menu(ScreenID.Tutorial)),
+                (CupScene, "EuroCupFinals", () => Menu(ScreenID.EuroCupFinals)),
+                (NetplayDebugScene, "NetplayDebug", NetplayDebug),
+            };
+            int swap = scenes.Find(s => s.name == first).index;
+            foreach (var (index, name, build) in scenes)
+                Engine.RegisterScene(name == first ? MenuScene : index == MenuScene ? swap : index, name,
+                    name == first ? () => { ApplySettings(); build(); } : build);
+        }
+
+        /// Writes the --set values into the settings file, once, through Configuration.Manager.
+        static void ApplySettings()
+        {
+            if (settings.Count == 0) return;
+            GameConfiguration.Init();
+            Configuration.Manager.Deserialise();
+            foreach (string setting in settings)
+            {
+                int eq = setting.IndexOf('=');
+                Configuration.Manager.configData[setting.Substring(0, eq)].val = setting.Substring(eq + 1);
+            }
+            settings.Clear();
+            Configuration.Manager.Serialise();
         }
 
         /// Scene 0: PreInitialisation copies the settings file and loads scene 1.
@@ -127,6 +157,7 @@ namespace Start
             new GameObject("DebugActions").AddComponent<DebugActionHandler>();
             AddCupScreens(menus);
             AddTutorialScreen(menus);
+            AddNetplayScreens(menus);
 
             // The attract mode: a computer match after the first screen has been left alone for
             // its time (the reloader runs only while that screen is on show).
@@ -310,6 +341,7 @@ namespace Start
             }
             Blank(endTime);
             new GameObject("Environment").AddComponent<EnvironmentScaler>();
+            new GameObject("BallSync").AddComponent<BallPositionSynchronization>();
         }
 
         /// The player prefab: the two rigs UPlayer looks for and its markers, blank.

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>An on-screen log panel: keeps the last lines, shows them in its Text and logs each.</summary>
+/// <summary>An on-screen log panel: keeps the last lines and shows them in its Text.</summary>
 public class Logger : MonoBehaviour {
 	public Text output;
 	public int maxLines = 20;
@@ -10,7 +10,6 @@ public class Logger : MonoBehaviour {
 	readonly List<string> lines = new List<string>();
 
 	public void Log(string message) {
-		Debug.Log(message);
 		lines.Add(message);
 		if (lines.Count > maxLines) lines.RemoveAt(0);
 		if (output != null) output.text = string.Join("\n", lines.ToArray());

@@ -5,6 +5,15 @@
 public static class MatchMaker {
 	static bool running { get { return Matchmaking._ != null && Matchmaking.status != Matchmaking.Status.NotStarted; } }
 
+	/// <summary>Starts the service up; until it is up, it refuses the other requests.</summary>
+	public static void Startup() {
+		if (Matchmaking._ != null && !running) Matchmaking.PresentRequest(new Matchmaking.Requests.Startup());
+	}
+
+	public static void FindMatch() {
+		if (running) Matchmaking.PresentRequest(new Matchmaking.Requests.FindMatch());
+	}
+
 	public static void Cancel() {
 		if (running) Matchmaking.PresentRequest(new Matchmaking.Requests.Cancel());
 	}

@@ -29,11 +29,9 @@ public class TurnBasedInputChannel : ITurnBasedInputChannel<InputState> {
 
 	readonly List<Player> players = new List<Player>();
 
-	/// <summary>A fresh channel with no players.</summary>
+	/// <summary>A fresh channel with no players; the last players' handles stay until new ones are set up.</summary>
 	public static void Reset() {
 		instance = new TurnBasedInputChannel();
-		localPlayer = null;
-		remotePlayer = null;
 	}
 
 	public ITurnBasedPlayer<InputState> AddPlayer() {

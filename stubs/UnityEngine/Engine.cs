@@ -36,10 +36,11 @@ namespace StandIn
         public static event Action<Scene> sceneLoaded;
         internal static Scene activeScene;
 
-        /// Registers the builder that creates a scene's objects, under its build index (or -1) and name.
+        /// Registers the builder that creates a scene's objects, under its build index (or -1) and
+        /// name, in place of the scene that had either.
         public static void RegisterScene(int buildIndex, string name, Action build)
         {
-            scenes.RemoveAll(s => s.name == name && s.index == buildIndex);
+            scenes.RemoveAll(s => s.name == name || (buildIndex >= 0 && s.index == buildIndex));
             scenes.Add(new SceneEntry { index = buildIndex, name = name, build = build });
         }
 

@@ -2527,6 +2527,7 @@ namespace Game
         switch (RankManager.netplayStatus)
         {
         case -1:
+        case 1:
         case 2:
         case 5:
           {

@@ -46,12 +46,12 @@ public static class ConfigurationModes
 
 
     /// <summary>
-    /// Settings for orderly viewing of recorded games
+    /// Settings for orderly viewing of recorded games; without a file, the one already set.
     /// </summary>
     public static void PlaybackNew(string file = null)
     {
         Manager.Data.windForward = true;
-        Manager.Data.playbackFile = file;
+        if (file != null) Manager.Data.playbackFile = file;
         Manager.Data.playback = true;
         Manager.Data.framesToStep = 1000;
         Manager.Data.framesToNormalSpeed = 500;

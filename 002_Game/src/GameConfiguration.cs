@@ -96,6 +96,7 @@ public static class GameConfiguration
                 {
                     var handle = InputSystem.SetUpController(Game.Captain.home.controller, InputManager.Config.Normal, false);
                     Game.Captain.home.input = new Game.Input(handle.gameFilter);
+                    RecorderManager.AddRecordInputChannel(handle.recorder, Game.Captain.home.controller, Bridge.Side.HOME);
                     myControllers++;
                 }
 
@@ -104,6 +105,7 @@ public static class GameConfiguration
                 {
                     var handle = InputSystem.SetUpController(Game.Captain.away.controller, InputManager.Config.Normal, false);
                     Game.Captain.away.input = new Game.Input(handle.gameFilter);
+                    RecorderManager.AddRecordInputChannel(handle.recorder, Game.Captain.away.controller, Bridge.Side.AWAY);
                     myControllers++;
                 }
             }
@@ -132,6 +134,7 @@ public static class GameConfiguration
                 // Recording config keeps the input for replays.
                 var handle = InputSystem.SetUpController(Game.Captain.home.controller, InputManager.Config.Recording, !Configuration.homeIsLocal);
                 Game.Captain.home.input = new Game.Input(handle.gameFilter);
+                RecorderManager.AddRecordInputChannel(handle.recorder, Game.Captain.home.controller, Bridge.Side.HOME);
             }
 
             //Set up away controller
@@ -139,10 +142,14 @@ public static class GameConfiguration
             {
                 var handle = InputSystem.SetUpController(Game.Captain.away.controller, InputManager.Config.Recording, Configuration.homeIsLocal);
                 Game.Captain.away.input = new Game.Input(handle.gameFilter);
+                RecorderManager.AddRecordInputChannel(handle.recorder, Game.Captain.away.controller, Bridge.Side.AWAY);
                 // Only the away side is counted here and the total is not checked afterwards.
                 myControllers++;
             }
         }
+        // What playback reads back after the human sides' input: the ball and the game events.
+        RecorderManager.AddTelemetrySource("Ball", new GameTelemetryRecorder.Ball(Game.Ball._));
+        RecorderManager.AddTelemetrySource("GameEvents", new TelemetryRecorder.GameEvents());
     }
 
     private static void ConfigurePlayback()

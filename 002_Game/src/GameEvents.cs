@@ -32,7 +32,7 @@ public partial class TelemetryRecorder
 
         public GameEvents()
         {
-            name = "DebugFlags";
+            name = "GameEvents";
             // Fixed capacity of 432000 bytes; the memory stream over it cannot grow, so recording
             // past it fails, and Load copies into it, so a longer saved session cannot fit.
             bdata = new byte[432000];

@@ -579,6 +579,8 @@ public class Global : ProcBehaviour
 		AudioManager._.StopCrowd();
 
 		if (UGameRecorder._ != null) UGameRecorder._.Reset();
+		// A live match named a recording file in the settings writes its recording there.
+		if (Configuration.playbackFile.Length > 0) RecorderManager.SaveRecording(Configuration.playbackFile);
 		if (Configuration.isCupMatch) {
 			UnityEngine.SceneManagement.SceneManager.LoadScene("EuroCupFinals");
 		} else if (Configuration.isTutorialExercise) {

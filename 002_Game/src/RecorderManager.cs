@@ -32,6 +32,7 @@ public static class RecorderManager
         telemetrySources = new List<TelemetryRecorder.ISource>();
 
         playbackMode = true;
+        telemetryMismatchOccured = false;
     }
 
     public static void ClearChannelsForRecording()
@@ -211,8 +212,22 @@ public static class RecorderManager
         }
     }
 
+	/// <summary>
+	/// Each step: records every telemetry source, or in playback checks the step against the
+	/// recording; the first mismatch is logged.
+	/// </summary>
 	public static void StepUpdate()
 	{
+		foreach (var tel in telemetrySources)
+		{
+			if (!playbackMode)
+				tel.Record();
+			else if (!tel.Verify() && !telemetryMismatchOccured)
+			{
+				telemetryMismatchOccured = true;
+				UnityEngine.Debug.LogError("Telemetry mismatch at frame " + Game.Frame.frameCount + ": " + tel.info);
+			}
+		}
 	}
 	
 	public static void RegisterTelemetryHandler<T>(string name, TelemetryRecorder.IConsumer<T> handler)

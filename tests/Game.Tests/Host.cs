@@ -31,6 +31,7 @@ namespace Game.Tests
             Application.persistentDataPath = Path.Combine(dir, "persistent");
             Application.logMessageReceived += Collect;
             Configuration.Manager.configData = null;
+            Configuration.Manager.startedAsPlayback = false;
             // What a new run of the game starts without: the profile, the tutorial progress, the
             // cup in memory, the once-a-run tutorial question.
             Fresh(typeof(SessionData), "profile", null);

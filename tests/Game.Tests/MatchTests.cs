@@ -89,7 +89,7 @@ namespace Game.Tests
                 int halfTime = host.log.FindIndex(l => l.StartsWith("HUD halfTime"));
                 int fullTime = host.log.FindIndex(l => l.StartsWith("HUD fullTime"));
                 Assert.True(kickOff >= 0 && kickOff < halfTime && halfTime < fullTime, string.Join("\n", host.log));
-                Assert.Equal("HUD fullTime, home " + Game.Referee._.scoreHome + " - " + Game.Referee._.scoreAway + " away", host.log[fullTime]);
+                Assert.StartsWith("HUD fullTime, home " + Game.Referee._.scoreHome + " - " + Game.Referee._.scoreAway + " away, ball", host.log[fullTime]);
             }
         }
 

@@ -130,7 +130,7 @@ namespace Game {
 				ShowEndTimeScreen(false, type);
 				return;
 			}
-			UnityEngine.Debug.Log("HUD " + type + ", " + Score());
+			UnityEngine.Debug.Log("HUD " + type + ", " + Score() + (type == EndTimeScreen.MessageScreenTypes.fullTime ? ", ball " + Game.Ball._.pos.ToString("F6") : ""));
 			flowCallback = callback;
 			Action once = Callback;
 			if (EndTimeScreen._ != null) EndTimeScreen._.Show(type, once);

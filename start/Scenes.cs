@@ -56,6 +56,8 @@ namespace Start
         /// Settings the boot's copy of the settings file takes before the first scene reads it
         /// (--set KEY=VALUE).
         public static readonly List<string> settings = new List<string>();
+        /// The match scene's Global has its tacticEditor flag on (--tactic-editor).
+        public static bool tacticEditor;
 
         public static void Register()
         {
@@ -287,6 +289,7 @@ namespace Start
             Blank(new GameObject("AudioManager").AddComponent<AudioManager>());
 
             var global = new GameObject("Global").AddComponent<Global>();
+            global.tacticEditor = tacticEditor;
             AddPracticePitch(global);
             global.targetCursor = Prefab(new GameObject("TargetCursor"));
             new GameObject("Master").AddComponent<Game.Master>();
@@ -330,6 +333,8 @@ namespace Start
             hud.awayScore = Child(hud.hud, "AwayScore", typeof(Text)).GetComponent<Text>();
             hud.clock = Child(hud.hud, "Clock", typeof(Text)).GetComponent<Text>();
             hud.commentary = Child(hud.hud, "Commentary", typeof(Text)).GetComponent<Text>();
+            hud.tacticHome = Child(hud.hud, "TacticHome", typeof(Text)).GetComponent<Text>();
+            hud.tacticAway = Child(hud.hud, "TacticAway", typeof(Text)).GetComponent<Text>();
             Child(canvas, "RecordIcon").AddComponent<RecordIcon>().icon = Child(canvas, "ReplayMark");
             var screen = Child(canvas, "EndTimeScreen", typeof(CanvasGroup));
             var endTime = screen.AddComponent<EndTimeScreen>();

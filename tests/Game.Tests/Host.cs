@@ -33,16 +33,18 @@ namespace Game.Tests
             Configuration.Manager.configData = null;
             Configuration.Manager.startedAsPlayback = false;
             // What a new run of the game starts without: the profile, the tutorial progress, the
-            // cup in memory, the once-a-run tutorial question.
+            // cup in memory, the once-a-run tutorial question, the tactics as the editor left them.
             Fresh(typeof(SessionData), "profile", null);
             typeof(SessionData).GetProperty("loadingFailed").SetValue(null, false);
             Fresh(typeof(TutorialManager), "instance", null);
             Fresh(typeof(CupManager), "sm_instance", null);
             Fresh(typeof(MainScreen), "tutorialPopupShown", false);
+            Fresh(typeof(TacticsManager), "tactics", null);
             // The engine reset destroyed Factotum's updater with the other kept objects; registering
             // makes it again, so UniversalTime goes on ticking.
             Factotum.RegisterForUpdate(KeepAlive);
             VirtualPad.SetPads(Start.Scenes.DefaultPad);
+            Start.Scenes.tacticEditor = false;
             Start.Scenes.Register();
         }
 

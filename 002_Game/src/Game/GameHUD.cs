@@ -171,7 +171,9 @@ namespace Game {
 			Text label = home ? tacticHome : tacticAway;
 			if (label == null) return;
 			Tactic tactic = home ? TacticsManager.home : TacticsManager.away;
-			label.text = tactic != null ? tactic.name : string.Empty;
+			string text = tactic != null ? tactic.name : string.Empty;
+			if (label.text != text) UnityEngine.Debug.Log("HUD tactic " + (home ? "home" : "away") + " " + text);
+			label.text = text;
 			Color c = label.color;
 			c.a = Mathf.Clamp01(t);
 			label.color = c;

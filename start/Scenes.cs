@@ -58,6 +58,9 @@ namespace Start
         public static readonly List<string> settings = new List<string>();
         /// The match scene's Global has its tacticEditor flag on (--tactic-editor).
         public static bool tacticEditor;
+        /// Components of the game, by class name, that the first scene places on objects of their
+        /// own, kept across scenes (--add): the development tools, which start themselves.
+        public static readonly List<string> tools = new List<string>();
 
         public static void Register()
         {
@@ -73,7 +76,19 @@ namespace Start
             int swap = scenes.Find(s => s.name == first).index;
             foreach (var (index, name, build) in scenes)
                 Engine.RegisterScene(name == first ? MenuScene : index == MenuScene ? swap : index, name,
-                    name == first ? () => { ApplySettings(); build(); } : build);
+                    name == first ? () => { ApplySettings(); build(); AddTools(); } : build);
+        }
+
+        /// The --add components, once, after the first scene's own, so they start after them.
+        static void AddTools()
+        {
+            foreach (string name in tools)
+            {
+                var go = new GameObject(name);
+                Object.DontDestroyOnLoad(go);
+                Blank(go.AddComponent(typeof(Global).Assembly.GetType(name, true)));
+            }
+            tools.Clear();
         }
 
         /// Writes the --set values into the settings file, once, through Configuration.Manager.

@@ -103,8 +103,14 @@ public class NPWrapper : MonoBehaviour
         }
     }
 
+    public void Start()
+    {
+        ConnectToProxy();
+    }
+
     public void Update()
     {
+        ProcessMessages();
     }
 
     public void OnDestroy()

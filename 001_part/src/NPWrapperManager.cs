@@ -10,7 +10,7 @@ using System.Diagnostics;
 
 using Sony.NP;
 using Messaging = Sony.NP.Messaging;
-using Matching = Sony.NP.Matching;
+using Matching_ = Sony.NP.Matching;
 using Friends = Sony.NP.Friends;
 using Facebook = Sony.NP.Facebook;
 using Trophies = Sony.NP.Trophies;
@@ -551,7 +551,7 @@ public class NPWrapperManager : MonoBehaviour
 	public class Response4
 	{
 		public bool error = false;
-		public Matching.Session[] list;
+		public Matching_.Session[] list;
 		public string deserialiser = null;
 	}
 
@@ -560,7 +560,7 @@ public class NPWrapperManager : MonoBehaviour
 		public bool error = false;
 
 		public ErrorCode returnValue;
-		public Matching.SessionAttributeInfo attributeInfo;
+		public Matching_.SessionAttributeInfo attributeInfo;
 	}
 
 	public class Response_string
@@ -747,7 +747,7 @@ public class NPWrapperManager : MonoBehaviour
 							case "NPWrapper.Matching.GetLastError":
 								Response2 res3 = new Response2();
 								ResultCode resultCode2;
-								res3.value = Matching.GetLastError(out resultCode2);
+								res3.value = Matching_.GetLastError(out resultCode2);
 								res3.resultCode = resultCode2;
 
 								output = JsonMapper.ToJson(res3);
@@ -770,15 +770,15 @@ public class NPWrapperManager : MonoBehaviour
 
 							case "NPWrapper.Matching.GetFoundSessionList":
 								Response4 res5 = new Response4();
-								res5.list = Matching.GetFoundSessionList();
+								res5.list = Matching_.GetFoundSessionList();
 								res5.deserialiser = "SessionList";
 
 								output = JsonMapper.ToJson(res5);
 								break;
 
 							case "NPWrapper.Matching.GetSessionInviteSessionAttribute":
-								Matching.SessionAttributeInfo attribInfo;
-								ErrorCode err = Matching.GetSessionInviteSessionAttribute((string)json.Args[0], out attribInfo);
+								Matching_.SessionAttributeInfo attribInfo;
+								ErrorCode err = Matching_.GetSessionInviteSessionAttribute((string)json.Args[0], out attribInfo);
 								Response5 res6 = new Response5();
 								res6.returnValue = err;
 								res6.attributeInfo = attribInfo;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Sony.NP;
-using NPWrapper;
+using static NPWrapper;
 
 public static class SonyHelper {
     // Matching

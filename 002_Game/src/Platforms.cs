@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Torteren.Platform.Unity.NWP.Types;
+using Vector3 = UnityEngine.Vector3;
 
 /// <summary>
 /// Engine-side services that game logic calls, so the logic does not depend on Unity types

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Torteren.Platform.Unity.NWP.Types;
+using Vector3 = UnityEngine.Vector3;
 
 /// <summary>
 /// Contains animation and scanner API

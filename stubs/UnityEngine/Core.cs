@@ -68,6 +68,20 @@ namespace UnityEngine
         public int tapCount { get; set; }
     }
 
+    /// An immediate-mode GUI event; the engine here calls no OnGUI, so there is no current one.
+    public class Event
+    {
+        public static Event current { get; set; }
+        public EventType type { get; set; }
+        public KeyCode keyCode { get; set; }
+        public EventModifiers modifiers { get; set; }
+        public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
+    }
+
+    public enum EventType { MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, KeyUp, keyDown = KeyDown, keyUp = KeyUp }
+
+    [Flags] public enum EventModifiers { None = 0, Shift = 1, Control = 2, Alt = 4, Command = 8 }
+
     /// The legacy input manager, served from the virtual pad state (StandIn.VirtualPad).
     public static class Input
     {

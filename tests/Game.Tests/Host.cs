@@ -45,6 +45,9 @@ namespace Game.Tests
             Factotum.RegisterForUpdate(KeepAlive);
             VirtualPad.SetPads(Start.Scenes.DefaultPad);
             Start.Scenes.tacticEditor = false;
+            Start.Scenes.tools.Clear();
+            Bridge.Development.stick = Vector2.zero;
+            Bridge.Development.button = false;
             Start.Scenes.Register();
         }
 
@@ -60,6 +63,27 @@ namespace Game.Tests
         public void Run(int frames)
         {
             for (int i = 0; i < frames && !Engine.quitRequested; i++) Engine.Frame();
+        }
+
+        /// From the boot, a one-player match as the menus start it, with a fixed seed, run until
+        /// the human controls a player; false if that never comes.
+        public bool StartOnePlayerMatch()
+        {
+            Boot();
+            Run(3);
+            ConfigurationModes.PvC(true, 0, true);
+            Configuration.Manager.Data.seed = 1234;
+            Game.Captain previous = Game.Captain.home;
+            MatchStarter.StartMatch(true);
+            // The match's first step makes its captains.
+            return RunUntil(() => Game.Captain.home != previous && Game.Captain.home.joyPlayer != null, 3000);
+        }
+
+        /// Runs frames until done holds, at most maxFrames; says whether it holds.
+        public bool RunUntil(Func<bool> done, int maxFrames)
+        {
+            for (int i = 0; i < maxFrames && !done(); i++) Run(1);
+            return done();
         }
 
         public void Dispose()

@@ -8,12 +8,6 @@ namespace Game.Tests
 {
     public class TacticsTests
     {
-        static bool RunUntil(Host host, Func<bool> done, int maxFrames)
-        {
-            for (int i = 0; i < maxFrames && !done(); i++) host.Run(1);
-            return done();
-        }
-
         /// The left stick, as the input script sets it, pointing along a direction on the pitch.
         static void Stick(Vector3 to)
         {
@@ -36,14 +30,7 @@ namespace Game.Tests
         {
             using (var host = new Host())
             {
-                host.Boot();
-                host.Run(3);
-                ConfigurationModes.PvC(true, 0, true);
-                Configuration.Manager.Data.seed = 1234;
-                Captain previous = Captain.home;
-                MatchStarter.StartMatch(true);
-                // The match's first step makes its captains.
-                Assert.True(RunUntil(host, () => Captain.home != previous && Captain.home.joyPlayer != null, 3000));
+                Assert.True(host.StartOnePlayerMatch());
                 Captain home = Captain.home;
                 Tactic before = home.tactic, away = Captain.away.tactic;
                 Vector3[] targets = home.team.Select(p => home.GetTacticalPosition(p)).ToArray();
@@ -76,7 +63,7 @@ namespace Game.Tests
                 // puts the ball on the pad's centre and the outfielders on their places for the area.
                 Transform editor = GameObject.Find("TacticEditor").transform;
                 Vector3 pad = Global._.MapWorldToGameSpace(editor.Find("4").position);
-                Assert.True(RunUntil(host, () =>
+                Assert.True(host.RunUntil(() =>
                 {
                     Player human = home.joyPlayer;
                     if (human != null)
@@ -89,7 +76,7 @@ namespace Game.Tests
                 Player chosen = home.team.Skip(1).OrderBy(p => -editor.Cast<Transform>().Min(t => (Global._.MapWorldToGameSpace(t.position) - p.pos).magnitude)).First();
                 Vector3 cursor() => Camera.instance.targetPosition;
                 // The cursor goes to a player, A takes him, the stick walks him off, A drops him.
-                Assert.True(RunUntil(host, () =>
+                Assert.True(host.RunUntil(() =>
                 {
                     Stick(chosen.pos - cursor());
                     return home.joyPlayer == chosen && (chosen.pos - cursor()).magnitude < 1f;

@@ -152,7 +152,7 @@ namespace Torteren.Platform.Unity.NWP
         /// <summary>
         /// The hash is written as its int value, 4 bytes, the same as an int argument.
         /// </summary>
-        private static void hash_Handler(object o) { binaryWriter.Write((int)o); }
+        private static void hash_Handler(object o) { binaryWriter.Write((int)(Torteren.Base.Hash)o); }
         private static void float_Handler(object o) { binaryWriter.Write((float)o); }
         private static void int_Handler(object o) { binaryWriter.Write((int)o); }
         private static void Vector3_Handler(object o) 

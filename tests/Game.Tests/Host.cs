@@ -79,6 +79,34 @@ namespace Game.Tests
             return RunUntil(() => Game.Captain.home != previous && Game.Captain.home.joyPlayer != null, 3000);
         }
 
+        /// From the menus, as the tutorial screen starts an exercise or the main menu free practice.
+        public void StartFromTheMenus(Action start)
+        {
+            Boot();
+            Run(10);
+            start();
+            Run(300);
+        }
+
+        /// The left stick, as the input script sets it, pointing along a direction on the pitch.
+        public static void Stick(Vector3 to)
+        {
+            to.y = 0f;
+            if (to.magnitude > 0f) to = to.normalized;
+            VirtualPad.Set("J0A0", to.x);
+            VirtualPad.Set("J0A1", -to.z);
+        }
+
+        /// One frame's stick of the human taking the ball to point and keeping it there: towards
+        /// the ball until he has it, then from the ball to the point, then at rest.
+        public static void TakeBallTo(Vector3 point)
+        {
+            Game.Player human = Game.Captain.home.joyPlayer;
+            if (human != null)
+                Stick(Game.Master._.currentPossessor != human ? Game.Ball._.pos - human.pos
+                      : (Game.Ball._.pos - point).magnitude > 0.7f ? point - Game.Ball._.pos : Vector3.zero);
+        }
+
         /// Runs frames until done holds, at most maxFrames; says whether it holds.
         public bool RunUntil(Func<bool> done, int maxFrames)
         {

@@ -21,21 +21,11 @@ namespace Game.Tests
             Engine.LoadSceneNow(MatchStarter.matchScene);
         }
 
-        static bool RunUntil(Host host, Func<bool> done, int maxFrames)
-        {
-            for (int i = 0; i < maxFrames; i++)
-            {
-                if (done()) return true;
-                host.Run(1);
-            }
-            return done();
-        }
-
         /// Runs a computer match at one step a frame until open play, the clock running.
         static void ToOpenPlay(Host host)
         {
             LoadMatch(host, () => ConfigurationModes.CvC(true), 1.01f);
-            Assert.True(RunUntil(host, () => Game.Referee._ != null && Game.Referee._.lastTouch != null && !Game.Clock.paused
+            Assert.True(host.RunUntil(() => Game.Referee._ != null && Game.Referee._.lastTouch != null && !Game.Clock.paused
                                              && !Game.Referee._.setPlayInAction && Game.Frame.frameCount > 1200, 3000));
         }
 
@@ -83,8 +73,8 @@ namespace Game.Tests
                 host.Boot();
                 host.Run(3);
                 Configuration.Manager.Data.playSpeed = 100f;
-                Assert.True(RunUntil(host, () => SceneManager.GetActiveScene().name == MatchStarter.matchScene, 2000));
-                Assert.True(RunUntil(host, () => SceneManager.GetActiveScene().name == "MainScreen", 3000));
+                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().name == MatchStarter.matchScene, 2000));
+                Assert.True(host.RunUntil(() => SceneManager.GetActiveScene().name == "MainScreen", 3000));
                 int kickOff = host.log.FindIndex(l => l.StartsWith("HUD kick-off, period 1"));
                 int halfTime = host.log.FindIndex(l => l.StartsWith("HUD halfTime"));
                 int fullTime = host.log.FindIndex(l => l.StartsWith("HUD fullTime"));
@@ -121,7 +111,7 @@ namespace Game.Tests
             using (var host = new Host())
             {
                 LoadMatch(host, () => { ConfigurationModes.CvC(true); Configuration.Manager.Data.penaltyShootOut = true; });
-                Assert.True(RunUntil(host, () => host.log.Exists(l => l.StartsWith("HUD fullTime")), 1000));
+                Assert.True(host.RunUntil(() => host.log.Exists(l => l.StartsWith("HUD fullTime")), 1000));
                 Assert.Equal(Game.Referee._.scoreHome, Game.Referee._.scoreAway);
                 Assert.NotEqual(Game.Referee._.penaltiesHome, Game.Referee._.penaltiesAway);
             }
@@ -135,8 +125,8 @@ namespace Game.Tests
                 ToOpenPlay(host);
                 // Home plays upwards: a home player's shot crossing the top goal line.
                 Game.Player scorer = Kick(Game.Captain.home.team[9], new Vector3(0f, 1f, Tunables.pitchLength - 0.5f), Vector3.forward);
-                Assert.True(RunUntil(host, () => Game.Referee._.scoreHome == 1, 60));
-                Assert.True(RunUntil(host, () => Game.Referee._.lastTouch != scorer, 3000));
+                Assert.True(host.RunUntil(() => Game.Referee._.scoreHome == 1, 60));
+                Assert.True(host.RunUntil(() => Game.Referee._.lastTouch != scorer, 3000));
                 Assert.Same(Game.Captain.away, Game.Referee._.lastTouch.captain);
                 Assert.Equal(0, Game.Referee._.scoreAway);
             }
@@ -153,8 +143,8 @@ namespace Game.Tests
                 float foulTime = Platform.gameTime;
                 // A tackle from behind, which the referee always sees.
                 victim.SendMessage(victim, new Game.Messages.SlideTackled(perpetrator, true, -1f));
-                Assert.True(RunUntil(host, () => Game.Referee._.setPlayInAction, 600));
-                Assert.True(RunUntil(host, () => !Game.Referee._.setPlayInAction && Game.Referee._.lastTouchTime > foulTime + 3f, 3000));
+                Assert.True(host.RunUntil(() => Game.Referee._.setPlayInAction, 600));
+                Assert.True(host.RunUntil(() => !Game.Referee._.setPlayInAction && Game.Referee._.lastTouchTime > foulTime + 3f, 3000));
                 Assert.Same(fouled, Game.Referee._.lastTouch.captain);
             }
         }
@@ -166,7 +156,7 @@ namespace Game.Tests
             {
                 ToOpenPlay(host);
                 Game.Player last = Kick(Game.Captain.home.team[7], new Vector3(Tunables.pitchWidth - 0.5f, 0.11f, 0f), Vector3.right);
-                Assert.True(RunUntil(host, () => Game.Referee._.lastTouch != last, 3000));
+                Assert.True(host.RunUntil(() => Game.Referee._.lastTouch != last, 3000));
                 Assert.Same(Game.Captain.away, Game.Referee._.lastTouch.captain);
             }
         }
@@ -176,14 +166,9 @@ namespace Game.Tests
         {
             using (var host = new Host())
             {
-                host.Boot();
-                host.Run(3);
                 // As the cup's fixture starts a match: its preset, then MatchStarter.
-                ConfigurationModes.PvC(true, 0, true);
-                Configuration.Manager.Data.seed = 1234;
-                MatchStarter.StartMatch(true);
-                Assert.True(RunUntil(host, () => Game.Captain.home != null && Game.Captain.home.joyPlayer != null
-                                                 && Game.Master._.currentPossessor == Game.Captain.home.joyPlayer, 3000));
+                Assert.True(host.StartOnePlayerMatch());
+                Assert.True(host.RunUntil(() => Game.Master._.currentPossessor == Game.Captain.home.joyPlayer, 3000));
                 Game.Player player = Game.Captain.home.joyPlayer;
                 Vector3 start = player.pos;
                 VirtualPad.At(Engine.frame + 1, "J0A0", 1f);

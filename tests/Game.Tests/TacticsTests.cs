@@ -8,18 +8,9 @@ namespace Game.Tests
 {
     public class TacticsTests
     {
-        /// The left stick, as the input script sets it, pointing along a direction on the pitch.
-        static void Stick(Vector3 to)
+        static void Press(Host host, string control)
         {
-            to.y = 0f;
-            if (to.magnitude > 0f) to = to.normalized;
-            VirtualPad.Set("J0A0", to.x);
-            VirtualPad.Set("J0A1", -to.z);
-        }
-
-        static void Press(Host host, string control, float value = 1f)
-        {
-            VirtualPad.Set(control, value);
+            VirtualPad.Set(control, 1f);
             host.Run(2);
             VirtualPad.Set(control, 0f);
             host.Run(2);
@@ -54,10 +45,7 @@ namespace Game.Tests
             using (var host = new Host())
             {
                 Start.Scenes.tacticEditor = true;
-                host.Boot();
-                host.Run(10);
-                MatchStarter.StartPractice(false);
-                host.Run(300);
+                host.StartFromTheMenus(() => MatchStarter.StartPractice(false));
                 Captain home = Captain.home;
                 // The human takes the ball onto the pad of area 4 and holds it there: the editor
                 // puts the ball on the pad's centre and the outfielders on their places for the area.
@@ -65,10 +53,7 @@ namespace Game.Tests
                 Vector3 pad = Global._.MapWorldToGameSpace(editor.Find("4").position);
                 Assert.True(host.RunUntil(() =>
                 {
-                    Player human = home.joyPlayer;
-                    if (human != null)
-                        Stick(Master._.currentPossessor != human ? Ball._.pos - human.pos
-                              : (Ball._.pos - pad).magnitude > 0.7f ? pad - Ball._.pos : Vector3.zero);
+                    Host.TakeBallTo(pad);
                     return new Vector2(Ball._.pos.x - pad.x, Ball._.pos.z - pad.z).magnitude < 0.01f
                            && home.team.Skip(1).All(p => (p.pos - home.GetTacticalPositionRaw(p, 4)).magnitude < 0.5f);
                 }, 900));
@@ -78,16 +63,16 @@ namespace Game.Tests
                 // The cursor goes to a player, A takes him, the stick walks him off, A drops him.
                 Assert.True(host.RunUntil(() =>
                 {
-                    Stick(chosen.pos - cursor());
+                    Host.Stick(chosen.pos - cursor());
                     return home.joyPlayer == chosen && (chosen.pos - cursor()).magnitude < 1f;
                 }, 300));
-                Stick(Vector3.zero);
+                Host.Stick(Vector3.zero);
                 Vector3 before = home.GetTacticalPositionRaw(chosen, 4);
                 Press(host, "C0B0");
                 Vector3 across = before.x > 0f ? Vector3.left : Vector3.right;
-                Stick(across);
+                Host.Stick(across);
                 host.Run(60);
-                Stick(Vector3.zero);
+                Host.Stick(Vector3.zero);
                 host.Run(10);
                 Vector3 dropped = chosen.pos;
                 Press(host, "C0B0");

@@ -54,15 +54,6 @@ namespace Game.Tests
             }
         }
 
-        /// From the menus, as the tutorial screen starts an exercise or the main menu free practice.
-        static void StartFromTheMenus(Host host, System.Action start)
-        {
-            host.Boot();
-            host.Run(10);
-            start();
-            host.Run(300);
-        }
-
         /// The human, standing just off the ball, walks up to it and stops there.
         static void WalkOntoTheBall(Host host, float x, float upwards, int frames)
         {
@@ -78,7 +69,7 @@ namespace Game.Tests
         {
             using (var host = new Host())
             {
-                StartFromTheMenus(host, () => MatchStarter.StartTutorialPractice(Tutorial.Exercise.Dribbling));
+                host.StartFromTheMenus(() => MatchStarter.StartTutorialPractice(Tutorial.Exercise.Dribbling));
                 WalkOntoTheBall(host, 0.447f, 0.894f, 8);
                 for (int i = 0; i < 2400 && Status(Tutorial.Exercise.Dribbling) < Tutorial.Status.Completed; i++) host.Run(1);
                 Assert.Equal(Tutorial.Status.Completed, Status(Tutorial.Exercise.Dribbling));
@@ -92,19 +83,13 @@ namespace Game.Tests
         {
             using (var host = new Host())
             {
-                StartFromTheMenus(host, () => MatchStarter.StartPractice(false));
+                host.StartFromTheMenus(() => MatchStarter.StartPractice(false));
                 // The human takes the ball onto the short passes pad, below the centre spot, and
                 // stays there: the stick points at the ball, then at the pad, then rests.
                 UnityEngine.Vector3 pad = new UnityEngine.Vector3(0f, 0f, -6f);
                 for (int i = 0; i < 600 && !host.log.Exists(l => l.StartsWith("HUD commentary: ")); i++)
                 {
-                    Game.Player human = Game.Captain.home.joyPlayer;
-                    UnityEngine.Vector3 to = Game.Master._.currentPossessor != human ? Game.Ball._.pos - human.pos
-                        : (Game.Ball._.pos - pad).magnitude > 0.7f ? pad - Game.Ball._.pos : UnityEngine.Vector3.zero;
-                    to.y = 0f;
-                    if (to.magnitude > 0f) to = to.normalized;
-                    VirtualPad.Set("J0A0", to.x);
-                    VirtualPad.Set("J0A1", -to.z);
+                    Host.TakeBallTo(pad);
                     host.Run(1);
                 }
                 Assert.Contains(host.log, l => l.StartsWith("HUD commentary: ") && l.EndsWith(" passes"));

@@ -14,7 +14,8 @@ using UnityEngine;
 /// A proc's set-up runs as soon as it is pushed, so its handlers catch the messages sent after that.
 /// Message handlers (On), exit handlers (OnExit), interruptible queries and child threads (AddThread)
 /// belong to the proc that registered them and go away with it. A message goes to the handlers of
-/// its exact type from the top proc down, until one returns true.
+/// its exact type from the top proc down, until one returns true; one of a type the thread is
+/// handling already waits for its next step, so no handler re-enters itself.
 /// </summary>
 public class ProcThread
 {
@@ -77,6 +78,7 @@ public class ProcThread
 
 	readonly List<State> stack = new List<State>();
 	readonly Queue<ProcMessage> queued = new Queue<ProcMessage>();
+	readonly List<Type> handling = new List<Type>();
 	readonly State idle = new State();
 	State active;
 	// The proc whose body is being advanced, if any.
@@ -193,7 +195,8 @@ public class ProcThread
 		if (s != null) RemoveFrom(stack.IndexOf(s) + 1, runExitHandlers);
 	}
 
-	/// <summary>Puts another proc in the place of the one running now; it starts at the next step.</summary>
+	/// <summary>Puts another proc in the place of the one running now; it starts at once, as the old one's
+	/// last step: the caller's body goes no further.</summary>
 	public void ReplaceMyself(IEnumerable proc)
 	{
 		State s = Context;
@@ -210,7 +213,8 @@ public class ProcThread
 		s.iterator = proc.GetEnumerator();
 		s.procName = NameOf(proc);
 		s.startTime = Platform.gameTime;
-		s.waitStep = stepCount;
+		s.waitStep = int.MinValue;
+		if (advancing == null) Run(stack.IndexOf(s));
 	}
 
 	/// <summary>Empties the stack without running exit handlers.</summary>
@@ -271,7 +275,8 @@ public class ProcThread
 		try
 		{
 			stepCount++;
-			while (queued.Count > 0)
+			// Those queued while these are handled wait for the next step.
+			for (int n = queued.Count; n > 0; n--)
 				Deliver(queued.Dequeue());
 			foreach (var s in stack.ToArray())
 			{
@@ -313,8 +318,8 @@ public class ProcThread
 				try { more = it.MoveNext(); }
 				finally { advancing = outer; }
 				if (s.removed) continue;
-				// ReplaceMyself: the new proc starts at the next step.
-				if (s.iterator != it) break;
+				// ReplaceMyself: the new proc starts now.
+				if (s.iterator != it) continue;
 				if (!more)
 				{
 					// Only the finished proc goes: one it added from its own body stays and runs on.
@@ -345,11 +350,12 @@ public class ProcThread
 
 	// ---- messages ----
 
-	/// <summary>Sends a message to a thread: handled now, or with immediate false at that thread's next step.</summary>
+	/// <summary>Sends a message to a thread: handled now, or with immediate false (or while that thread
+	/// handles one of its type) at that thread's next step.</summary>
 	public void SendMessage(ProcThread target, ProcMessage message, bool immediate = true)
 	{
 		if (target == null || message == null) return;
-		if (immediate) target.Deliver(message);
+		if (immediate && !target.handling.Contains(message.GetType())) target.Deliver(message);
 		else target.queued.Enqueue(message);
 	}
 
@@ -358,19 +364,24 @@ public class ProcThread
 	{
 		Type type = message.GetType();
 		State[] frames = stack.ToArray();
-		for (int i = frames.Length - 1; i >= 0; i--)
+		handling.Add(type);
+		try
 		{
-			State s = frames[i];
-			foreach (var h in s.handlers.ToArray())
+			for (int i = frames.Length - 1; i >= 0; i--)
 			{
-				if (s.removed) break;
-				if (h.Key != type) continue;
-				bool consumed = false;
-				Within(s, () => consumed = h.Value(message));
-				if (consumed) return true;
+				State s = frames[i];
+				foreach (var h in s.handlers.ToArray())
+				{
+					if (s.removed) break;
+					if (h.Key != type) continue;
+					bool consumed = false;
+					Within(s, () => consumed = h.Value(message));
+					if (consumed) return true;
+				}
 			}
+			return false;
 		}
-		return false;
+		finally { handling.Remove(type); }
 	}
 
 	// ---- guards and common procs ----

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using StandIn;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -158,6 +159,63 @@ namespace Game.Tests
                 Game.Player last = Kick(Game.Captain.home.team[7], new Vector3(Tunables.pitchWidth - 0.5f, 0.11f, 0f), Vector3.right);
                 Assert.True(host.RunUntil(() => Game.Referee._.lastTouch != last, 3000));
                 Assert.Same(Game.Captain.away, Game.Referee._.lastTouch.captain);
+            }
+        }
+
+        [Fact]
+        public void AComputerPlayerReachingALooseBallTakesItWithinASecond()
+        {
+            using (var host = new Host())
+            {
+                Assert.True(host.StartOnePlayerMatch());
+                host.Run(600);
+                // The ball at rest a few metres in front of the computer player farthest from it:
+                // the captain sends a chaser, whose chase sees it touched and hands on to possession.
+                Game.Player far = Game.Captain.away.team.Skip(1).OrderBy(p => (p.pos - Game.Ball._.pos).magnitude).Last();
+                Game.Ball._.Stop((far.pos + far.facing * 3f).ZeroY() + Vector3.up * 0.11f);
+                Assert.True(host.RunUntil(() => Game.Master._.currentPossessor == null, 120));
+                Func<Game.Player> reacher = () => Game.Captain.away.team.Concat(Game.Captain.home.team)
+                    .FirstOrDefault(p => (p.pos - Game.Ball._.pos).ZeroY().magnitude < Tunables.farTouch);
+                Assert.True(host.RunUntil(() => reacher() != null, 300));
+                Game.Player taker = reacher();
+                Assert.True(host.RunUntil(() => Game.Master._.currentPossessor == taker && taker.CurrentStateName() != "_ChaseBall_", 60),
+                            "possessor " + Game.Master._.currentPossessor + ", taker in " + taker.CurrentStateName());
+            }
+        }
+
+        [Fact]
+        public void AHalfWhoseTimeIsUpEndsWithin15SecondsWithTheBallOutsideTheMiddle()
+        {
+            using (var host = new Host())
+            {
+                ToOpenPlay(host);
+                var standing = new Vector3(Tunables.pitchWidth * 0.5f, 0.11f, -Tunables.pitchLength * 0.55f);
+                Func<bool> timeUp = () => { Game.Ball._.Stop(standing); return Game.Clock.timeUp; };
+                Game.Clock.ForceTime(0);
+                Assert.True(host.RunUntil(timeUp, 10));
+                float up = Platform.gameTime;
+                // The referee ends the half: the clock is set for the next one.
+                Assert.True(host.RunUntil(() => !timeUp(), 20 * 60));
+                Assert.True(Platform.gameTime - up >= 15f);
+                Assert.True(host.RunUntil(() => host.log.Exists(l => l.StartsWith("HUD halfTime")), 1200));
+            }
+        }
+
+        [Fact]
+        public void APlayerInAHeaderHandedTheJoystickTakesItWithoutRecursing()
+        {
+            using (var host = new Host())
+            {
+                Assert.True(host.StartOnePlayerMatch());
+                Game.Captain captain = Game.Captain.home;
+                Game.Player header = captain.team[captain.joyPlayer == captain.team[9] ? 8 : 9];
+                header.AddProc(header._Header_(true));
+                // The header's handler for it takes the joystick again, which sends the same message.
+                captain.ClearJoyPlayer();
+                captain.SetJoyPlayer(header);
+                Assert.Same(header, captain.joyPlayer);
+                host.Run(2);
+                Assert.Same(header, captain.joyPlayer);
             }
         }
 

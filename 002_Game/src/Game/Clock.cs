@@ -59,10 +59,10 @@ namespace Game
 					continue;
 
 				float elapsed = Platform.gameTime - prevTime;
+				time -= elapsed;
 				
 				if (!timeUp)
 				{
-					time -= elapsed;
 					if (stoppage)
 						stoppageTime += elapsed;
 

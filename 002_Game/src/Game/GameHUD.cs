@@ -46,10 +46,7 @@ namespace Game {
 				commentaryUntil = -1f;
 			}
 			if (EndTimeScreen._ != null) EndTimeScreen._.StepUpdate();
-			if (flowCallback != null && Platform.gameTime >= flowCallbackAt) {
-				if (EndTimeScreen._ != null) EndTimeScreen._.Hide();
-				Callback();
-			}
+			if (flowCallback != null && Platform.gameTime >= flowCallbackAt) Callback();
 		}
 
 		void Refresh() {
@@ -139,7 +136,9 @@ namespace Game {
 			flowCallbackAt = timed ? float.MaxValue : Platform.gameTime + flowScreenTime;
 		}
 
+		/// <summary>The screen moves on (its own countdown or skip, or flowScreenTime): it goes away first.</summary>
 		void Callback() {
+			if (EndTimeScreen._ != null) EndTimeScreen._.Hide();
 			Action cb = flowCallback;
 			flowCallback = null;
 			flowCallbackAt = -1f;

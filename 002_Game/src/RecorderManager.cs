@@ -213,15 +213,18 @@ public static class RecorderManager
     }
 
 	/// <summary>
-	/// Each step: records every telemetry source, or in playback checks the step against the
-	/// recording; the first mismatch is logged.
+	/// Each step: records every telemetry source when the match is recorded (its settings name the
+	/// file), or in playback checks the step against the recording; the first mismatch is logged.
 	/// </summary>
 	public static void StepUpdate()
 	{
 		foreach (var tel in telemetrySources)
 		{
 			if (!playbackMode)
-				tel.Record();
+			{
+				if (Configuration.playbackFile.Length > 0)
+					tel.Record();
+			}
 			else if (!tel.Verify() && !telemetryMismatchOccured)
 			{
 				telemetryMismatchOccured = true;

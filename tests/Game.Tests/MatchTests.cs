@@ -119,6 +119,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADrawnKnockoutMatchPlaysExtraTimeHalvesOfTheirOwnLengthThenTheShootOut()
+        {
+            using (var host = new Host())
+            {
+                // A new cup whose group fixtures are played, so its first knockout fixture has teams.
+                SaveSystem.Init();
+                SessionData.Init(null);
+                CupManager._.StartNewCup();
+                for (int id = 0; id < 36; id++) CupManager._.cup.PlayedMatch(id, 1, 0, -1, -1);
+                LoadMatch(host, () => { ConfigurationModes.CvC(true); Configuration.Manager.Data.isCupMatch = true; Configuration.Manager.Data.cupFixtureID = 36; });
+                var kickOffs = new List<float>();
+                Application.LogCallback clock = (text, stack, type) => { if (text.StartsWith("HUD kick-off")) kickOffs.Add(Game.Clock.time); };
+                Application.logMessageReceived += clock;
+                // Level at every step, so full time and then extra time end drawn.
+                Assert.True(host.RunUntil(() => { if (Game.Referee._ != null) Game.Referee._.scoreAway = Game.Referee._.scoreHome; return host.log.Exists(l => l.StartsWith("HUD shootOut")); }, 3000));
+                Application.logMessageReceived -= clock;
+                var flow = host.log.Where(l => l.StartsWith("HUD extraTime") || l.StartsWith("HUD kick-off, period 3") || l.StartsWith("HUD kick-off, period 4") || l.StartsWith("HUD shootOut")).Select(l => l.Split(',')[0] + (l.Contains("period") ? l.Split(',')[1] : "")).ToArray();
+                Assert.Equal(new[] { "HUD extraTimeStart", "HUD kick-off period 3", "HUD extraTimeHalfTime", "HUD kick-off period 4", "HUD shootOut" }, flow);
+                // The clock starts each half full: 180 s a half, 60 s a half of extra time.
+                Assert.Equal(4, kickOffs.Count);
+                Assert.All(kickOffs.Skip(2), t => Assert.InRange(t, 59f, 60f));
+            }
+        }
+
+        [Fact]
         public void AGoalGivesTheKickOffToTheSideThatConceded()
         {
             using (var host = new Host())

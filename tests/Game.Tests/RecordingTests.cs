@@ -57,6 +57,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALiveSessionWithNoRecordingFileRunsPastTheTelemetryBuffer()
+        {
+            using (var host = new Host())
+            {
+                // Free practice at 100 steps a frame, its settings naming no file: past the 108000
+                // steps that the ball's telemetry buffer holds.
+                GameConfiguration.Init();
+                ConfigurationModes.PvK(true, 0);
+                Configuration.Manager.Data.playSpeed = 100f;
+                Configuration.Manager.Serialise();
+                Engine.LoadSceneNow(MatchStarter.matchScene);
+                while (Game.Frame.frameCount <= 108000) host.Run(1);
+            }
+        }
+
+        [Fact]
         public void ARecordingCutShortIsRefused()
         {
             using (var host = new Host())

@@ -1473,6 +1473,7 @@ namespace Game
       Captain.home.ClearJoyPlayer();
       Captain.away.ClearJoyPlayer();
 
+      Clock.Set(m_extraDuration, false);
       yield return _StartFirstHalf_(true);
       yield return _LineUp_();
     }

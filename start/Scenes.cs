@@ -476,7 +476,7 @@ namespace Start
             t.player = new Tunables.PlayerTunables
             {
                 useFaceVelThreshold = 1f, speedFactor = 15f, aftertouchFrames = 10, aftertouchStart = 0.1f,
-                dribbleKickCurve = new NTSF(0f, 1f, 20f),
+                dribbleKickCurve = new NTSF(0f, 1f, 15f),
                 dribbleKickCurveY = new NTSF(0f, 15f, 1f),
                 playerInputSpeedCurve = new NTSF(0f),
                 aftertouchResponseXZ = new NTSF(0f),
@@ -503,7 +503,7 @@ namespace Start
             t.dribbling = new Tunables.DribblingTunables
             {
                 speedFactor = 15f, magnetCentreCorrection = 0.2f, magnetForwardDistance = 1f,
-                magnetForwardDistanceStill = 0.5f, magnetHeight = 0.11f, magnetForce = 0.3f, magnetDamp = 0.5f,
+                magnetForwardDistanceStill = 0.5f, magnetHeight = 0.11f, magnetForce = 3f, magnetDamp = 0.5f,
                 magnetPlayerSpeedFactor = 1f, stickySpinDamping = 0.8f, stickyCosAngle = 0.7f, stickyDistance = 1.5f,
                 stickySpeed = 3f, verticalDribbleKickHeightThreshold = 0.5f, disengageDistance = 3f, tapSpinFactor = 0.1f,
             };

@@ -245,6 +245,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AHumanPushedAtFullStickForThreeSecondsKeepsTheBallAtHisFeet()
+        {
+            using (var host = new Host())
+            {
+                host.StartFromTheMenus(() => MatchStarter.StartPractice(false));
+                var hold = new Vector3(0f, 0f, 5f);
+                Assert.True(host.RunUntil(() => { Host.TakeBallTo(hold); return Game.Master._.currentPossessor == Game.Captain.home.joyPlayer
+                                                  && (Game.Ball._.pos - hold).magnitude < 0.7f && Game.Ball._.vel.magnitude < 0.5f; }, 900));
+                Game.Player player = Game.Captain.home.joyPlayer;
+                // Up the pitch and to the left: 3 s at full pace stay short of the lines.
+                Host.Stick(new Vector3(-0.6f, 0f, 0.8f));
+                for (int frame = 0; frame < 180; frame++)
+                {
+                    host.Run(1);
+                    float distance = (Game.Ball._.pos - player.pos).ZeroY().magnitude;
+                    Assert.True(distance < Tunables.farTouch, "frame " + frame + ": ball " + distance + " from the player");
+                }
+                Assert.Same(player, Game.Master._.currentPossessor);
+            }
+        }
+
+        [Fact]
         public void AHumanOnPadZeroMovesTheControlledPlayerAndShoots()
         {
             using (var host = new Host())

@@ -25,7 +25,7 @@ namespace Start
             matchmaking.secondaryInfo = Label(matchmaking.gameObject, "Secondary", 0, -40, string.Empty);
 
             var team = Screen<TeamSelectionScreenNetplay>(menus, "TeamSelectionNetplay");
-            team.team = TeamPicker(team.gameObject, "Team", 0, TeamSelectionHandler.Side.Home, false);
+            team.team = TeamPicker(team.gameObject, "Team", 0, TeamSelectionHandler.Side.Netplay, false);
         }
 
         /// The netplay debug scene: the matcher with its log, and its form (address, port, team,

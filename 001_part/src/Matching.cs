@@ -118,6 +118,8 @@ public static class Matching {
 			if (request is Requests.Cancel) {
 				var toCancel = ((Requests.Cancel)request).toCancel;
 				if (toCancel != null && toCancel.pending) toCancel.Cancel();
+				// Cancelling the matching leaves the session it advertised or joined.
+				Leave();
 				request.Done();
 			}
 			else if (request is Requests.Startup) {

@@ -117,7 +117,7 @@ public class NetplayConnection {
 				catch (SocketException) {
 					c.Close();
 					if (DateTime.UtcNow > until) {
-						Fail(gen, ConnectionStatus.CouldNotConnect);
+						Fail(gen, ConnectionStatus.ConnectionFailed);
 						return;
 					}
 					Thread.Sleep(100);

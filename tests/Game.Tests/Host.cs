@@ -46,6 +46,7 @@ namespace Game.Tests
             VirtualPad.SetPads(Start.Scenes.DefaultPad);
             Start.Scenes.tacticEditor = false;
             Start.Scenes.tools.Clear();
+            Start.Scenes.settings.Clear();
             Bridge.Development.stick = Vector2.zero;
             Bridge.Development.button = false;
             Start.Scenes.Register();

@@ -74,21 +74,6 @@ namespace Game.Tests
             host.CloseConnection();
         }
 
-        [Fact]
-        public void AGuestWithNoHostGivesUp()
-        {
-            float timeout = NetplayConnection.connectTimeout;
-            NetplayConnection.connectTimeout = 0.3f;
-            try
-            {
-                var guest = new NetplayConnection();
-                guest.ConnectAsGuest("127.0.0.1", FreePort());
-                Assert.True(guest.status < NetworkConnection.ConnectionState.CONNECTED);
-                WaitFor(() => guest.status == NetplayConnection.ConnectionStatus.CouldNotConnect);
-            }
-            finally { NetplayConnection.connectTimeout = timeout; }
-        }
-
         class Pad : IController
         {
             public float x;

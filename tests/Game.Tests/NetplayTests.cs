@@ -87,6 +87,81 @@ namespace Game.Tests
             }
         }
 
+        /// A guest in the netplay debug scene with no host listening: the matcher ends its attempt
+        /// when the connection gives up, and says why.
+        [Fact]
+        public void AGuestWithNoHostGivesUpAndSaysWhy()
+        {
+            float timeout = NetplayConnection.connectTimeout;
+            NetplayConnection.connectTimeout = 0.3f;
+            Start.Scenes.first = "NetplayDebug";
+            try
+            {
+                using (var host = new Host())
+                {
+                    Start.Scenes.settings.Add("Configuration.isHost=False");
+                    Start.Scenes.settings.Add("Configuration.port=" + FreePort());
+                    host.Boot();
+                    // The connection's timeout is the clock's: frames paced 5 ms apart.
+                    Assert.True(host.RunUntil(() => { Thread.Sleep(5); return host.log.Contains("Connection closed : ConnectionFailed"); }, 600));
+                    Assert.Contains(host.log, l => l.StartsWith("Connecting to 127.0.0.1:"));
+                }
+            }
+            finally
+            {
+                NetplayConnection.connectTimeout = timeout;
+                Start.Scenes.first = "MainScreen";
+            }
+        }
+
+        /// The menus' Quick match, Cancel (B) and Quick match again, then a second start program's
+        /// Quick match through the same lobby: the match starts here.
+        [Fact]
+        public void ACancelledSearchLeavesItsSessionAndTheNextQuickMatchStartsAMatch()
+        {
+            string lobby = Matching.lobbyPath;
+            string[] quickMatch = { "40 C0B0 1", "43 C0B0 0", "60 C0B0 1", "63 C0B0 0", "70 J0A5 1", "73 J0A5 0", "80 C0B0 1", "83 C0B0 0",
+                "100 J0A6 -1", "103 J0A6 0", "110 J0A6 -1", "113 J0A6 0", "120 C0B0 1", "123 C0B0 0", "180 C0B0 1", "183 C0B0 0" };
+            using (var host = new Host())
+            {
+                string tmp = Path.Combine(host.dir, "tmp");
+                Matching.lobbyPath = Path.Combine(tmp, "netplay-lobby");
+                File.WriteAllLines(Path.Combine(host.dir, "quick.txt"), quickMatch);
+                Directory.CreateDirectory(Path.Combine(host.dir, "other"));
+                Process other = null;
+                try
+                {
+                    Start.InputScript.Load(quickMatch.Concat(new[] { "400 C0B1 1", "403 C0B1 0", "500 C0B0 1", "503 C0B0 0" }).ToArray());
+                    host.Boot();
+                    var clock = Stopwatch.StartNew();
+                    Func<bool> inMatch = () => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == MatchStarter.matchScene;
+                    for (int frame = 0; !inMatch() && clock.Elapsed.TotalSeconds < 60; frame++)
+                    {
+                        double wait = frame / 60.0 - clock.Elapsed.TotalSeconds;
+                        if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
+                        host.Run(1);
+                        if (frame == 450) Assert.Empty(Directory.GetFiles(Matching.lobbyPath, "*.session"));
+                        if (frame == 600)
+                        {
+                            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Start.dll") + " --realtime --frames 3600 --input ../quick.txt")
+                                { WorkingDirectory = Path.Combine(host.dir, "other"), UseShellExecute = false, RedirectStandardOutput = true };
+                            start.Environment["TMPDIR"] = tmp;
+                            other = Process.Start(start);
+                        }
+                    }
+                    Assert.True(inMatch(), string.Join("\n", host.log.Where(l => l.Contains("[Matchmaking]")).TakeLast(8)));
+                    Assert.True(NetplayConnection._.connected);
+                }
+                finally
+                {
+                    if (other != null) other.Kill();
+                    NetplayConnection._.CloseConnection();
+                    Matching.PostRequest(new Matching.Requests.LeaveSession());
+                    Matching.lobbyPath = lobby;
+                }
+            }
+        }
+
         /// A guest's match whose host, once connected, sends nothing: no frame is stepped, and 7 s
         /// later the link closes, the host's side gets a DummyController and the referee holds
         /// the match on the disconnection screen.

@@ -135,6 +135,7 @@ namespace Start
             var disclaimer = Screen<DisclaimerScreen>(menus, "Disclaimer");
             disclaimer.version = UI(disclaimer.gameObject, "Version", 0, 100, typeof(Text)).GetComponent<Text>();
             disclaimer.platformText = Label(disclaimer.gameObject, "Text", 0, 0, string.Empty);
+            new GameObject("VersionText", typeof(GUIText)).AddComponent<VersionGUIText>();
             Loader(disclaimer.gameObject, ScreenID.Main, ScreenTransition.Fade);
 
             var main = Screen<MainScreen>(menus, "Main");
@@ -360,8 +361,47 @@ namespace Start
                 if (button == "Skip") endTime.skipButton = b; else endTime.quitButton = b;
             }
             Blank(endTime);
+            AddFastHud();
+            var crowd = new GameObject("CrowdManager").AddComponent<CrowdManager>();
+            crowd.homeCrowdTag = "CrowdHome";
+            crowd.awayCrowdTag = "CrowdAway";
+            crowd.homeCrowdLeader = CrowdLeader("HomeCrowd", true, crowd.homeCrowdTag);
+            crowd.awayCrowdLeader = CrowdLeader("AwayCrowd", false, crowd.awayCrowdTag);
             new GameObject("Environment").AddComponent<EnvironmentScaler>();
             new GameObject("BallSync").AddComponent<BallPositionSynchronization>();
+        }
+
+        /// The HUD's quads in one mesh (FastHud): a material for each of its 19 sub-meshes, blank
+        /// fonts; the scanner (a dot for each player and the ball) in the bottom right corner,
+        /// its size a fifth of the screen's width, the record icon above it.
+        static void AddFastHud()
+        {
+            var go = new GameObject("FastHud", typeof(MeshFilter), typeof(MeshRenderer));
+            go.GetComponent<MeshRenderer>().materials = Enumerable.Range(0, 19).Select(i => new Material((Shader)null)).ToArray();
+            var hud = go.AddComponent<FastHud>();
+            hud.scannerPosition = new Vector2(0.75f, -0.6f);
+            hud.scannerSize = 0.2f;
+            hud.scannerDotSize = 4f;
+            hud.recordIconPosition = new Vector2(0.75f, -0.2f);
+            hud.recordIconSize = 0.05f;
+            Blank(hud);
+        }
+
+        /// A side's crowd: the leader whose animated atlas its stand (an object of its tag) shares.
+        /// Inactive while its inspector values are set, so that its Awake reads them, as in Unity.
+        static Crowd CrowdLeader(string name, bool home, string tag)
+        {
+            var go = new GameObject(name, typeof(MeshRenderer));
+            go.SetActive(false);
+            go.GetComponent<MeshRenderer>().material = new Material((Shader)null);
+            new GameObject(name + "Stand", typeof(MeshRenderer)).tag = tag;
+            var leader = go.AddComponent<Crowd>();
+            leader.home = home;
+            // A 4 by 4 atlas of frames.
+            leader.scaling = 0.25f;
+            Blank(leader);
+            go.SetActive(true);
+            return leader;
         }
 
         /// The player prefab: the two rigs UPlayer looks for and its markers, blank.
@@ -445,7 +485,7 @@ namespace Start
         }
 
         static object NewAsset(System.Type t) =>
-            t == typeof(Material) ? new Material((Shader)null) : System.Activator.CreateInstance(t, true);
+            t == typeof(Material) ? new Material((Shader)null) : t == typeof(Texture2D) ? new Texture2D(1, 1) : System.Activator.CreateInstance(t, true);
 
         /// Engine assets: sounds, materials, textures, sprites.
         static bool IsAsset(System.Type t) =>

@@ -144,6 +144,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheScannerDotsStandAtThePlayersAndTheBall()
+        {
+            using (var host = new Host())
+            {
+                ToOpenPlay(host);
+                host.Run(120);
+                FastHud hud = FastHud._;
+                Assert.False(hud.scannerHidden);
+                // A place on the pitch, scaled to the scanner (its width a share of the screen's,
+                // 19 by 29) and set at its place, in pixels from the screen's centre.
+                var screen = new Vector2(UnityEngine.Camera.main.pixelWidth, UnityEngine.Camera.main.pixelHeight);
+                Func<Vector3, Vector2> onScanner = p => Vector2.Scale(Vector2.Scale(new Vector2(p.x / Tunables.pitchWidth, p.z / Tunables.pitchLength),
+                    new Vector2(hud.scannerSize, hud.scannerSize * 29f / 19f * screen.x / screen.y)) + hud.scannerPosition, screen / 2f);
+                Vector3[] vertices = hud.mesh.vertices;
+                Func<int, Vector2> dot = i => (Vector2)(vertices[hud.scannerDotHandles[i] * 4] + vertices[hud.scannerDotHandles[i] * 4 + 2]) / 2f;
+                // The two joystick dots, the home side's eleven, the away side's, then the ball.
+                var players = Game.Captain.home.team.Concat(Game.Captain.away.team).ToArray();
+                for (int i = 0; i < players.Length; i++)
+                    Assert.True((dot(2 + i) - onScanner(players[i].pos)).magnitude < 0.01f, "player " + i + " at " + dot(2 + i) + ", on the scanner " + onScanner(players[i].pos));
+                Assert.True((dot(24) - onScanner(Game.Ball._.pos)).magnitude < 0.01f);
+            }
+        }
+
+        [Fact]
         public void AGoalGivesTheKickOffToTheSideThatConceded()
         {
             using (var host = new Host())

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// One pad of the platform as an IController; a missing platform reads as an idle pad. Pad 0 also
-/// takes the stick and action button that a development tool sends (Bridge.Development).
+/// takes the stick and button that a development tool sends (Bridge.Development), the button as A.
 /// </summary>
 public class InputController : IController {
 	readonly InputPlatform platform;
@@ -15,7 +15,7 @@ public class InputController : IController {
 
 	public bool GetButton(InputActions index) {
 		return platform != null && platform.GetButton(controller, index)
-			|| controller == 0 && index == InputActions.shoot && Bridge.Development.button;
+			|| controller == 0 && (index == InputActions.shoot || index == InputActions.UISubmit) && Bridge.Development.button;
 	}
 
 	public Vector3 GetStick(InputActions index) {

@@ -48,6 +48,24 @@ namespace Game.Tests
             }
         }
 
+        /// The tool's button is pad 0's A in the menus too: held on the Disclaimer, it opens the
+        /// main menu.
+        [Fact]
+        public void ADevelopmentToolsButtonConfirmsTheDisclaimer()
+        {
+            using (var host = new Host())
+            {
+                host.Boot();
+                host.Run(10);
+                Assert.Equal(ScreenID.Disclaimer, MenuScreenManager._.current.screenID);
+                Bridge.Development.button = true;
+                host.Run(3);
+                Bridge.Development.button = false;
+                host.Run(5);
+                Assert.Equal(ScreenID.Main, MenuScreenManager._.current.screenID);
+            }
+        }
+
         [Fact]
         public void TheNWPProtocolWritesEachTypeItHandlesAndTheyReadBack()
         {

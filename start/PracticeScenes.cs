@@ -68,11 +68,11 @@ namespace Start
             // practice pitch, so not debug-only.
             Pad(pads, OnPitchOptions.PracticeMode.DebugCompleteTutorials, 14f, -24f, "PadCompleteTutorials");
             // Score and clock cheats: debug-only, so hidden at start and never run
-            // (OnPitchOptions.Start).
-            Pad(pads, OnPitchOptions.PracticeMode.DebugEndHalf, -30f, -12f, "PadDebugEndHalf", debugOnly: true);
-            Pad(pads, OnPitchOptions.PracticeMode.DebugEndMatch, -30f, -20f, "PadDebugEndMatch", debugOnly: true);
-            Pad(pads, OnPitchOptions.PracticeMode.DebugHomeGoal, 30f, -12f, "PadDebugHomeGoal", debugOnly: true);
-            Pad(pads, OnPitchOptions.PracticeMode.DebugAwayGoal, 30f, -20f, "PadDebugAwayGoal", debugOnly: true);
+            // (OnPitchOptions.Start), unless --debug-pads places them as ordinary pads.
+            Pad(pads, OnPitchOptions.PracticeMode.DebugEndHalf, -30f, -12f, "PadDebugEndHalf", debugOnly: !debugPads);
+            Pad(pads, OnPitchOptions.PracticeMode.DebugEndMatch, -30f, -20f, "PadDebugEndMatch", debugOnly: !debugPads);
+            Pad(pads, OnPitchOptions.PracticeMode.DebugHomeGoal, 30f, -12f, "PadDebugHomeGoal", debugOnly: !debugPads);
+            Pad(pads, OnPitchOptions.PracticeMode.DebugAwayGoal, 30f, -20f, "PadDebugAwayGoal", debugOnly: !debugPads);
 
             AddTacticEditor(global);
         }

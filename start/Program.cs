@@ -31,9 +31,10 @@ namespace Start
                     case "--set": Scenes.settings.Add(args[++i]); break;
                     case "--scene": Scenes.first = args[++i]; break;
                     case "--tactic-editor": Scenes.tacticEditor = true; break;
+                    case "--debug-pads": Scenes.debugPads = true; break;
                     case "--add": Scenes.tools.Add(args[++i]); break;
                     default:
-                        Console.Error.WriteLine("usage: Start [--frames N] [--input FILE] [--show] [--realtime] [--set KEY=VALUE]... [--scene NAME] [--tactic-editor] [--add COMPONENT]... | --write-config FILE | --write-animdb FILE");
+                        Console.Error.WriteLine("usage: Start [--frames N] [--input FILE] [--show] [--realtime] [--set KEY=VALUE]... [--scene NAME] [--tactic-editor] [--debug-pads] [--add COMPONENT]... | --write-config FILE | --write-animdb FILE");
                         return 2;
                 }
             }

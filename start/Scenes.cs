@@ -58,6 +58,8 @@ namespace Start
         public static readonly List<string> settings = new List<string>();
         /// The match scene's Global has its tacticEditor flag on (--tactic-editor).
         public static bool tacticEditor;
+        /// The practice pitch's debug pads are ordinary pads, not debug-only (--debug-pads).
+        public static bool debugPads;
         /// Components of the game, by class name, that the first scene places on objects of their
         /// own, kept across scenes (--add): the development tools, which start themselves.
         public static readonly List<string> tools = new List<string>();

@@ -45,6 +45,7 @@ namespace Game.Tests
             Factotum.RegisterForUpdate(KeepAlive);
             VirtualPad.SetPads(Start.Scenes.DefaultPad);
             Start.Scenes.tacticEditor = false;
+            Start.Scenes.debugPads = false;
             Start.Scenes.tools.Clear();
             Start.Scenes.settings.Clear();
             Bridge.Development.stick = Vector2.zero;

@@ -97,6 +97,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithDebugPadsTheHomeGoalPadScoresAHomeGoal()
+        {
+            using (var host = new Host())
+            {
+                Start.Scenes.debugPads = true;
+                host.StartFromTheMenus(() => MatchStarter.StartPractice(false));
+                // The human takes the ball onto the home-goal pad and holds it there a second.
+                UnityEngine.Vector3 pad = new UnityEngine.Vector3(30f, 0f, -12f);
+                Assert.True(host.RunUntil(() =>
+                {
+                    Host.TakeBallTo(pad);
+                    return host.log.Exists(l => l.StartsWith("HUD goal "));
+                }, 900));
+                Assert.Equal(1, Referee._.scoreHome);
+                Assert.Contains(host.log, l => l.StartsWith("HUD goal home, ") && l.EndsWith("home 1 - 0 away"));
+            }
+        }
+
+        [Fact]
         public void SavedProgressLoadsBackTheSame()
         {
             using (new Host())

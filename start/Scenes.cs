@@ -354,7 +354,8 @@ namespace Start
             hud.tacticHome = Child(hud.hud, "TacticHome", typeof(Text)).GetComponent<Text>();
             hud.tacticAway = Child(hud.hud, "TacticAway", typeof(Text)).GetComponent<Text>();
             Child(canvas, "RecordIcon").AddComponent<RecordIcon>().icon = Child(canvas, "ReplayMark");
-            var screen = Child(canvas, "EndTimeScreen", typeof(CanvasGroup));
+            // A canvas of its own, which its Hide turns off, leaving the HUD's.
+            var screen = Child(canvas, "EndTimeScreen", typeof(Canvas), typeof(CanvasGroup));
             var endTime = screen.AddComponent<EndTimeScreen>();
             foreach (string button in new[] { "Skip", "Quit" })
             {

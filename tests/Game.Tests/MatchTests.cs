@@ -251,6 +251,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheHalfTimeScreenGoesWhenItMovesOnSoTheSecondHalfTakesA()
+        {
+            using (var host = new Host())
+            {
+                Assert.True(host.StartOnePlayerMatch());
+                Assert.True(host.RunUntil(() => !Game.Clock.paused && Game.Clock.time < 170f, 1200));
+                Game.Clock.ForceTime(0);
+                Assert.True(host.RunUntil(() => host.log.Exists(l => l.StartsWith("HUD halfTime")), 1200));
+                Assert.True(EndTimeScreen._.gameObject.activeInHierarchy);
+                // Its countdown runs out; the screen goes, so it takes no more presses of A.
+                Assert.True(host.RunUntil(() => host.log.Exists(l => l.StartsWith("HUD kick-off, period 2")), 4000));
+                Assert.False(EndTimeScreen._.gameObject.activeInHierarchy);
+                Assert.True(Game.GameHUD._.hud.activeInHierarchy);
+            }
+        }
+
+        [Fact]
         public void APlayerInAHeaderHandedTheJoystickTakesItWithoutRecursing()
         {
             using (var host = new Host())

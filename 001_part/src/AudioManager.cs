@@ -374,6 +374,7 @@ public class AudioManager : MonoBehaviour {
 			return;
 		}
 		
+		if (fadeoutVolume > 0f && fadeoutChannel != musicChannel) { Get2D(fadeoutChannel).Stop(); }
 		fadeoutChannel = musicChannel;
 		AudioSource src = Get2D(fadeoutChannel);
 		if (src.isPlaying)
@@ -387,6 +388,7 @@ public class AudioManager : MonoBehaviour {
 	
 	public void StopMusic()
 	{
+		if (fadeoutVolume > 0f && fadeoutChannel != musicChannel) { Get2D(fadeoutChannel).Stop(); }
 		fadeoutChannel = musicChannel;
 		AudioSource src = Get2D(fadeoutChannel);
 		if (src.isPlaying)

@@ -32,7 +32,7 @@ public class CircularListItemTest : MonoBehaviour
 		maxWorldPos = Camera.main.ScreenToWorldPoint(new Vector2(Camera.main.pixelWidth, Camera.main.pixelHeight));
 		unitWorldPosY = maxWorldPos.y / controler.divideFactor;
 
-		// With 5 items and unit u, items wrap below -3u and above 3u, and a wrap moves them by 5u.
+		// With 5 items and unit u, items wrap once past -2.5u or 2.5u, and a wrap moves them by 5u.
 		lowerBoundWorldPosY = unitWorldPosY * (-1 * (itemsCount / 2) - 1);
 		upperBoundWorldPosY = unitWorldPosY * ((itemsCount / 2) + 1);
 		rangeBoundWorldPosY = unitWorldPosY * itemsCount;
@@ -135,6 +135,8 @@ public class CircularListItemTest : MonoBehaviour
 
 	public void SetSlidingDistance(float distance)
 	{
+		if (keepSliding)
+			distance += slidingWorldPosLeft.y;
 		keepSliding = true;
 		slidingFrames = controler.slidingFrames;
 		slidingWorldPosLeft = new Vector3(0, distance, 0);
@@ -157,7 +159,7 @@ public class CircularListItemTest : MonoBehaviour
 	private void CheckBoundary()
 	{
 		float remainder = 0;
-		if (transform.position.y < lowerBoundWorldPosY)
+		if (transform.position.y < lowerBoundWorldPosY + unitWorldPosY / 2)
 		{
 			// Overshoot past a bound is kept as a remainder so the item lands the same distance
 			// beyond the opposite side.
@@ -165,7 +167,7 @@ public class CircularListItemTest : MonoBehaviour
 			transform.position = new Vector3(transform.position.x, upperBoundWorldPosY - unitWorldPosY - remainder, transform.position.z);
 			UpdateToPreviousContent();
 		}
-		else if (transform.position.y > upperBoundWorldPosY)
+		else if (transform.position.y > upperBoundWorldPosY - unitWorldPosY / 2)
 		{
 			remainder = (transform.position.y - upperBoundWorldPosY) % rangeBoundWorldPosY;
 			transform.position = new Vector3(transform.position.x, lowerBoundWorldPosY + unitWorldPosY + remainder, transform.position.z);

@@ -141,7 +141,7 @@ public static class ExtensionMethods {
   /// by its length; y is kept.
   /// </summary>
   public static Vector3 RotateXZ(this Vector3 A, Vector3 B) {
-    Vector3 vTemp = new Vector3(-B.z, 0, B.x);
+    Vector3 vTemp = new Vector3(B.z, 0, -B.x);
 
     Vector3 vResult = new Vector3(A.x * vTemp.x + A.z * vTemp.z,
                                   A.y,
@@ -176,7 +176,7 @@ public static class ExtensionMethods {
   }
 
   public static double Round(this double v, double p) {
-    return (float)Math.Round(v * p) / p;
+    return Math.Round(v * p) / p;
   }
 
   public static float Ceil(this float v) {

@@ -137,6 +137,10 @@ public class FastHud : MonoBehaviour {
 		for (int i = 0; i < scannerDotHandles.Length; i++) scannerDotHandles[i] = ReserveImage(SCANNER_SLOT_DOTS);
 		
 		recordIcon  = ReserveImage(RECORD_ICON_SLOT);
+		
+		for (int i = 0; i < SUBMESHES_COUNT; i++) {
+			mesh.SetTriangles(triangles[i], i);
+		}
 	}
 
 	private void MakeMeshFramework () {

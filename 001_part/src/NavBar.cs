@@ -96,20 +96,23 @@ public class NavBar : MonoBehaviour {
 	// Hide/show
 	public void Hide(float duration = 0.2f, float delay = 0f) {
 		if(hidden) { return; }
-		MoveToPos(m_hiddenPos, duration, delay, () => { hidden = true; });
+		hidden = true;
+		MoveToPos(m_hiddenPos, duration, delay, null);
 		// Buttons lock immediately, not when the slide ends, so no shortcut fires mid-animation.
 		locked = true;
 	}
 	
 	public void Show(float duration = 0.2f, float delay = 0f) {
 		if(!hidden) { return; }
-		// hidden only becomes false after the slide finishes, so a second Show during the tween
-		// still passes the guard.
-		MoveToPos(m_shownPos, duration, delay, () => { hidden = false; });
+		// hidden becomes false as soon as the slide starts, so a second Show during the tween
+		// returns early.
+		hidden = false;
+		MoveToPos(m_shownPos, duration, delay, null);
 		locked = false;
 	}
 	
 	void MoveToPos(Vector3 pos, float duration, float delay, System.Action onComplete) {
+		LeanTween.cancel(gameObject);
 		var move = LeanTween.moveLocal(gameObject, pos, duration);
 		move.setEase(LeanTweenType.easeInOutQuad);
 		move.setDelay(delay);

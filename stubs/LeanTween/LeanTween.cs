@@ -1,9 +1,10 @@
-// Stand-in for the LeanTween tweening library: LeanTween.alphaCanvas, moveLocal and delayedCall, with
+// Stand-in for the LeanTween tweening library: LeanTween.alphaCanvas, moveLocal, delayedCall and cancel, with
 // the LTDescr settings the project uses (setDelay, setEase, setOnStart, setOnComplete) and the
 // LeanTweenType eases it names. Tweens really run: a hidden object kept across scenes steps them
 // once a frame by Time.deltaTime, from the frame after they are made. A tween starts when its delay
 // is over: it reads its start value then and calls onStart; it sets its value each frame and calls
-// onComplete when its time is up. A tween whose object was destroyed stops without its callbacks.
+// onComplete when its time is up. A tween whose object was destroyed or cancelled stops without its
+// callbacks.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -33,6 +34,7 @@ public class LTDescr
     internal Action begin;
     /// Sets the value for an eased ratio in 0..1.
     internal Action<float> apply;
+    internal bool cancelled;
 
     public LTDescr setDelay(float delay)
     {
@@ -61,7 +63,7 @@ public class LTDescr
     /// Advances by dt seconds; true once the tween is over (done or its object gone).
     internal bool Step(float dt)
     {
-        if (!ReferenceEquals(target, null) && target == null) return true;
+        if (cancelled || (!ReferenceEquals(target, null) && target == null)) return true;
         if (!started)
         {
             delay -= dt;
@@ -124,6 +126,14 @@ public static class LeanTween
     {
         var d = new LTDescr { time = delayTime, onComplete = callback };
         return Add(d);
+    }
+
+    /// Stops the object's tweens where they are, without their callbacks.
+    public static void cancel(GameObject gameObject)
+    {
+        if (updater == null) return;
+        foreach (LTDescr d in updater.tweens)
+            if (ReferenceEquals(d.target, gameObject)) d.cancelled = true;
     }
 
     static LeanTweenUpdater updater;

@@ -96,10 +96,10 @@ public class PitchControler : MonoBehaviour
 				Vector2 posOnPitch = Vector2.zero;
 				posOnPitch.x = columnPercentage * field.rect.width;
 
-				// Line i sits at (i+1) quarters of the height, flipped when playing upwards; a
+				// Line i sits at (i+1) quarters of the height, flipped when playing downwards; a
 				// name with four lines reaches the far edge.
 				float lineHeightPercentage = (i + 1) * 0.25f;
-				posOnPitch.y = (playUpwards ? 1f - lineHeightPercentage : lineHeightPercentage) * field.rect.height;
+				posOnPitch.y = (playUpwards ? lineHeightPercentage : 1f - lineHeightPercentage) * field.rect.height;
 
 				m_currentTactic[index].fieldPosition = posOnPitch;
 				index++;

@@ -90,11 +90,10 @@ public static class Platform {
 
     public static Vector3 RandomPositionInsideCircle(Vector3 center, float radius) {
         float randomAngle = rand(0, 2 * Mathf.PI);
-        // Uses center.y in the offset, so the radius is measured in the XZ plane only when
-        // center.y is 0.
-        var direction = new Vector3(Mathf.Cos(randomAngle), center.y, Mathf.Sin(randomAngle));
+        // The offset lies in the XZ plane, so the radius is measured in that plane.
+        var direction = new Vector3(Mathf.Cos(randomAngle), 0f, Mathf.Sin(randomAngle));
 
-        return center + (direction - center).normalized * rand(0, radius);
+        return center + direction * rand(0, radius);
     }
 
     /// <summary>

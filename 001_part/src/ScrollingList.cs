@@ -78,7 +78,11 @@ public class ScrollingList<T, U> : MonoBehaviour, IScrollableList where T : Scro
 		selectedItem.selected = true;
 		// While inactive only the index is stored; OnEnable applies it later with force.
 		if (isActiveAndEnabled)
+		{
+			// After Fill the first view shows the first entry, so steps are counted from there.
+			m_selectedIndex = 0;
 			OnSelectionChanged(selected, true);
+		}
 		else
 			m_selectedIndex = selected;
 	}
@@ -174,6 +178,7 @@ public class ScrollingList<T, U> : MonoBehaviour, IScrollableList where T : Scro
 		{
 			T child = m_items[i];
 			child.Set(data[i]);
+			child.SetVisibility(true);
 			child.selected = false;
 		}
 		// Views beyond the data are hidden through alpha only; they keep their place in the
@@ -192,7 +197,7 @@ public class ScrollingList<T, U> : MonoBehaviour, IScrollableList where T : Scro
 	{
 		// With one view or no data there is nothing to move, so every selection request is
 		// ignored.
-		if (m_items.Count <= 1 || m_data == null)
+		if (m_items.Count <= 1 || m_data == null || m_data.Length == 0)
 			return;
 
 		// Delta is taken before wrapping, so in loop mode a step from the last to the first entry

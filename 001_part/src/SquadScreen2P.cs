@@ -107,13 +107,14 @@ public class SquadScreen2P : MenuScreen2P
     }
     private void OpenNextScreen()
     {
-        // readyCount is never reset in this class, so a countdown that completes after an earlier
-        // one also starts the match.
+        // readyCount goes back to zero once the match starts, so a later countdown again waits for
+        // both callbacks.
         readyCount++;
 
         // Waits for both buttons' callbacks, so the match starts once rather than once per player.
         if (readyCount >= 2)
         {
+            readyCount = 0;
             MatchStarter.StartLocalPvP(false);
         }
     }

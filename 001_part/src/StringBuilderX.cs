@@ -4,8 +4,8 @@ using System.Text;
 
 public class StringBuilderX {
     /// <summary>
-    /// Shared by all instances and reallocated by each constructor, so the newest instance sets its
-    /// size.
+    /// Shared by all instances and grown by a constructor when it asks for a larger capacity, so it
+    /// never shrinks.
     /// </summary>
     public static char[] staticCharArray = new char[1024];
 
@@ -16,12 +16,16 @@ public class StringBuilderX {
     public StringBuilder builder;
 
     public StringBuilderX(int capacity) {
-        // Prefilled so the builders start with capacity characters already in them.
+        // Prefilled to reserve capacity characters, then emptied so they start with no content.
         builder1 = new StringBuilder(new string('X', capacity));
         builder2 = new StringBuilder(new string('X', capacity));
+        builder1.Length = 0;
+        builder2.Length = 0;
         stringOut = new string(' ', capacity);
 
-        staticCharArray = new char[capacity];
+        if (capacity > staticCharArray.Length) {
+            staticCharArray = new char[capacity];
+        }
 
         builder = builder1;
     }

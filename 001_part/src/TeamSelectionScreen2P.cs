@@ -56,6 +56,7 @@ public class TeamSelectionScreen2P : MenuScreen2P
         if (NavBar._ != null)
         {
             NavBar._.primaryActionButton.Set(string.Empty, null);
+            NavBar._.secondaryActionButton.Set("Swap Teams", SwapTeams);
         }
 
         base.OnSwitchIn(from, transition);

@@ -56,8 +56,8 @@ public static class UnityUIUtils {
 		}
 
 		// Continue fitting text in the box by scaling down the font size
-		while(textSize > containerSize && containerSize>0) {
-			// Nothing stops the size at a floor; with a step of 5 starting at 30, sizes go 25, 20,
+		while(textSize > containerSize && containerSize>0 && target.fontSize > fontSizeStep) {
+			// The size never drops to zero or below; with a step of 5 starting at 30, sizes go 25, 20,
 			// 15 until the text fits.
 			target.fontSize -= fontSizeStep;
 			textSize = GetPreferredSizeOnDimension(target.rectTransform);

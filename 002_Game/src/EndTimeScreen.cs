@@ -144,7 +144,10 @@ public class EndTimeScreen : MonoBehaviour
 
     void OnDestroy()
     {
-        _ = null;
+        if (_ == this)
+        {
+            _ = null;
+        }
     }
 
     /// <summary>

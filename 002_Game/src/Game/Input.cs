@@ -444,7 +444,7 @@ namespace Game
 			// Angular velocity is left at 0 when either sample is near the centre, where the
 			// direction is just noise.
 			if (stick[index].dir_.magnitude > 0.1f && stick[index].dir.magnitude > 0.1f)
-				stick[index].angularVelocity = Vector3.Angle(stick[index].dir_,stick[index].dir)*Mathf.Rad2Deg;
+				stick[index].angularVelocity = Vector3.Angle(stick[index].dir_,stick[index].dir);
 			else
 				stick[index].angularVelocity = 0;
 			stick[index].history.Enqueue(stick[index].dir);

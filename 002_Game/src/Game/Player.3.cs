@@ -770,7 +770,7 @@ namespace Game
 				float y = throwVelocity*(1.0f - v);
 
 				if (y >= 0) {
-					Ball._.SetVelocity(DeflectBall(p, y));
+					Ball._.SetVelocity(DeflectBall(diff, y));
 					Ball._.SetAngularVelocity (Platform.Random (-1f, 1f, -1f, 1f, -1f, 1f) * 50f);
 					Referee._.SetLastTouch(this, false, false);
 				}   

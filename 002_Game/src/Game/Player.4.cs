@@ -630,7 +630,7 @@ namespace Game
 					Vector3 bp = Ball._.pos;
 					if (bp.y < 1.0f && Master._.currentPossessor != this) {
 						if (Master._.currentPossessor != null && Vector3.Dot (Master._.currentPossessor.facing,
-							    Master._.currentPossessor.pos - pos) < 0f || Platform.rand () < 0.1f) {
+							    Master._.currentPossessor.pos - pos) > 0f || Platform.rand () < 0.1f) {
 							// ^ attack from behind always, or 10% of the time when in-front
 							yield return _Steal_ (false);
 						}

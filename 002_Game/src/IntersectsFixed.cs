@@ -123,7 +123,7 @@ public class IntersectsFixed
 	{
 		// Unlike Intersects.LineLineIntersect, the result is scaled along B-A, so B is a point
 		// here rather than a direction.
-		var n = (D.x*A.z + D.x*C.z + A.x*D.z - C.x*D.z)/(D.x*B.z - B.x*D.z);
+		var n = (-D.x*A.z + D.x*C.z + A.x*D.z - C.x*D.z)/(D.x*B.z - B.x*D.z);
 		return A+(B-A)*n;
 	}
 

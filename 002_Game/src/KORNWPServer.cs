@@ -61,7 +61,7 @@ public class KORNWPServer : ProcBehaviour {
 		{
 			// Only IOException is treated as a dropped link; it exits the proc so _Base_ can
 			// listen again. Anything else is rethrown.
-			if(e.GetType()==typeof(System.IO.IOException))
+			if(e is System.IO.IOException)
 			{
 				Debug.Log("Disconnection or network error");
 				SendMessage(procThread, new Exit());

@@ -87,9 +87,9 @@ public class OnPitchOptions : ProcBehaviour
 		// On exit the label and the mark's scale are put back, even when the ball leaves early.
 		OnExit( delegate
 		{
-			if( debugOnly || textMesh.doNotLocalize )
+			if( textMesh != null && ( debugOnly || textMesh.doNotLocalize ) )
 				textMesh.text = originalText;
-			else
+			else if( textMesh != null )
 				textMesh.key = originalKey;
 			mark.transform.localScale = scale;
 			return true;
@@ -143,7 +143,7 @@ public class OnPitchOptions : ProcBehaviour
 				}
 
 				// The remaining time is shown with two decimals, for example 0.37.
-				textMesh.text = ( activateTime - ( Platform.gameTime - start ) ).ToString( "F2" );
+				if( textMesh != null ) textMesh.text = ( activateTime - ( Platform.gameTime - start ) ).ToString( "F2" );
 				yield return null;
 			}
 		}

@@ -67,6 +67,13 @@ public static class RecorderManager
 			total += rec.GetRecordedDataLength();
 			
 		}
+        using (var configStream = new MemoryStream())
+        {
+            var configWriter = new BinaryWriter(configStream);
+            Configuration.Manager.Serialise(configWriter, null, true);
+            configWriter.Flush();
+            total += (int)configStream.Length;
+        }
         total += GetTelemetryDataLength();
         total += (int)UAnimData.mDB.SerializeDataLength();
 
@@ -203,12 +210,7 @@ public static class RecorderManager
         for (int i = 0; i < telemetrySources.Count; i++)
         {
             var tel = telemetrySources[i];
-            try
-            {
-                tel.Load(br);
-            }
-            catch {
-            }
+            tel.Load(br);
         }
     }
 

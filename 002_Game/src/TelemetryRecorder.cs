@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Text;
 
 
 //A demo, editable, replayable, testable, verifiable game
@@ -48,7 +49,7 @@ public partial class TelemetryRecorder
             {
                 // Rewinds so the writer starts at the beginning of the shared buffer.
                 mstream.Seek(0, SeekOrigin.Begin);
-                bw = new BinaryWriter(mstream);
+                bw = new BinaryWriter(mstream, new UTF8Encoding(), true);
             }
         }
 
@@ -79,7 +80,7 @@ public partial class TelemetryRecorder
             if (br == null)
             {
                 mstream.Seek(0, SeekOrigin.Begin);
-                br = new BinaryReader(mstream);
+                br = new BinaryReader(mstream, new UTF8Encoding(), true);
             }
         }
 

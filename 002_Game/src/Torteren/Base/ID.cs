@@ -103,16 +103,30 @@ namespace Torteren.Base {
 			{
 				if(wraithHash[ix] == q._dotdot) ixl++;
 				ix++;
-				// Stops for paths of a single part so the index cannot run past the array.
-				if(wraithHash.Length<2)
+				// Stops at the end of the path so the index cannot run past the array.
+				if(ix>=wraithHash.Length)
 					break;
 			}
 			if(ix == 0) return target;
-			var wr = ID.GetHashParts(from);
+			var wr = GetFullParts(from);
 			List<Hash> t = wr.Take(wr.Length-ixl).ToList();
 			t.AddRange(wraithHash.Skip(ix));
 				
 			return ID.Hash(t);
+		}
+
+		private static Hash[] GetFullParts(Hash hash)
+		{
+			var full = GetPathOrNull(hash);
+			if(full != null) return full;
+			var parts = new List<Hash>();
+			while(pathmap.ContainsKey(hash))
+			{
+				parts.Insert(0, pathmap[hash][1]);
+				hash = pathmap[hash][0];
+			}
+			parts.Insert(0, hash);
+			return parts.ToArray();
 		}
 
 
@@ -175,14 +189,14 @@ namespace Torteren.Base {
 		public static Hash Hash(ID[] a)
 		{
 			Hash c = a[0].hash;
-			System.String s = a[0].ToString();
+			System.String s = a[0].sval;
 			for(int i=1; i<a.Length; i++)
 			{
 				Hash h = ID.CombineHashCodes(c, a[i].hash);
 				// Add, unlike the indexer in the other overloads, throws if this pair was already
 				// recorded.
 				pathmap.Add(h, new Hash[] {c, a[i].hash});
-				s+="_"+a[i].ToString();
+				s+="_"+a[i].sval;
 				NewName(h, s.ToString());
 				c = h;
 			}

@@ -121,7 +121,7 @@ public static class Sender
 
 		var ipAddress = Dns.GetHostAddresses(host)[0];
 		var remoteEP = new IPEndPoint(ipAddress, port); 
-		connection.socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+		connection.socket = new Socket(ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 		// Nonblocking so connecting can yield across frames instead of stalling.
 		connection.socket.Blocking = false;
 		while(true)

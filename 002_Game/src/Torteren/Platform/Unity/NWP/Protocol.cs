@@ -111,8 +111,8 @@ namespace Torteren.Platform.Unity.NWP
         }
 
         /// <summary>
-        /// With USE_NWP undefined, calls to Start and Finish are removed at compile time, but Add
-        /// and Commit still run.
+        /// With USE_NWP undefined, calls to Start, Add and Finish are removed at compile time, but
+        /// Commit still runs.
         /// </summary>
         [Conditional("USE_NWP")]
         public static void Start(Torteren.Base.Hash key)
@@ -124,6 +124,7 @@ namespace Torteren.Platform.Unity.NWP
             group = key;
         }
 
+        [Conditional("USE_NWP")]
         public static void Add(int comid, params object[] args)
         {
             // Each command is an int id followed by its arguments in order, with no per-argument

@@ -584,8 +584,8 @@ public class UAnimData : MonoBehaviour
 						searchBand = true;
 					}
 				} else {
-					// Unlike other comparisons this one leaves out s.t0.
-					if(i1Time + elapsed >= s.ballTimeB) {
+					// Like the other comparisons this one includes s.t0.
+					if(i1Time + elapsed >= s.ballTimeB + s.t0) {
 						u = s.ballTimeB;
 						v = s.ballTimeA;
 						searchBand = true;

@@ -218,7 +218,7 @@ public class UBall : MonoBehaviour, BallPlatform, IRecordable
         }
        
         //Update Rendering Position:	
-        if (!gameBall.IsBallHeld() && !UGameRecorder._.replaying)
+        if (!gameBall.IsBallHeld() && (UGameRecorder._ == null || !UGameRecorder._.replaying))
         {
             float timeRemainder = Frame.frameTimeRemainder;
 

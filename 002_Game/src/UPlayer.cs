@@ -202,7 +202,7 @@ public class UPlayer : MonoBehaviour, PlayerPlatform, IRecordable
 		if(Game.Frame.skipUpdate) return;
 		
 		// During a replay the recorded velocity drives the animator in place of live game state.
-		if(UGameRecorder._.replaying)
+		if(UGameRecorder._ != null && UGameRecorder._.replaying)
 			ReplayUpdate();
 		else NormalUpdate();		
 	}

@@ -286,6 +286,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AKeepersPanicDiveGoesForTheBallAtRestOrRollingAlongHisLine()
+        {
+            using (var host = new Host())
+            {
+                ToOpenPlay(host);
+                Game.Player keeper = Game.Captain.away.keeper;
+                // Neither path crosses the keeper's lateral line (x when he faces along z).
+                foreach (Vector3 vel in new[] { Vector3.zero, Vector3.right * 5f })
+                {
+                    keeper.facing = Vector3.forward;
+                    Game.Ball._.Stop(keeper.pos + new Vector3(0f, 0.11f, 2f));
+                    Game.Ball._.SetVelocity(vel);
+                    keeper.AddProc(keeper._KeeperPanicDive_());
+                    host.Run(3);
+                }
+            }
+        }
+
+        [Fact]
         public void AHumanPushedAtFullStickForThreeSecondsKeepsTheBallAtHisFeet()
         {
             using (var host = new Host())

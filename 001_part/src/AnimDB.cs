@@ -173,13 +173,13 @@ public class AnimDB
         long size = 0;
         using (MemoryStream output = new MemoryStream())
         {
-            using (BinaryWriter br = new BinaryWriter(output))
+            using (BinaryWriter writer = new BinaryWriter(output))
             {
-                this.Serialize(br);
-                br.Flush();
+                this.Serialize(writer);
+                writer.Flush();
                 output.Flush();
                 // Read before the using blocks dispose the stream.
-                size = br.BaseStream.Length;
+                size = writer.BaseStream.Length;
             }
         }
         return size;

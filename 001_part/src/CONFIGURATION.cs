@@ -631,9 +631,9 @@ public static class Configuration
         /// Dictionary.Add throws ArgumentException on a duplicate name, so calling RegisterOther
         /// twice without recreating configData fails on its first key.
         /// </summary>
-        public static void AddParameter(string name, object def, bool playbackOnly, Parameter.SetDelegate set, Parameter.GetDelegate get)
+        public static void AddParameter(string name, object def, bool playbackSetting, Parameter.SetDelegate set, Parameter.GetDelegate get)
         {
-            Parameter par = new Parameter(name, def, playbackOnly, set, get);
+            Parameter par = new Parameter(name, def, playbackSetting, set, get);
             configData.Add(name, par);
         }
 

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 public class Cup : ISavable
 {
     // constants
-    private const int VERSTION_TOKEN = 267592191;
+    private const int VERSION_TOKEN = 267592191;
     private const string CURRENT_VERSION = "1.0";
 
     //////////
@@ -383,7 +383,7 @@ public class Cup : ISavable
     public void Serialise(BinaryWriter bw)
     {
         // identifier and version
-        SaveSystem.WriteVersion(VERSTION_TOKEN, CURRENT_VERSION, bw);
+        SaveSystem.WriteVersion(VERSION_TOKEN, CURRENT_VERSION, bw);
 
         bw.Write((int)phase);
         
@@ -425,7 +425,7 @@ public class Cup : ISavable
             return new Cup();   // no data, create a new one
         
         // identifier and version
-        string saveVersion = SaveSystem.ReadVersion(VERSTION_TOKEN, br);
+        string saveVersion = SaveSystem.ReadVersion(VERSION_TOKEN, br);
         if (string.IsNullOrEmpty(saveVersion))
         {
             Debug.Log("Cup save has no save version.");
@@ -549,8 +549,8 @@ public class Cup : ISavable
 
     private CupSlot GetRunnerUp(CupGroupID groupID)
     {
-        var orderedStats = GetGroupSlotsSorted(groupID);
-        return m_slots[orderedStats[1]];
+        var ordered = GetGroupSlotsSorted(groupID);
+        return m_slots[ordered[1]];
     }
 
     /// <summary>
@@ -578,11 +578,11 @@ public class Cup : ISavable
     private CupSlotID GetBestUnselectedThird(List<CupSlotID> thirds)
     {
         var preRound = GetPhaseFixtures(CupPhase.RoundOf16);
-        List<TeamID> consideredTeams = new List<TeamID>();
+        List<TeamID> placedTeams = new List<TeamID>();
         foreach (var f in preRound)
         {
-            if (f.homeTeam != TeamID.Unknown)   consideredTeams.Add(f.homeTeam);
-            if (f.awayTeam != TeamID.Unknown)   consideredTeams.Add(f.awayTeam);
+            if (f.homeTeam != TeamID.Unknown)   placedTeams.Add(f.homeTeam);
+            if (f.awayTeam != TeamID.Unknown)   placedTeams.Add(f.awayTeam);
         }
 
         Dictionary<TeamID, CupSlotID> mapping = new Dictionary<TeamID, CupSlotID>();
@@ -590,7 +590,7 @@ public class Cup : ISavable
         for (int i = 0; i < thirds.Count; i++)
         {
             TeamID team = GetTeamBySlot(thirds[i]);
-            if (consideredTeams.Contains(team))     continue;
+            if (placedTeams.Contains(team))     continue;
             statsList.Add(GetTeamStats(team));
             mapping.Add(team, thirds[i]);
         }

@@ -150,10 +150,10 @@ public class EuroCupGroupsScreen : MenuScreen1P
 		// selection unchanged.
 		string[] inputs = state.Split('_');
 
-		int selectedItem;
-		if (inputs.Length >= 2 && int.TryParse(inputs[0], out selectedItem))
+		int savedMode;
+		if (inputs.Length >= 2 && int.TryParse(inputs[0], out savedMode))
 		{
-			controlMode = selectedItem != 0;
+			controlMode = savedMode != 0;
 
 			int tableIndex = -1;
 

@@ -76,7 +76,7 @@ public class FastHud : MonoBehaviour {
 	private int             scannerFieldLines   = -1;
 	// NB this is only for the Scanner Background
 	private float           scannerTargetAlpha  = -1f;
-	private float           scannerFadeElpased  = -1f;
+	private float           scannerFadeElapsed  = -1f;
 	
 	private float           recordIconAR        = 4f / 1.5f;
 	private int             recordIcon          = -1;
@@ -573,27 +573,27 @@ public class FastHud : MonoBehaviour {
 		if (onLeft || onRight) {
 			if (scannerTargetAlpha != scannerBGMaxAlpha) {
 				scannerTargetAlpha = scannerBGMaxAlpha;					//release alpha capture of scanner - we're on the sidelines
-				scannerFadeElpased = 0f;
+				scannerFadeElapsed = 0f;
 			}
 		}
 		else if (scannerTargetAlpha != scannerBGDefaultAlpha) {
 			scannerTargetAlpha = scannerBGDefaultAlpha;
-			scannerFadeElpased = 0f;
+			scannerFadeElapsed = 0f;
 		}
 		
 		// When the alpha is already within 0.01 of the target, the fade is cancelled and the
 		// target reset. The next frame sets the target again and restarts the fade, which is
 		// stopped here once more.
 		if (Mathf.Abs(scannerTargetAlpha - GetColour(SCANNER_SLOT_BG).a) < 0.01f) {
-			scannerFadeElpased = -1f;
+			scannerFadeElapsed = -1f;
 			scannerTargetAlpha = -1f;
 		}
 		
-		if (scannerFadeElpased < 0f) return;
+		if (scannerFadeElapsed < 0f) return;
 		
 		//http://en.wikipedia.org/wiki/Smoothstep	// simple polynomial spline interpolation
 		
-		float x         = scannerFadeElpased,
+		float x         = scannerFadeElapsed,
 		      p         = scannerFadeDuration,
 		      start     = scannerTargetAlpha != scannerBGDefaultAlpha ? scannerBGDefaultAlpha : scannerBGMaxAlpha,
 		      target    = scannerTargetAlpha - start;
@@ -609,10 +609,10 @@ public class FastHud : MonoBehaviour {
 		
 		// The fade advances by the fixed timestep per StepUpdate call, so its real duration
 		// depends on how often StepUpdate is called.
-		scannerFadeElpased += Platform.fixedDeltaTime;
+		scannerFadeElapsed += Platform.fixedDeltaTime;
 		
-		if (scannerFadeElpased >= scannerFadeDuration) {
-			scannerFadeElpased = -1f;
+		if (scannerFadeElapsed >= scannerFadeDuration) {
+			scannerFadeElapsed = -1f;
 			scannerTargetAlpha = -1f;
 		}
 		

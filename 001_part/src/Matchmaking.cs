@@ -169,16 +169,16 @@ public class Matchmaking : ProcBehaviour {
       return true;
     });
     On(typeof(Messages.Error), (m) => {
-      var request = (m as Messages.Error);
+      var errorMessage = m as Messages.Error;
 
       // Any request in progress is failed with the error code before the sub-procedure is torn
       // down, so its caller is not left waiting.
       if (processingRequest != null) {
-        FailRequest(processingRequest, request.error);
+        FailRequest(processingRequest, errorMessage.error);
       }
 
       TerminateSubProc();
-      AddProc(_Error_(request.error));
+      AddProc(_Error_(errorMessage.error));
 
 
       return true;
@@ -299,14 +299,14 @@ public class Matchmaking : ProcBehaviour {
       }
     });
     On(typeof(Messages.Error), (m) => {
-      var request = (m as Messages.Error);
+      var errorMessage = m as Messages.Error;
 
       if (processingRequest != null) {
-        FailRequest(processingRequest, request.error);
+        FailRequest(processingRequest, errorMessage.error);
       }
 
       TerminateSubProc();
-      AddProc(_Error_(request.error));
+      AddProc(_Error_(errorMessage.error));
 
 
       return true;

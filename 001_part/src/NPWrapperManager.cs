@@ -48,12 +48,12 @@ public class NPWrapperManager : MonoBehaviour
 
 		StackTrace stackTrace = new StackTrace();
 		StackFrame caller = stackTrace.GetFrame(1);
-		MethodBase callback = caller.GetMethod();
+		MethodBase callerMethod = caller.GetMethod();
 
-		CallbackPacket calllback = new CallbackPacket();
-		calllback.name = callback.Name;
+		CallbackPacket packet = new CallbackPacket();
+		packet.name = callerMethod.Name;
 
-		string output = JsonMapper.ToJson(calllback);
+		string output = JsonMapper.ToJson(packet);
 		callbackBinaryStream.Write(output);
 		callbackBinaryStream.Flush();
 	}
@@ -791,7 +791,7 @@ public class NPWrapperManager : MonoBehaviour
 								{
 									if (json.Call[0] + "." + json.Call[1] + "." + json.Call[2] == "NPWrapper.Main.Initialize")
 									{
-										//This is required so we don't break the runtime when a second client connects after NPWrapp hasn't been closed since the last one
+										//This is required so we don't break the runtime when a second client connects after NPWrapper hasn't been closed since the last one
 										if (NPInitialized)
 										{
 											OnNPInitialized(default(Messages.PluginMessage));

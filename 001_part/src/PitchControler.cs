@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class PitchControler : MonoBehaviour 
 {
-	private PitchPosition[] m_currentTactic;
+	private PitchPosition[] m_markers;
 	private Tactic m_layoutTactic;
 
 	public RectTransform field;
@@ -27,30 +27,30 @@ public class PitchControler : MonoBehaviour
 	/// <summary>
 	/// Indexes follow the order set in Init; an empty or uninitialised set gives null.
 	/// </summary>
-	public PitchPosition this[int key] { get { return m_currentTactic == null || m_currentTactic.Length <= 0 ? null : m_currentTactic[key]; } }
+	public PitchPosition this[int key] { get { return m_markers == null || m_markers.Length <= 0 ? null : m_markers[key]; } }
 
 	public void Init()
 	{
-		m_currentTactic = GetComponentsInChildren<PitchPosition>();
+		m_markers = GetComponentsInChildren<PitchPosition>();
 		// Sorted by screen position, then reversed, so index 0 is the highest marker and ties on y
 		// are broken by x descending.
-		System.Array.Sort(m_currentTactic, ComparePitchPositions);
-		System.Array.Reverse(m_currentTactic);
+		System.Array.Sort(m_markers, ComparePitchPositions);
+		System.Array.Reverse(m_markers);
 	}
 
 	public void Select(int posOnPitch)
 	{
-		m_currentTactic[posOnPitch].Highlight();
+		m_markers[posOnPitch].Highlight();
 	}
 
 	public void Deselect(int posOnPitch)
 	{
-		m_currentTactic[posOnPitch].Normal();
+		m_markers[posOnPitch].Normal();
 	}
 
 	public void UnselectAll()
 	{
-		foreach (PitchPosition posOnPitch in m_currentTactic)
+		foreach (PitchPosition posOnPitch in m_markers)
 			posOnPitch.Normal();
 	}
 
@@ -69,7 +69,7 @@ public class PitchControler : MonoBehaviour
 	/// </summary>
 	public void LoadTactic(Tactic tactic, bool home)
 	{
-		if (m_currentTactic == null)
+		if (m_markers == null)
 			Init();
 
 		playUpwards = home;
@@ -89,8 +89,8 @@ public class PitchControler : MonoBehaviour
 			int p = int.Parse(instructions[i]);
 
 			// A line of 3 puts markers at 1/4, 1/2 and 3/4 of the width.
-			float denominator = 1.0f / (p + 1);
-			float columnPercentage = denominator;
+			float columnStep = 1.0f / (p + 1);
+			float columnPercentage = columnStep;
 			while (columnPercentage < 1f)
 			{
 				Vector2 posOnPitch = Vector2.zero;
@@ -101,15 +101,15 @@ public class PitchControler : MonoBehaviour
 				float lineHeightPercentage = (i + 1) * 0.25f;
 				posOnPitch.y = (playUpwards ? lineHeightPercentage : 1f - lineHeightPercentage) * field.rect.height;
 
-				m_currentTactic[index].fieldPosition = posOnPitch;
+				m_markers[index].fieldPosition = posOnPitch;
 				index++;
 
-				columnPercentage += denominator;
+				columnPercentage += columnStep;
 			}
 		}
 
 		// the goalkeeper is placed last, close to the own goal line
-		PitchPosition goalKeeper = m_currentTactic[index];
+		PitchPosition goalKeeper = m_markers[index];
 
 		Vector2 keeperOnPitch = Vector2.zero;
 		keeperOnPitch.x = 0.5f * field.rect.width;
@@ -125,15 +125,15 @@ public class PitchControler : MonoBehaviour
 	/// </summary>
 	public void SetTeamColors(string teamMarker, string teamMarkerHiglighted)
 	{
-		if (m_currentTactic == null)
+		if (m_markers == null)
 			Init();
 
 		Sprite markerSmall = ResourcesLoader.LoadPitchMarker(teamMarker);
 		Sprite markerSmallHighlighted = ResourcesLoader.LoadPitchMarker(teamMarkerHiglighted);
 
-		for (int i = 0; i < m_currentTactic.Length; i++)
+		for (int i = 0; i < m_markers.Length; i++)
 		{
-			PitchPosition posOnPitch = m_currentTactic[i];
+			PitchPosition posOnPitch = m_markers[i];
 			if (posOnPitch != null)
 				posOnPitch.SetMarkers(markerSmall, markerSmallHighlighted);
 		}

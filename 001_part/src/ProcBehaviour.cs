@@ -15,7 +15,7 @@ public class ProcBehaviour : MonoBehaviour
     [NonSerialized]
     public ProcThread procThread;
 
-    private ProcThread p()
+    private ProcThread GetProcThread()
     {
 		if ( procThread == null ) {
 			procThread = new ProcThread();
@@ -24,28 +24,28 @@ public class ProcBehaviour : MonoBehaviour
         return procThread;
     }
 
-    public void                 AddProc( IEnumerable n )                                    { p().AddProc( n ); }
-    public void                 ProcExec()                                                  { p().ProcExec(); }
-    public string               CurrentStateName()                                          { return p().CurrentStateName(); }
+    public void                 AddProc( IEnumerable n )                                    { GetProcThread().AddProc( n ); }
+    public void                 ProcExec()                                                  { GetProcThread().ProcExec(); }
+    public string               CurrentStateName()                                          { return GetProcThread().CurrentStateName(); }
     public static      bool     Loop( int maxCount = 50 )                                   { return ProcThread.Loop( maxCount ); }
     /// <summary>
-    /// Goes through p(), so reading stateTime also creates the thread if it is missing.
+    /// Goes through GetProcThread(), so reading stateTime also creates the thread if it is missing.
     /// </summary>
-    public float                stateTime                                                   { get { return p().state.stateTime; } }
+    public float                stateTime                                                   { get { return GetProcThread().state.stateTime; } }
 
     /// <summary>
     /// Always sends with false as the third argument; use ProcThread directly for the other value.
     /// </summary>
-    public void                 SendMessage( ProcThread pt, ProcMessage message )           { p().SendMessage( pt, message, false ); }
-    public void                 OnInterruptableQuery( ProcThread.InterruptableQueryDelegate h ) { p().OnInterruptableQuery( h ); }
-    public void                 On( Type tm, ProcThread.HandlerDelegate h )                 { p().On( tm, h ); }
-    public void                 OnExit( ProcThread.ExitHandlerDelegate h )                  { p().OnExit( h ); }
-    public IEnumerable          _Pause_( float time )                                       { return p()._Pause_( time ); }
-    public IEnumerable          _PauseUT_( double time )                                    { return p()._PauseUT_( time ); }
-    public IEnumerable          _DoNothing_()                                               { return p()._DoNothing_(); }
-    public void                 TerminateMyself()                                           { p().TerminateMyself(); }
-    public void                 ReplaceMyself( IEnumerable n )                              { p().ReplaceMyself( n ); }
-    public void                 TerminateSubProc()                                          { p().TerminateSubProc( true ); }
-    public void                 ClearStackWithPrejudice()                                   { p().ClearStackWithPrejudice(); }
+    public void                 SendMessage( ProcThread pt, ProcMessage message )           { GetProcThread().SendMessage( pt, message, false ); }
+    public void                 OnInterruptableQuery( ProcThread.InterruptableQueryDelegate h ) { GetProcThread().OnInterruptableQuery( h ); }
+    public void                 On( Type tm, ProcThread.HandlerDelegate h )                 { GetProcThread().On( tm, h ); }
+    public void                 OnExit( ProcThread.ExitHandlerDelegate h )                  { GetProcThread().OnExit( h ); }
+    public IEnumerable          _Pause_( float time )                                       { return GetProcThread()._Pause_( time ); }
+    public IEnumerable          _PauseUT_( double time )                                    { return GetProcThread()._PauseUT_( time ); }
+    public IEnumerable          _DoNothing_()                                               { return GetProcThread()._DoNothing_(); }
+    public void                 TerminateMyself()                                           { GetProcThread().TerminateMyself(); }
+    public void                 ReplaceMyself( IEnumerable n )                              { GetProcThread().ReplaceMyself( n ); }
+    public void                 TerminateSubProc()                                          { GetProcThread().TerminateSubProc( true ); }
+    public void                 ClearStackWithPrejudice()                                   { GetProcThread().ClearStackWithPrejudice(); }
 	public static IEnumerable   initialised                                                 { get { return ProcThread.initialised; } }
 }

@@ -85,14 +85,14 @@ public class TeamSelectionScreenEuroCup : MenuScreen1P
     public void SelectAndGoBack(InputSource dummy)
     {
         CupSlotID currentSlot = Configuration.Manager.Data.changingSlotTeam;
-        TeamID team1 = CupManager._.cup.GetTeamBySlot(currentSlot);
+        TeamID previousTeam = CupManager._.cup.GetTeamBySlot(currentSlot);
 
         CupSlotID otherSlot;
         // If the chosen team already holds another slot, that slot gets this slot's previous team,
         // so no team is ever entered twice.
         if (CupManager._.cup.IsTeamEnlisted(team.selectedTeam, out otherSlot))
         {
-            CupManager._.cup.ChangeTeam(otherSlot, team1);
+            CupManager._.cup.ChangeTeam(otherSlot, previousTeam);
         }
 
         CupManager._.cup.ChangeTeam(currentSlot, team.selectedTeam);

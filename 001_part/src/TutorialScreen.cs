@@ -123,12 +123,12 @@ public class TutorialScreen : MenuScreen1P
         // The most relevant tutorial takes priority over the saved index.
         if (TutorialManager._ != null && !TutorialManager.loadingFailed)
         {
-            Tutorial relvant = TutorialManager._.GetMostRelevant();
-            TutorialItem relvantItem = FindItemForTutorial(relvant);
+            Tutorial relevant = TutorialManager._.GetMostRelevant();
+            TutorialItem relevantItem = FindItemForTutorial(relevant);
 
-            if (relvantItem != null)
+            if (relevantItem != null)
             {
-                firstSelected = relvantItem.cursorTarget;
+                firstSelected = relevantItem.cursorTarget;
             }
         }
 

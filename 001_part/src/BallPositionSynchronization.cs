@@ -168,7 +168,7 @@ public class BallPositionSynchronization: MonoBehaviour {
         _ = null;
     }
 
-    public void OnApllicationQuit() {
+    public void OnApplicationQuit() {
         _ = null;
     }
 }

@@ -25,10 +25,8 @@ public class DisclaimerScreen : MenuScreen1P
 
         if (platformText != null)
         {
-            string text = string.Empty;
             // The key is always the PC text, whatever the platform.
-            text = "SaveDisclaimerPC";
-            platformText.key = text;
+            platformText.key = "SaveDisclaimerPC";
         }
 
 		// init base class first

@@ -37,8 +37,7 @@ public static class ExtensionMethods {
 
   public static Vector3 Rot90(this Vector3 v) {
     // Rotates in the x/z plane and drops y, e.g. (1,0,0) becomes (0,0,-1).
-    Vector3 r = new Vector3(v.z, 0f, -v.x);
-    return r;
+    return new Vector3(v.z, 0f, -v.x);
   }
 
   public static Vector3 SetY(this Vector3 v, float y) {
@@ -154,8 +153,7 @@ public static class ExtensionMethods {
   /// p is steps per unit, e.g. p = 10 rounds 1.234 to 1.2.
   /// </summary>
   public static Vector3 Round(this Vector3 A, float p) {
-    Vector3 res = new Vector3(Mathf.RoundToInt(A.x * p) / p, Mathf.RoundToInt(A.y * p) / p, Mathf.RoundToInt(A.z * p) / p);
-    return res;
+    return new Vector3(Mathf.RoundToInt(A.x * p) / p, Mathf.RoundToInt(A.y * p) / p, Mathf.RoundToInt(A.z * p) / p);
   }
 
   /// <summary>

@@ -335,8 +335,7 @@ public class NPWrapper : MonoBehaviour
                         // The reply's deserialiser name picks a private static method, e.g.
                         // "SessionList" calls Deserialise_SessionList. A new result type needs a
                         // matching method here.
-                        object o = Type.GetType("NPWrapper").GetMethod("Deserialise_" + r.deserialiser, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { ret });
-                        return o;
+                        return Type.GetType("NPWrapper").GetMethod("Deserialise_" + r.deserialiser, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { ret });
                     }
                     catch
                     {
@@ -613,8 +612,7 @@ public class NPWrapper : MonoBehaviour
             /// </summary>
             public static ErrorCode GetSessionInviteSessionAttribute(string attributeName, out SessionAttributeInfo info)
             {
-                SessionAttributeInfo i = new SessionAttributeInfo();
-                info = i;
+                info = new SessionAttributeInfo();
 
                 Request r = new Request();
                 r.Call = new string[] { "NPWrapper", "Matching", "GetSessionInviteSessionAttribute" };
@@ -1148,8 +1146,7 @@ public class NPWrapper : MonoBehaviour
                 Request r = new Request();
                 r.Call = new string[] { "NPWrapper", "System", "GetLastOnLogWarningMessage_fake" };
                 string response = NPWrapper.SocketSend2(JsonMapper.ToJson(r));
-                PluginMessageCopy r2 = JsonMapper.ToObject<PluginMessageCopy>(response);
-                return r2;
+                return JsonMapper.ToObject<PluginMessageCopy>(response);
             }
             #endregion
 
@@ -2877,7 +2874,7 @@ public class NPWrapper : MonoBehaviour
             s.name = "LOCKED";
             // LOCKED = 1 with eEquals, used when searching or modifying. Sessions created by
             // SetSessionAttributes start with LOCKED = 0.
-            s.intValue = (byte)1;
+            s.intValue = 1;
             s.searchOperator = EnumSearchOperators.eEquals;
             return Matching.AddSessionAttribute(s);
         }
@@ -2885,7 +2882,7 @@ public class NPWrapper : MonoBehaviour
         {
             ModifySessionAttribute s = new ModifySessionAttribute();
             s.name = "LOCKED";
-            s.intValue = (byte)1;
+            s.intValue = 1;
             return Matching.AddModifySessionAttribute(s);
         }
         public static void SetSessionAttributes(bool sessionCreation = false, bool needPassword = false)

@@ -62,11 +62,11 @@ public static class Platform {
 
     public static int randInt(int max) {
         // Result is in 0 to max-1, since NextDouble never returns 1.
-        return (int)rand(max).FloorToInt();
+        return rand(max).FloorToInt();
     }
 
     public static int randInt(int min, int max) {
-        return min + (int)rand(max - min).FloorToInt();
+        return min + rand(max - min).FloorToInt();
     }
 
     public static bool coinToss() {

@@ -124,7 +124,7 @@ public class ScrollingList<T, U> : MonoBehaviour, IScrollableList where T : Scro
 	{
 		if (itemPrefab == null || scrollRect == null)
 			return null;
-		GameObject go = GameObject.Instantiate(itemPrefab.gameObject) as GameObject;
+		GameObject go = GameObject.Instantiate(itemPrefab.gameObject);
 		go.transform.SetParent(scrollRect.content, false);
 		return go.GetComponent<T>();
 	}

@@ -102,8 +102,7 @@ public class Tutorial {
             throw new System.NullReferenceException("Tutorial.LoadProgress : Stream is null or empty");
         }
 
-        int s = br.ReadInt32();
-        status = (Tutorial.Status)s;
+        status = (Tutorial.Status)br.ReadInt32();
         score = br.ReadInt32();
         locked = br.ReadBoolean();
     }

@@ -375,9 +375,7 @@ public class TutorialManager : ISavable {
             return (false);
         }
 
-        var existing = m_exercises.Find((t) => { return t.hasExercise && t.status >= Tutorial.Status.Completed; });
-
-        return (existing != null);
+        return m_exercises.Find((t) => { return t.hasExercise && t.status >= Tutorial.Status.Completed; }) != null;
     }
 
     /// <summary>

@@ -108,14 +108,9 @@ public class TutorialScreen : MenuScreen1P
 
     public override string SerialiseState()
     {
-        string state = string.Empty;
-
         // Stores the index of the selected item, or -1 when nothing is selected, which LoadState
         // rejects.
-        int index = m_items.IndexOf(selectedItem);
-        state += index.ToString();
-
-        return state;
+        return m_items.IndexOf(selectedItem).ToString();
     }
 
     public override void LoadState(string state)

@@ -29,7 +29,7 @@ public class LocalTurnBasedController : TurnBasedController, IController {
 
 			// Actions numbered 20 or more are skipped. A short holds only 16 bits, so any action
 			// numbered 15 to 19 would be lost by the cast below.
-			if ((int)input >= 20) {
+			if ((int)input >= (int)InputActions.DEFAULT) {
 				continue;
 			}
 

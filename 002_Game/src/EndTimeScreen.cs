@@ -166,11 +166,11 @@ public class EndTimeScreen : MonoBehaviour
             float elapsedTime = Platform.gameTime - m_timerStart;
             // CeilToInt keeps the label at 1 until the last fraction runs out. With 30 s and 29.2
             // s elapsed it shows 1; at 30.0 s it shows 0 and the screen moves on.
-            int runaingTime = Mathf.CeilToInt(timerDuration - elapsedTime);
+            int remainingSeconds = Mathf.CeilToInt(timerDuration - elapsedTime);
             // The label is only reformatted when the whole second changes.
-            if (runaingTime != m_remaining)
+            if (remainingSeconds != m_remaining)
             {
-                m_remaining = runaingTime;
+                m_remaining = remainingSeconds;
                 UpdateTimerLabel();
             }
             if (m_remaining <= 0)

@@ -311,11 +311,11 @@ public class GoalNet : ProcBehaviour, IRecordable
     public void RestoreState(FrameStateRecord state, float frameTime, float speed)
     {
         // A record of another type casts to null and throws on the next line.
-        var immobileState = (state as GoalNetFrameStateRecord);
-        this.enabled = immobileState.enabled;
-        if (immobileState.collided)
+        var netState = (state as GoalNetFrameStateRecord);
+        this.enabled = netState.enabled;
+        if (netState.collided)
         {
-            BallCollideAt(immobileState.collidePos, immobileState.collideVelocity);
+            BallCollideAt(netState.collidePos, netState.collideVelocity);
         }
     }
 
@@ -408,10 +408,10 @@ public class GoalNet : ProcBehaviour, IRecordable
             float actualLength = vector.magnitude;
 
             //Value we try to reach to stabilize the thing
-            float currentLength = actualLength - m_originalLength;
+            float stretch = actualLength - m_originalLength;
             // Hooke force: positive when stretched, and applied along the direction pulling mass1
             // toward mass2.
-            float force = currentLength * stiffness;
+            float force = stretch * stiffness;
 
             //We need to apply some damping and compute directional thing
             var velDiff = mass2.velocity - mass1.velocity;

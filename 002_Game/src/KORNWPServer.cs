@@ -228,7 +228,7 @@ public class KORNWPServer : ProcBehaviour {
 	}
 	public void OnRenderObject() {
 		int numSteps = 100;
-		float doRadius = 100f;
+		float radius = 100f;
 		
 		CreateLineMaterial();
 		lineMaterial.SetPass( 0 );
@@ -242,16 +242,16 @@ public class KORNWPServer : ProcBehaviour {
 		
 		// Sentinel meaning no previous angle yet; the first step emits no segment. With 100 steps
 		// the last segment ends at 99/100 of the turn, so the circle is not closed.
-		float prevX = -1000f;
+		float prevAngle = -1000f;
 		for(int i=0; i<numSteps; ++i){
 			float s = (float)i/(float)numSteps;
 			float a = s*3.1415927f*2;
-			if(prevX!=-1000f)
+			if(prevAngle!=-1000f)
 			{
-				GL.Vertex3(Mathf.Cos(prevX)*doRadius + arrowStart.x, Mathf.Sin(prevX)*doRadius + arrowStart.y, 0);
-				GL.Vertex3(Mathf.Cos(a)*doRadius + arrowStart.x, Mathf.Sin(a)*doRadius + arrowStart.y, 0);
+				GL.Vertex3(Mathf.Cos(prevAngle)*radius + arrowStart.x, Mathf.Sin(prevAngle)*radius + arrowStart.y, 0);
+				GL.Vertex3(Mathf.Cos(a)*radius + arrowStart.x, Mathf.Sin(a)*radius + arrowStart.y, 0);
 			}
-			prevX = a;
+			prevAngle = a;
 			
 		}
 		GL.Vertex(arrowStart);

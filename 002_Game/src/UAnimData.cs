@@ -536,8 +536,8 @@ public class UAnimData : MonoBehaviour
 					if(i1Time + elapsed >= s.ballTimeB + s.t0) {
 						// The player misses both ends. A falling gap at the start means it only
 						// gets worse, so take the start; otherwise bisect toward the largest gap.
-						float i1Gap = GapCalc(s, s.ballTimeA + Platform.fixedDeltaTime, ctime, contactPosWorld, elapsed) - GapCalc(s, s.ballTimeA, ctime, contactPosWorld, elapsed);
-						if(i1Gap < 0) {
+						float startGapSlope = GapCalc(s, s.ballTimeA + Platform.fixedDeltaTime, ctime, contactPosWorld, elapsed) - GapCalc(s, s.ballTimeA, ctime, contactPosWorld, elapsed);
+						if(startGapSlope < 0) {
 							ballTimeSolved = s.ballTimeA;
 							myTime = i0Time;
 							target = i0Targ;

@@ -153,9 +153,9 @@ public class UBall : MonoBehaviour, BallPlatform, IRecordable
             // colliders.
             if (barrierSet.collider.bounds.Contains(Vector3.Scale(gameBall.pos, dynSkew.transform.localScale)))
             {
-                for (int definverseBarriernum = 0; definverseBarriernum < barrierSet.list.Count; definverseBarriernum++)
+                for (int barrierIndex = 0; barrierIndex < barrierSet.list.Count; barrierIndex++)
                 {
-                    Barrier barrier = barrierSet.list[definverseBarriernum];
+                    Barrier barrier = barrierSet.list[barrierIndex];
                     BarrierCollision newCollider = new BarrierCollision();
 
                     Collider blockerCollider = barrier.collider;

@@ -58,16 +58,16 @@ public class UPlayer : MonoBehaviour, PlayerPlatform, IRecordable
 	public Vector3 GetCalibratedAnimOffset()
 	{
 		int animIndex = Anims.FindAnimByName(Anims.hashToString(currentAnimHash));
-		AnimDB.AnimInfo anim = UAnimData.mDB.anims[animIndex];
+		AnimDB.AnimInfo animInfo = UAnimData.mDB.anims[animIndex];
 		// Frame index is elapsed time divided by the fixed step and truncated. For example, 0.5 s
 		// at a 0.02 s step gives frame 25. The clamp keeps late or negative times inside the
 		// rootMotion table.
 		int frame = (int)(currentAnimTime / Platform.fixedDeltaTime); 
-		frame = Mathf.Clamp(frame, 0, anim.rootMotion.Length-1);
+		frame = Mathf.Clamp(frame, 0, animInfo.rootMotion.Length-1);
 		
 		// The calibrated sample is stored facing forward, so it is rotated into the game player's
 		// facing before use.
-		var offset = Quat.LookAt(gamePlayer.facing, Vector3x.Y) * anim.rootMotion[frame];
+		var offset = Quat.LookAt(gamePlayer.facing, Vector3x.Y) * animInfo.rootMotion[frame];
 		return ((Vector3)offset).Round(100);
 	}
 	
@@ -109,10 +109,10 @@ public class UPlayer : MonoBehaviour, PlayerPlatform, IRecordable
 	public Vector3 GetBallHeldCalibratedOffset()
 	{
 		int animIndex = Anims.FindAnimByName(Anims.hashToString(currentAnimHash));
-		AnimDB.AnimInfo anim = UAnimData.mDB.anims[animIndex];
+		AnimDB.AnimInfo animInfo = UAnimData.mDB.anims[animIndex];
 		int frame = (int)Mathf.RoundToInt(currentAnimTime / Platform.fixedDeltaTime)+1;
-		frame = Mathf.Clamp(frame, 0, anim.ballMotion.Length-1);		
-		var offset = Quat.LookAt(gamePlayer.facing, Vector3x.Y) * anim.ballMotion[frame];
+		frame = Mathf.Clamp(frame, 0, animInfo.ballMotion.Length-1);		
+		var offset = Quat.LookAt(gamePlayer.facing, Vector3x.Y) * animInfo.ballMotion[frame];
 		return ((Vector3)offset).Round(100);
 	}
 	

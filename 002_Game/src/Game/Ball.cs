@@ -771,25 +771,25 @@ namespace Game {
               var M = 1/(radius*radius/I + 1/mass);    // effective mass with inertial energy damping
               // * 2 because if spinning "down" and you compute new spin impulse it is wrongly getting canceled out
               // you want to remove old spin, and apply new spin..
-              var impulsey = M * 2 * relativeReboundVelocity;
+              var reboundImpulse = M * 2 * relativeReboundVelocity;
 
               // clamp friction because they're not pushes, they're rotation forcers
                 var spinSlideFriction = fSlide * ( normalVelocity * 0.2f + 1 );
               // The friction impulse is capped, and this cap grows with impact speed. The part
               // that exceeds it counts as slip.
-              var impulse = impulsey.Clamp( spinSlideFriction );
-              var slip = impulsey.magnitude - impulse.magnitude;
+              var impulse = reboundImpulse.Clamp( spinSlideFriction );
+              var slip = reboundImpulse.magnitude - impulse.magnitude;
               _velocityZero -= impulse/mass;
 
-              var spinspink = Vector3.Cross( N*radius, impulse );
+              var spinImpulse = Vector3.Cross( N*radius, impulse );
               // Passed as a torque over one step, so a single Integrate call applies the whole
               // impulse.
-              _angularPhysics.AddTorque( spinspink  * 1 / timeStep );
+              _angularPhysics.AddTorque( spinImpulse  * 1 / timeStep );
 
-              var spinux = _angularPhysics.angularVelocity;
+              var spin = _angularPhysics.angularVelocity;
               // Spin bleeds off by the roll loss plus the slip loss, capped at the current spin so
               // it cannot reverse.
-              _angularPhysics.angularVelocity = _angularPhysics.angularVelocity - spinux.Clamp( (fRoll + slip * fLoss) * timeStep );
+              _angularPhysics.angularVelocity = _angularPhysics.angularVelocity - spin.Clamp( (fRoll + slip * fLoss) * timeStep );
       return _velocityZero;
     }
 

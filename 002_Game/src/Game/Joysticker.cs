@@ -414,7 +414,7 @@ public class Joysticker : ProcThread {
         }
 
 
-        float ph = player.pace;
+        float pace = player.pace;
 
         float J = B.magnitude;
 
@@ -425,7 +425,7 @@ public class Joysticker : ProcThread {
 
 
         // No intercept scores as a 10 s run.
-        Bt = (player.interceptTime >= 0) ? (M.magnitude / ph) : 10;
+        Bt = (player.interceptTime >= 0) ? (M.magnitude / pace) : 10;
 
         float futurePlayerDistance = Bt;
 

@@ -42,11 +42,11 @@ namespace Game
             // With no possessor neither side gets an advantage.
             if (Master._.currentPossessor == null)
                 return 1.0f;
-            // change is true when the possessor's side is the local side: away with home remote,
-            // or home with home local. The local possessor gets 0, so no input delay (the head
-            // start), and the remote one 2.0.
-            bool change = Master._.currentPossessor.captain.side == Bridge.Side.AWAY ^ Configuration.homeIsLocal;
-            if (!change)
+            // possessorIsLocal is true when the possessor's side is the local side: away with
+            // home remote, or home with home local. The local possessor gets 0, so no input delay
+            // (the head start), and the remote one 2.0.
+            bool possessorIsLocal = Master._.currentPossessor.captain.side == Bridge.Side.AWAY ^ Configuration.homeIsLocal;
+            if (!possessorIsLocal)
                 return 2.0f;
             return 0;
         }

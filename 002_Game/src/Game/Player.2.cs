@@ -608,10 +608,10 @@ namespace Game {
             }
             for(int i = 0; i < UAnimData.orderedContacts.Length; i++) {
                 int idx = UAnimData.orderedContacts[i];
-                var newLel = (UAnimData.mDB.contacts[idx].position).QuatAppliedTo(Quat.LookAt(facing.ToVec3(), Vec3.up)) + this.pos.ToVec3();
-                float fal = Vector3.Distance(ExtensionMethods.ToVector3(newLel), target);
-                if(fal < dist) {
-                    dist = fal;
+                var contactWorldPos = (UAnimData.mDB.contacts[idx].position).QuatAppliedTo(Quat.LookAt(facing.ToVec3(), Vec3.up)) + this.pos.ToVec3();
+                float contactDistance = Vector3.Distance(ExtensionMethods.ToVector3(contactWorldPos), target);
+                if(contactDistance < dist) {
+                    dist = contactDistance;
                     best = idx;
                 }
             }

@@ -79,11 +79,11 @@ namespace Game
 						decision = 0;
 					}
 
-					int maxegoal = 9999999;
+					int noEntryTime = 9999999;
 
 					// Both are reset each frame to the sentinel 9999999. Comparisons such as
 					// enteringGoal < 1f only hold once a real entry time has been found.
-					enterTime = enteringGoal = maxegoal;
+					enterTime = enteringGoal = noEntryTime;
 
 					float margin = 2.0f;
 					Vector3 outPoint = Vector3.zero;
@@ -113,7 +113,7 @@ namespace Game
 					}
 
 					// Handle cases where the ball only just crossed the goal line or comes in at extreme angles.
-					if (enterTime == maxegoal && Ball._.isInPlay
+					if (enterTime == noEntryTime && Ball._.isInPlay
 						&& Mathf.Abs (Ball._.pos.z) > Tunables.pitchLength - 5f			// Ball was heading towards our goal
 						&& (Ball._.pos.ZeroY() - goalPoint).magnitude < 5f				// in the last 5 metres.
 						&& Ball._.vel.z > 0 == !captain.playUpwards
@@ -126,7 +126,7 @@ namespace Game
 
 					// enteringGoal is only set when the exit point lies within the goal mouth plus
 					// the 2 m margin, and on our own end of the pitch.
-					if ( enterTime != maxegoal && Mathf.Abs(outPoint.x) < Tunables.goalHalfWidth + margin && Mathf.Abs(outPoint.y) < Tunables.goalHeight + margin
+					if ( enterTime != noEntryTime && Mathf.Abs(outPoint.x) < Tunables.goalHalfWidth + margin && Mathf.Abs(outPoint.y) < Tunables.goalHeight + margin
 						&& (outPoint.z > 0f) == !captain.playUpwards
                     )
 						enteringGoal = enterTime;
@@ -188,7 +188,7 @@ namespace Game
 								}
 							}
 						}
-						else if (enteringGoal != maxegoal) {
+						else if (enteringGoal != noEntryTime) {
 							// Special case for when a human controlled player is close to the ball.
 							if ( ballCloseToYHumanControlledPlayer )
 								decision = (int) Decision.Regular;
@@ -299,11 +299,11 @@ namespace Game
 									float dist = 999999f;
 									int numEnemiesClose = 0;
 									for (Player e = captain.other.GetNextPlayer(null); e != null; e = captain.other.GetNextPlayer(e)) {
-										float ai = (e.pos - captain.other.targetGoalPosition).magnitude;
-										if (ai < 12f)
+										float distToGoal = (e.pos - captain.other.targetGoalPosition).magnitude;
+										if (distToGoal < 12f)
 											numEnemiesClose++;
-										if (ai < dist) {
-											dist = ai;
+										if (distToGoal < dist) {
+											dist = distToGoal;
 											closestToGoal = e;		// The attacker closest to our goal.
 										}
 									}

@@ -75,7 +75,7 @@ namespace Game
             {
                 while (Loop())
                 {
-                    Vector3 pos = captain.input.stick[0].dir;
+                    Vector3 stickDir = captain.input.stick[0].dir;
 
                     // Move set play tactical position
                     {
@@ -83,13 +83,13 @@ namespace Game
                         Captain o = c.other;
                         // Eases both captains' shared offset 5% of the way toward stick * 20 each
                         // frame. Example: offset 0 and stick x 1 give 1.0, then 1.95.
-                        Vector3 v = c.tacticalPositionOffset + (pos * 20.0f - c.tacticalPositionOffset) * 0.05f;
+                        Vector3 v = c.tacticalPositionOffset + (stickDir * 20.0f - c.tacticalPositionOffset) * 0.05f;
                         o.tacticalPositionOffset = v;
                         c.tacticalPositionOffset = v;
                     }
 
                     // Adjust throw
-                    Vector3 throwToPos = pos;
+                    Vector3 throwToPos = stickDir;
                     // The stick's x is clamped so the throw can only point into the pitch: from
                     // the negative-x touchline x stays >= 0, from the other it stays <= 0.
                     if (this.pos.x < 0.0f)
@@ -108,7 +108,7 @@ namespace Game
                     }
 
                     // Apply throw dir
-                    float speed = Mathf.Max(pos.magnitude * 20.0f, 5.0f);
+                    float speed = Mathf.Max(stickDir.magnitude * 20.0f, 5.0f);
                     throwDir = facing * speed + Vector3x.Y * 5.0f;
 
                     // Finish
@@ -310,9 +310,9 @@ namespace Game
 			
 			while (Loop())
 			{
-				Vector3 pos = captain.GetTacticalPosition_KickOff(this);
+				Vector3 kickOffPos = captain.GetTacticalPosition_KickOff(this);
 
-				if ((RunTowardsAndStopFast(pos)) < 0.1f)
+				if ((RunTowardsAndStopFast(kickOffPos)) < 0.1f)
 				{
 					vel = Vector3.zero;
 					FaceBall();

@@ -315,7 +315,7 @@ namespace Game {
             int currentBounces = 0;
             int currentTouch = 0;
             int currentTouchCount = 0;
-            float firstTouchTime = 0f;
+            float lastCountedTouchTime = 0f;
             int touches = 0;
             string successStr = "Success";
             string failureStr = "Failed";
@@ -349,12 +349,12 @@ namespace Game {
                                 break;
                             }
                             // Touch count changes within 0.5 s of the last counted touch are
-                            // merged into that touch. firstTouchTime starts at 0, so the first
+                            // merged into that touch. lastCountedTouchTime starts at 0, so the first
                             // touch always counts once game time is past 0.5 s.
                             if (currentTouchCount != Referee._.touchCount &&
-                                Platform.gameTime - firstTouchTime > 0.5f) {
+                                Platform.gameTime - lastCountedTouchTime > 0.5f) {
                                 touches++;
-                                firstTouchTime = Platform.gameTime;
+                                lastCountedTouchTime = Platform.gameTime;
                                 // Fails when the counted touch was not a header or slide, or when
                                 // it is a second counted touch.
                                 if ((!slide ? Referee._.headerCount : Referee._.slideCount) == currentTouch ||

@@ -284,14 +284,14 @@ namespace Game
         NetManager.StartMatch();
 
         yield return _Pause_(0.5f);
-        float lastTouch = lastTouchTime;
+        float kickOffTouchTime = lastTouchTime;
         // In DAFy debug mode the defending side is held until the kick-off is touched.
         if (Debugging.DAFy())
         {
           SendMessage(taker, new Messages.Captain_Go());
           while (Loop())
           {
-            if (lastTouchTime > lastTouch)
+            if (lastTouchTime > kickOffTouchTime)
               break;
             yield return null;
           }
@@ -431,8 +431,8 @@ namespace Game
     {
       On(typeof(Messages.IHaveBeenSlideTackled), (m) =>
       {
-        Player foul = (m as Messages.IHaveBeenSlideTackled).perpetrator;
-        refereePlatform.UnMarkPlayer(foul);
+        Player perpetrator = (m as Messages.IHaveBeenSlideTackled).perpetrator;
+        refereePlatform.UnMarkPlayer(perpetrator);
         return true;
       });
 
@@ -2229,11 +2229,11 @@ namespace Game
           // The three steps below work out "lead changed between half time and full time".
           // Example: 1-0 at half, 1-2 at full time gives true; 1-0 at half, 1-1 at full time gives
           // false.
-          bool scoreChangedAtHalf = halfScoreHome != halfScoreAway;               // some goal was scored
-          scoreChangedAtHalf = (scoreChangedAtHalf && scoreHome != scoreAway);    // but the score is not level at FT
-          scoreChangedAtHalf = (scoreChangedAtHalf && (scoreHome > scoreAway) ^ (halfScoreHome > halfScoreAway)); // but the lead changed
+          bool leadChanged = halfScoreHome != halfScoreAway;               // some goal was scored
+          leadChanged = (leadChanged && scoreHome != scoreAway);    // but the score is not level at FT
+          leadChanged = (leadChanged && (scoreHome > scoreAway) ^ (halfScoreHome > halfScoreAway)); // but the lead changed
 
-          TrophyCheckEndOfMatch(scoreChangedAtHalf, winningGoalInStoppageTime);
+          TrophyCheckEndOfMatch(leadChanged, winningGoalInStoppageTime);
 
           yield return _EndMatch_();
           yield return null;
@@ -2413,9 +2413,9 @@ namespace Game
       bool ballPosInZoneUp = ballPos.z > 0.0f;
       // A goal in the upper half (z > 0) counts for home when home plays upwards, and for away
       // when it does not.
-      bool isUp = ( Captain.home.playUpwards && ballPosInZoneUp ) || ( !Captain.home.playUpwards && !ballPosInZoneUp );
+      bool homeScored = ( Captain.home.playUpwards && ballPosInZoneUp ) || ( !Captain.home.playUpwards && !ballPosInZoneUp );
 
-      if (isUp)
+      if (homeScored)
       {
         return Bridge.Side.Home;
       }
@@ -2613,7 +2613,7 @@ namespace Game
       }
     }
 
-    public void TrophyCheckEndOfMatch(bool scoreChangedAtHalf, bool winningGoalInStoppageTime)
+    public void TrophyCheckEndOfMatch(bool leadChanged, bool winningGoalInStoppageTime)
     {
       if (!Configuration.netPlay)
       {
@@ -2625,7 +2625,7 @@ namespace Game
         TrophyManager.AwardTrophy(KORTrophy.WeAreTheChampions);
       }
 
-      if (scoreChangedAtHalf && Configuration.homeIsLocal == scoreHome > scoreAway)
+      if (leadChanged && Configuration.homeIsLocal == scoreHome > scoreAway)
       {
         TrophyManager.AwardTrophy(KORTrophy.TurningOnTheStyle);
       }

@@ -95,22 +95,22 @@ namespace Torteren.Base {
 		/// </summary>
 		public static Hash HashRelative(Hash from, Hash target)
 		{
-			var wraithHash = ID.GetPathOrNull(target);
-			if(wraithHash==null) return target;
+			var targetParts = ID.GetPathOrNull(target);
+			if(targetParts==null) return target;
 			int ix=0;
-			int ixl=0;
-			while(wraithHash[ix] == q._dot || wraithHash[ix] == q._dotdot)
+			int levelsUp=0;
+			while(targetParts[ix] == q._dot || targetParts[ix] == q._dotdot)
 			{
-				if(wraithHash[ix] == q._dotdot) ixl++;
+				if(targetParts[ix] == q._dotdot) levelsUp++;
 				ix++;
 				// Stops at the end of the path so the index cannot run past the array.
-				if(ix>=wraithHash.Length)
+				if(ix>=targetParts.Length)
 					break;
 			}
 			if(ix == 0) return target;
-			var wr = GetFullParts(from);
-			List<Hash> t = wr.Take(wr.Length-ixl).ToList();
-			t.AddRange(wraithHash.Skip(ix));
+			var fromParts = GetFullParts(from);
+			List<Hash> t = fromParts.Take(fromParts.Length-levelsUp).ToList();
+			t.AddRange(targetParts.Skip(ix));
 				
 			return ID.Hash(t);
 		}
@@ -138,11 +138,11 @@ namespace Torteren.Base {
 			string[]sa = s.Split('_');
 			Hash h = 0;
 			StringBuilder sb = new StringBuilder(1024);
-			List<Hash> pathmapFull = new List<Hash>(10);
+			List<Hash> segmentHashes = new List<Hash>(10);
 			for(int i=0; i<sa.Length; i++)
 			{
 				Hash hash = sa[i].GetStableHashCode();
-				pathmapFull.Add(hash);
+				segmentHashes.Add(hash);
 				if(i>0)	sb.Append('_');
 				sb.Append(sa[i]);
 				if(i==0) h = hash;
@@ -151,7 +151,7 @@ namespace Torteren.Base {
 				// The first path recorded for a hash is kept.
 				if(!ID.pathmapFull.ContainsKey(h))
 				{
-					ID.pathmapFull.Add(h, new List<Hash>(pathmapFull));
+					ID.pathmapFull.Add(h, new List<Hash>(segmentHashes));
 				}
 			}
 			return h;

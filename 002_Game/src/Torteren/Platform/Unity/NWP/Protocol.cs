@@ -66,10 +66,10 @@ namespace Torteren.Platform.Unity.NWP
                 currentBuffer = new byte[bufferLength + 8];
                 // BitConverter follows the machine's byte order, so the header is only read back
                 // correctly on a host with the same endianness.
-                byte[] groupAscii = BitConverter.GetBytes((int)group);
+                byte[] groupBytes = BitConverter.GetBytes((int)group);
                 byte[] length = BitConverter.GetBytes(bufferLength);
 
-                Array.Copy((Array)groupAscii, 0, (Array)currentBuffer, 0, 4);
+                Array.Copy((Array)groupBytes, 0, (Array)currentBuffer, 0, 4);
                 Array.Copy((Array)length, 0, (Array)currentBuffer, 4, 4);
                 Array.Copy((Array)buffer, 0, (Array)currentBuffer, 8, bufferLength);
 

@@ -361,10 +361,10 @@ public class Global : ProcBehaviour
 					bool terminate = false;
 					try {
 						finished = TurnBasedInputChannel._.TryMoveToNextFrame<InputState>();
-						GameHUD._.RegisterFrameResolution((bool)finished, 1);
+						GameHUD._.RegisterFrameResolution(finished, 1);
 					}
 					catch {
-						GameHUD._.RegisterFrameResolution((bool)finished, 2);
+						GameHUD._.RegisterFrameResolution(finished, 2);
 						terminate = true;
 					}
 
@@ -561,8 +561,7 @@ public class Global : ProcBehaviour
 	public UnityEngine.Vector3 MapWorldToGameSpace (UnityEngine.Vector3 worldPos) {
 		UnityEngine.Vector3 scale = Tunables._.camera.environmentScale;
 		// Inverse of MapGameToWorldSpace; a zero scale component gives infinity or NaN.
-		UnityEngine.Vector3 gamepos = new UnityEngine.Vector3 (worldPos.x / scale.x, worldPos.y / scale.y, worldPos.z / scale.z);
-		return gamepos;
+		return new UnityEngine.Vector3 (worldPos.x / scale.x, worldPos.y / scale.y, worldPos.z / scale.z);
 	}
 
 	public void TurnLagReductionOnOff (bool on) { 
@@ -602,7 +601,7 @@ public class Global : ProcBehaviour
 		if (target != null) {
 			target.transform.position = _.MapGameToWorldSpace (pos);
 		} else {
-			target = UnityEngine.GameObject.Instantiate (targetCursor, _.MapGameToWorldSpace (pos), UnityEngine.Quaternion.identity) as UnityEngine.GameObject;
+			target = UnityEngine.GameObject.Instantiate (targetCursor, _.MapGameToWorldSpace (pos), UnityEngine.Quaternion.identity);
 		}
 	}
 
@@ -724,7 +723,7 @@ public class Global : ProcBehaviour
 				// DateTime ticks are 100 ns, so dividing by 10,000,000 gives seconds; currentFPS
 				// then feeds the pacing branch above.
 				totalTime = (float)((double)totalTicks / 10000000f);
-				currentFPS = (float)((float)framesExecuted / totalTime);
+				currentFPS = (float)framesExecuted / totalTime;
 			}
 		}
 		else previousTicks = System.DateTime.Now.Ticks;

@@ -641,8 +641,7 @@ public class UAnimData : MonoBehaviour
 				s.facing = player.facing;
 			}
 
-			float score = UpdateSolution(s);
-			return score;
+			return UpdateSolution(s);
 		}
 
 		private void Restart()

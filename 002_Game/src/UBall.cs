@@ -71,21 +71,21 @@ public class UBall : MonoBehaviour, BallPlatform, IRecordable
 
     public void TapFeedback()
     {
-        instancedBallTapFeedbackEffect = (ParticleSystem)Instantiate(
+        instancedBallTapFeedbackEffect = Instantiate(
             ballTapFeedbackEffect, transform.position, Quaternion.Euler(270, 0, 0));
     }
 
     public void ShootFeedback(Vector3 dir)
     {
-        instancedBallShootFeedbackEffect = (GameObject)Instantiate(
+        instancedBallShootFeedbackEffect = Instantiate(
             ballShootFeedbackEffect, transform.position, Quaternion.LookRotation(Vector3.Cross(dir, Vector3x.Y)));
     }
 
     public void OutOfPlayFeedback(Vector3 p, bool sides)
     {
         p = Global._.MapGameToWorldSpace(p);
-        instancedBallOutFeedbackEffect = (ParticleSystem)Instantiate(ballOutFeedbackEffect, p, Quaternion.identity);
-        instancedBallOutFeedbackHeightEffect = (ParticleSystem)Instantiate(ballOutFeedbackHeightEffect, p, Quaternion.Euler(0, 0, -90));
+        instancedBallOutFeedbackEffect = Instantiate(ballOutFeedbackEffect, p, Quaternion.identity);
+        instancedBallOutFeedbackHeightEffect = Instantiate(ballOutFeedbackHeightEffect, p, Quaternion.Euler(0, 0, -90));
     }
 
     //-----------------------------------------------------------
@@ -109,7 +109,7 @@ public class UBall : MonoBehaviour, BallPlatform, IRecordable
         gameBall.pos = transform.position;
 
         //ground target prefab
-        instancedballFeedbackGroundMarker = (ParticleSystem)Instantiate(ballFeedbackGroundMarker, Vector3.zero, Quaternion.identity);
+        instancedballFeedbackGroundMarker = Instantiate(ballFeedbackGroundMarker, Vector3.zero, Quaternion.identity);
 
         if (UGameRecorder._ != null)
             UGameRecorder._.AddToTargets(this);

@@ -96,7 +96,7 @@ public class UCaptain : MonoBehaviour, CaptainPlatform
         // same players in the same order.
         for (num = 0; num < maxTeamSize; num++)
         {
-            GameObject p = Instantiate(playerPrefab) as GameObject;
+            GameObject p = Instantiate(playerPrefab);
             p.name = "Player " + (!away ? "home" : "away") + " #" + num;
             UPlayer player = p.GetComponent<UPlayer>();
             // Index 0 is always the keeper and gets the keeper material.

@@ -110,7 +110,7 @@ public class UPlayer : MonoBehaviour, PlayerPlatform, IRecordable
 	{
 		int animIndex = Anims.FindAnimByName(Anims.hashToString(currentAnimHash));
 		AnimDB.AnimInfo animInfo = UAnimData.mDB.anims[animIndex];
-		int frame = (int)Mathf.RoundToInt(currentAnimTime / Platform.fixedDeltaTime)+1;
+		int frame = Mathf.RoundToInt(currentAnimTime / Platform.fixedDeltaTime)+1;
 		frame = Mathf.Clamp(frame, 0, animInfo.ballMotion.Length-1);		
 		var offset = Quat.LookAt(gamePlayer.facing, Vector3x.Y) * animInfo.ballMotion[frame];
 		return ((Vector3)offset).Round(100);
@@ -628,7 +628,7 @@ public class UPlayer : MonoBehaviour, PlayerPlatform, IRecordable
 	GameObject ghost;
 	public void SetGhostPlayer(Vector3 pos)
 	{
-		ghost = GameObject.Instantiate(ghostPlayer,Global._.MapGameToWorldSpace(pos),Quaternion.identity) as GameObject;
+		ghost = GameObject.Instantiate(ghostPlayer,Global._.MapGameToWorldSpace(pos),Quaternion.identity);
 	}
 	public void ClearGhostPlayer()
 	{

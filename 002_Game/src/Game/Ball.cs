@@ -322,8 +322,7 @@ namespace Game {
       // Acceleration of one axis: exponential drag decay with mass m plus a swerve term fading as
       // exp(-k*t). The denominators need k*m != c; with the defaults k*m = 2.5*0.43 = 1.075
       // against c = 0.13.
-      var rval = k*c*s*Mathf.Exp(-k*t)/(k*m-c)-c*Mathf.Exp(-c*t/m)*(c*(m*m)*(k*v0+g)-c*c*m*v0+c*c*m*s-g*k*(m*m*m))/(m*m*(k*c*m-c*c));
-      return rval;
+      return k*c*s*Mathf.Exp(-k*t)/(k*m-c)-c*Mathf.Exp(-c*t/m)*(c*(m*m)*(k*v0+g)-c*c*m*v0+c*c*m*s-g*k*(m*m*m))/(m*m*(k*c*m-c*c));
     }
     private float Vt( float t, float v0, float g, float s ) {
       var k = swerveDecay;
@@ -331,8 +330,7 @@ namespace Game {
       var m = mass;
       // Velocity of one axis under the same model as At and Pt. As t grows it tends to g*m/c, the
       // terminal speed: -9.81*0.43/0.13 is about -32.4 m/s on y, and 0 on x and z.
-      var rval = Mathf.Exp(-c*t/m)*(c*(m*m)*(k*v0+g)-c*c*m*v0+c*c*m*s-g*k*(m*m*m))/(m*(k*c*m-c*c))-c*s*Mathf.Exp(-k*t)/(k*m-c)+g*m/c;
-      return rval;
+      return Mathf.Exp(-c*t/m)*(c*(m*m)*(k*v0+g)-c*c*m*v0+c*c*m*s-g*k*(m*m*m))/(m*(k*c*m-c*c))-c*s*Mathf.Exp(-k*t)/(k*m-c)+g*m/c;
     }
     private float Pt( float t, float v0, float p0, float g, float s) {
       var k = swerveDecay;
@@ -460,8 +458,7 @@ namespace Game {
     // distance vs time, subtract off and see where we are
     public float InterceptFunction( float t, float pxt, float pyt, float s ) {
       // pythagoras plus speed equals time
-      float rval = Mathf.Sqrt(pxt*pxt+pyt*pyt)/s - t;
-      return rval;
+      return Mathf.Sqrt(pxt*pxt+pyt*pyt)/s - t;
     }
     // adds predicted position
     private float InterceptFunctionD2( float t, float x, float y, float s ) {
@@ -478,8 +475,7 @@ namespace Game {
       p.x = p.x-x;
       p.z = p.z-y;
       var i2 = InterceptFunction( t+0.01f, p.x, p.z, s );
-      var rval = i2-2*i1+i0;
-      return rval;
+      return i2-2*i1+i0;
     }
     private float InterceptFunctionD1( float t, float x, float y, float s ) {
       // Central difference with a 0.001 s step. The result is not divided by the step because only
@@ -492,16 +488,14 @@ namespace Game {
       p.x = p.x-x;
       p.z = p.z-y;
       var i2 = InterceptFunction( t+0.001f, p.x, p.z, s );
-      var rval = i2-i0;
-      return rval;
+      return i2-i0;
     }
     private float InterceptFunctionD0( float t, float x, float y, float s ) {
       var p = PredictedPosition(t);
       p.x = p.x-x;
       p.z = p.z-y;
       var i1 = InterceptFunction( t, p.x, p.z, s );
-      var rval = i1;
-      return rval;
+      return i1;
     }
 
     public Vector3 PredictedPosition( Vector3 p, Vector3 v, float t ) {
@@ -516,8 +510,7 @@ namespace Game {
                       p.z + v.z * k/Tunables.ballPredictionLogOfK - v.z/Tunables.ballPredictionLogOfK );
     }
     public Vector3 PredictedPosition( float t ) {
-      Vector3 v = PredictedPosition( positionNow, velocityNow, t );
-      return v;
+      return PredictedPosition( positionNow, velocityNow, t );
     }
 
       public bool OffPitch() {
@@ -535,8 +528,7 @@ namespace Game {
       var p2 = this.PositionAtTime( t2 );
       var d1 = IntersectsFixed.Distance2ToAABB((Vec3)(-halfscale), (Vec3)halfscale, Quat.Conjugate((Quat)c.orientation)*(Vec3)(p1-c.position) );
       var d2 = IntersectsFixed.Distance2ToAABB((Vec3)(-halfscale), (Vec3)halfscale, Quat.Conjugate((Quat)c.orientation)*(Vec3)(p2-c.position) );
-      var rval = d2-d1;
-      return rval;
+      return d2-d1;
     }
 
     private float Dist( float t1, BarrierCollision c ) {

@@ -515,8 +515,7 @@ public class Joysticker : ProcThread {
 
             try {
 
-                var f = mostRecent[p];
-                return f;
+                return mostRecent[p];
             }
             catch {
                 // 0 means the player was never logged.

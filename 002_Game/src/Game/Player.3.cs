@@ -672,8 +672,7 @@ namespace Game
 			// inward speed.
 			if (vcomp < 0) {
 				Vector3 impact = vcomp * deflection;
-				Vector3 reflect = Ball._.vel - cor * impact;
-				return reflect;
+				return Ball._.vel - cor * impact;
 			}
 			else
 				return Ball._.vel;
@@ -686,8 +685,7 @@ namespace Game
 			Vector3 deflection = p.normalized;
 			float vcomp = Vector3.Dot (Ball._.vel, deflection);
 			Vector3 impact = vcomp * deflection;
-			Vector3 reflect = Ball._.vel - cor * impact;
-			return reflect;
+			return Ball._.vel - cor * impact;
 		}
 
 		IEnumerable _KeeperDive_() {

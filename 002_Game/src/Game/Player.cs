@@ -483,8 +483,7 @@ namespace Game
 
 		public float StrafeTowardsAndStop(Vector3 target, float speed, Vector3 face)
 		{		
-			var m = RunTowardsSimple(target, speed, face);
-			return m;
+			return RunTowardsSimple(target, speed, face);
 		}
 
 		void Magnet(Ball ball, float strength, float damp, float dist, float targy, float playerSpeedFactor) {

@@ -119,7 +119,7 @@ public class Global : ProcBehaviour
 
 	private void SetupPace (Game.Player p) {
 		// Spot 0 gets a fixed pace of 9; AI players run at about 72% of their attribute pace.
-		if (p.spot == 0)
+		if (p.spot == Game.Spots.Keeper)
 			p.pace = 9f;
 		else if (!p.captain.isHuman)
 			p.pace = 0.7155626f * p.playerAttributes.pace;

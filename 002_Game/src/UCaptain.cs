@@ -100,7 +100,7 @@ public class UCaptain : MonoBehaviour, CaptainPlatform
             p.name = "Player " + (!away ? "home" : "away") + " #" + num;
             UPlayer player = p.GetComponent<UPlayer>();
             // Index 0 is always the keeper and gets the keeper material.
-            player.Init(this, num, num == 0 ? keeperMaterial : playerMaterial, hudColor);
+            player.Init(this, num, num == Spots.Keeper ? keeperMaterial : playerMaterial, hudColor);
             uteam.Add(player);
             uiteam.Add(player);
         }

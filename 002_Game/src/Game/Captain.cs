@@ -351,7 +351,7 @@ namespace Game {
                 {
                     // With noPlayers set, everyone except spot 0 is taken out of play, leaving a
                     // keeper-only side.
-                    if(p.spot != 0) // goalkeeper
+                    if(p.spot != Spots.Keeper) // goalkeeper
                     {
                         p.inPlay = false;
                     }
@@ -1350,7 +1350,7 @@ namespace Game {
             {
                 // The keeper is never inserted, so interceptTimes only ever holds outfield
                 // players. Every rank lookup therefore ignores the keeper.
-                if(p.spot == 0)
+                if(p.spot == Spots.Keeper)
                 {
                     // just skip the keeper for now
                     return;
@@ -2176,7 +2176,7 @@ namespace Game {
             foreach(Player pl in list)
             {
                 // The keeper, spot 0, is never chosen as a set-play taker.
-                if(pl.spot == 0)
+                if(pl.spot == Spots.Keeper)
                 {
                     continue;
                 }

@@ -648,7 +648,7 @@ namespace Game {
         }
         /// <summary>
         /// True when an opponent within 10 units reaches the ball first and would meet it between
-        /// heights 1.5 and 3. With decision 2, the check only counts if that opponent also gets
+        /// heights 1.5 and 3. With decision PanicDive, the check only counts if that opponent also gets
         /// there before the stored solution and at least 5 units away from it.
         /// </summary>
         bool HeaderDangerCheck() {
@@ -667,7 +667,7 @@ namespace Game {
                         var dangerBallPosition = Ball.@_.FuturePosition(chaser.interceptTimeXZ);
                         if(dangerBallPosition.y < 3 || Debugging.DAFy()) {
                             if(dangerBallPosition.y > 1.5f) {
-                                if(decision == 2) {
+                                if(decision == (int) Decision.PanicDive) {
                                     if(solCopy.ballTimeNow > chaser.interceptTimeXZ) {
                                         if((solCopy.ballPos - chaser.interceptPositionXZ).magnitude > 5) {
                                             found = true;

@@ -41,7 +41,7 @@ namespace Game
 
 				float enteringGoal = 0f;
 				float enterTime = 9.999999e+6f;
-				decision = 0;
+				decision = (int) Decision.Regular;
 				firstCoverTarget = true;
 
 			// Target of goto reevaluate: keeps solCopy and the decision, so an improved solution
@@ -69,14 +69,14 @@ namespace Game
 					}
 
 					// A new touch since the last decision makes the old dive plan stale, so it is
-					// dropped. A decision of 2 and penalties keep the plan.
-					if (Ball._.lastBallTouch > saveDecisionTime && decision != 2 && !Referee._.penaltyInProgress)
+					// dropped. A PanicDive decision and penalties keep the plan.
+					if (Ball._.lastBallTouch > saveDecisionTime && decision != (int) Decision.PanicDive && !Referee._.penaltyInProgress)
 					{
 						solCopy = null;
 						animSearch.bestSolution = null;
 						
 						enteringGoal = -1; // make it negative so its not calculated again
-						decision = 0;
+						decision = (int) Decision.Regular;
 					}
 
 					int noEntryTime = 9999999;

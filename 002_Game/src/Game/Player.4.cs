@@ -826,7 +826,7 @@ namespace Game
 				float deepest = 0f;
 				bool towardsOpposition = captain.playUpwards;
 				for (Player o = captain.other.GetNextPlayer (null); o != null; o = captain.other.GetNextPlayer (o)) {
-					if (o.spot == 0) {
+					if (o.spot == Spots.Keeper) {
 						continue;
 					}
 					if (towardsOpposition) {

@@ -131,7 +131,7 @@ namespace Game
 		public bool busy;
 		public bool inWall;
 
-		public bool isKeeper { get { return spot == 0; } }
+		public bool isKeeper { get { return spot == Spots.Keeper; } }
 
 		public int spot;
 		public object gamePlayer { get; private set; } // network gamePlayer
@@ -154,7 +154,7 @@ namespace Game
 			var v = playerPlatform.GetStartingProc(this); 
 			if (v != null) AddProc(v);
 			else {
-				if (spot == 0)
+				if (spot == Spots.Keeper)
 					AddProc(_KeeperBase_());
 				else 
 					AddProc(_Base_());

@@ -2020,13 +2020,13 @@ namespace Game
 
         // Status 1 marks a net match in progress; it drops to 0 if both sides ask for friendly
         // status.
-        RankManager.netplayStatus = 1;
+        RankManager.netplayStatus = RankManager.NetplayStatus.OPPONENT_FOUND;
         RankManager.SaveLocalData();
       }
       
       while (Loop())
       {
-        if ( Configuration.netPlay && RankManager.netplayStatus == 1 && Captain.home.requestFriendlyStatus && Captain.away.requestFriendlyStatus)
+        if ( Configuration.netPlay && RankManager.netplayStatus == RankManager.NetplayStatus.OPPONENT_FOUND && Captain.home.requestFriendlyStatus && Captain.away.requestFriendlyStatus)
         {
           RankManager.netplayStatus = 0;
           RankManager.SaveLocalData();

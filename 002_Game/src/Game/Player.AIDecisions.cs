@@ -603,7 +603,7 @@ namespace Game {
             }
             // A ball at rest or moving parallel to the lateral line gives no crossing (NaN or
             // infinite parts), so the ball itself is the target then.
-            if(float.IsNaN(target.sqrMagnitude) || float.IsInfinity(target.sqrMagnitude) || Vector3.Dot(target - Ball.@_.pos, Ball.@_.vel) < 0) {
+            if(!float.IsFinite(target.sqrMagnitude) || Vector3.Dot(target - Ball.@_.pos, Ball.@_.vel) < 0) {
                 target = Ball.@_.pos;
             }
             for(int i = 0; i < UAnimData.orderedContacts.Length; i++) {

@@ -19,6 +19,11 @@ namespace Game.Tests
             Configuration.Manager.Data.playSpeed = playSpeed;
             Configuration.Manager.Data.seed = 1234;
             Configuration.Manager.Serialise();
+            // The teams stay loaded from one match to the next, as in a run of the game: these are
+            // the ones that the Host's seed draws first, whatever test played before.
+            DataManager.LoadData();
+            DataManager.homeTeam = TeamID.Croatia;
+            DataManager.awayTeam = TeamID.Azerbaijan;
             Engine.LoadSceneNow(MatchStarter.matchScene);
         }
 

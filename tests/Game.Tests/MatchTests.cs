@@ -309,6 +309,24 @@ namespace Game.Tests
             }
         }
 
+        /// A computer side's wall leader, told to go as the free kick is taken, jumps and leaves
+        /// the wall as his followers do.
+        [Fact]
+        public void AComputerWallLeaderLeavesTheWallWhenTheKickIsTaken()
+        {
+            using (var host = new Host())
+            {
+                ToOpenPlay(host);
+                Game.Player leader = Game.Captain.away.team.Skip(1).OrderBy(p => (p.pos - Game.Ball._.pos).magnitude).Last();
+                // The kick ten yards out from him, so that his place in the wall is where he stands.
+                Vector3 kickPos = leader.pos + (leader.pos - leader.captain.goalPosition).normalized * Tunables.wallDistanceFromKicker;
+                leader.SendMessage(leader, new Game.Messages.GameFlow_LeadWall(kickPos, new List<Game.Player> { leader }));
+                Assert.True(host.RunUntil(() => leader.inWall && leader.CurrentStateName() == "_LeadWall_", 120));
+                leader.SendMessage(leader, new Game.Messages.Player_GoToBaseState());
+                Assert.True(host.RunUntil(() => !leader.inWall, 60), "leader in " + leader.CurrentStateName());
+            }
+        }
+
         [Fact]
         public void AHumanPushedAtFullStickForThreeSecondsKeepsTheBallAtHisFeet()
         {

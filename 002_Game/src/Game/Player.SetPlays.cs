@@ -919,10 +919,10 @@ namespace Game
 
                     if (obstruction)
                         vel = Vector3.zero;
-					
-					if (go)
-						break;
 				}
+				
+				if (go)
+					break;
 
                 // The wall faces from its own goal toward the kick position.
                 facing = (kickPos.ZeroY() - captain.goalPosition).normalized;

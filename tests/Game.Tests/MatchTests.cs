@@ -216,6 +216,24 @@ namespace Game.Tests
             }
         }
 
+        /// A computer throw-in two metres from a goal line is never thrown towards that line.
+        [Fact]
+        public void AComputerThrowInBesideAGoalLineIsNotThrownTowardsIt()
+        {
+            using (var host = new Host())
+            {
+                ToOpenPlay(host);
+                // The side attacking the goal at -z, from the touch line at +x.
+                Game.Captain thrower = Game.Captain.home.targetGoalPosition.z < 0f ? Game.Captain.home : Game.Captain.away;
+                for (int i = 0; i < 4; i++)
+                {
+                    Game.Player last = Kick(thrower.other.team[7], new Vector3(Tunables.pitchWidth - 0.5f, 0.11f, 2f - Tunables.pitchLength), Vector3.right);
+                    Assert.True(host.RunUntil(() => Game.Referee._.lastTouch != last && Game.Ball._.vel.magnitude > 5f, 3000));
+                    Assert.True(Game.Ball._.vel.z > -0.01f, "thrown " + Game.Ball._.vel);
+                }
+            }
+        }
+
         [Fact]
         public void AComputerPlayerReachingALooseBallTakesItWithinASecond()
         {

@@ -164,7 +164,7 @@ namespace Game
                     if (p.x > 0.0f)
                     {
                         limitUp = FlipSignedAngleAboutY(limitUp);
-                        limitDown = FlipSignedAngleAboutY(limitDown);
+                        limitDown = -180.0f - limitDown;
                     }
                 }
 

@@ -314,13 +314,10 @@ public class NPWrapper : MonoBehaviour
         {
             requestSocket.ReceiveBufferSize = 4096;
 
-            // Only one read of at most 4096 bytes is done. A reply is expected to fit in that
-            // single read.
+            // The reply has no end mark: it may be longer than one read of 4096 bytes or arrive
+            // over several, so reading goes on until the text is whole JSON or the link closes.
             Byte[] readData = new Byte[requestSocket.ReceiveBufferSize];
-            requestStream.Read(readData, 0, requestSocket.ReceiveBufferSize);
-            string ret = Encoding.ASCII.GetString(readData);
-            // The buffer starts zero-filled, so the first NUL marks the end of the received text.
-            ret = ret.Substring(0, ret.IndexOf('\0'));
+            string ret = ReadReply(readData);
 
             Log("\tRESPONSE -> " + ret);
             Response r = JsonMapper.ToObject<Response>(ret);
@@ -391,9 +388,7 @@ public class NPWrapper : MonoBehaviour
             requestSocket.ReceiveBufferSize = 4096;
 
             Byte[] readData = new Byte[requestSocket.ReceiveBufferSize];
-            requestStream.Read(readData, 0, requestSocket.ReceiveBufferSize);
-            string ret = Encoding.ASCII.GetString(readData);
-            ret = ret.Substring(0, ret.IndexOf('\0'));
+            string ret = ReadReply(readData);
 
             Log("\tRESPONSE2 ->" + ret);
             return ret;
@@ -403,6 +398,31 @@ public class NPWrapper : MonoBehaviour
             throw new SystemException("NPProxy timeout");
         }
 	}
+
+    static string ReadReply(Byte[] readData)
+    {
+        string ret = "";
+        int read;
+        do
+        {
+            read = requestStream.Read(readData, 0, readData.Length);
+            ret += Encoding.ASCII.GetString(readData, 0, read);
+        } while (read > 0 && !IsWholeJson(ret));
+        return ret;
+    }
+
+    static bool IsWholeJson(string text)
+    {
+        try
+        {
+            JsonMapper.ToObject(text);
+            return true;
+        }
+        catch (JsonException)
+        {
+            return false;
+        }
+    }
 
     /// <summary>
     /// Reply shapes for the Deserialise_ methods. Field names must match the JSON keys the proxy
@@ -741,7 +761,7 @@ public class NPWrapper : MonoBehaviour
 
             public static ErrorCode Profile(params object[] vals)
             {
-                return (ErrorCode)NPWrapper.CallMethod(null);
+                return (ErrorCode)NPWrapper.CallMethod(vals);
             }
 
             /// <summary>
@@ -924,8 +944,8 @@ public class NPWrapper : MonoBehaviour
             #region Methods
             public static ErrorCode CheckNpAvailability(params object[] vals)
             {
-                // The reply value is unboxed as int before the enum conversion.
-                return (ErrorCode)(int)NPWrapper.CallMethod(vals);
+                // The toolkit's availability check is a request, not a ranking call.
+                return Requests.CheckNpAvailability(vals);
             }
 
             public static Rank[] GetFriendRanks()
@@ -1897,7 +1917,7 @@ public class NPWrapper : MonoBehaviour
         {
             return Sony.NP.Matching.CreateSession(name, serverID, worldID, numSlots, password, creationFlags, sessionType, ps4SessionStatus);
         }
-        public static ErrorCode FindSession2(int serverID, int worldID)
+        public static ErrorCode FindSession(int serverID, int worldID)
         {
             return Sony.NP.Matching.FindSession(serverID, worldID);
         }

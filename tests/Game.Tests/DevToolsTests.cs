@@ -6,8 +6,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using StandIn;
 using Torteren.Base;
@@ -124,7 +126,7 @@ namespace Game.Tests
                 var output = new List<string>();
                 proxy.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Add(e.Data); };
                 proxy.BeginOutputReadLine();
-                Sony.NP.ErrorCode signIn;
+                Sony.NP.ErrorCode signIn, findSession, availability;
                 try
                 {
                     var clock = Stopwatch.StartNew();
@@ -136,6 +138,8 @@ namespace Game.Tests
                     host.Boot();
                     host.Run(5);
                     signIn = NPWrapper.Handlers.User.SignIn();
+                    findSession = NPWrapper.Handlers.Matching.FindSession(1, 2);
+                    availability = NPWrapper.Handlers.Ranking.CheckNpAvailability("Player 01");
                 }
                 finally
                 {
@@ -145,6 +149,63 @@ namespace Game.Tests
                 Assert.Contains("\tRESPONSE -> {\"error\":false,\"value\":true,\"deserialiser\":null}", host.log);
                 Assert.True(Exists(output, "[NP PROXY] Handshake received, serving port 9001"), string.Join("\n", output));
                 Assert.Equal(Sony.NP.ErrorCode.ServiceUnavailable, signIn);
+                Assert.Equal(Sony.NP.ErrorCode.ServiceUnavailable, findSession);
+                Assert.Equal(Sony.NP.ErrorCode.ServiceUnavailable, availability);
+            }
+        }
+
+        /// The proxy's replies carry no end mark: one written in two parts, or longer than one
+        /// read, is read whole; a request's arguments go with it.
+        [Fact]
+        public void TheNPProxyClientReadsRepliesSplitOrLongerThanOneReadAndSendsTheArguments()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 8888);
+            listener.Start();
+            string attribute = new string('7', 6000);
+            var requests = new List<string>();
+            // The proxy's part: each request is a line; a test that fails may leave it mid-reply.
+            var proxy = new Thread(() =>
+            {
+                try
+                {
+                    using (var client = listener.AcceptTcpClient())
+                    {
+                        var stream = client.GetStream();
+                        var reader = new StreamReader(stream);
+                        Action<string> send = text => { stream.Write(Encoding.ASCII.GetBytes(text)); stream.Flush(); };
+                        requests.Add(reader.ReadLine());
+                        send("{\"error\":false,");
+                        Thread.Sleep(300);
+                        send("\"value\":true,\"deserialiser\":null}");
+                        requests.Add(reader.ReadLine());
+                        send("{\"error\":false,\"value\":2,\"deserialiser\":\"ErrorCode\"}");
+                        requests.Add(reader.ReadLine());
+                        send("{\"error\":false,\"returnValue\":0,\"attributeInfo\":{\"attributeBinValue\":\"" + attribute + "\"}}");
+                    }
+                }
+                catch (Exception) { }
+            });
+            proxy.Start();
+            try
+            {
+                using (var host = new Host())
+                {
+                    Start.Scenes.settings.Add("Configuration.proxyIP=127.0.0.1");
+                    Start.Scenes.tools.Add("NPWrapper");
+                    host.Boot();
+                    host.Run(5);
+                    Assert.Contains("\tRESPONSE -> {\"error\":false,\"value\":true,\"deserialiser\":null}", host.log);
+                    Assert.Equal(Sony.NP.ErrorCode.ServiceUnavailable, NPWrapper.Handlers.Dialogs.Profile(new byte[] { 1, 2, 3 }));
+                    Assert.Contains("\"Call\":[\"NPWrapper\",\"Dialogs\",\"Profile\"],\"Args\":[[1,2,3]]", requests[1]);
+                    Sony.NP.Matching.SessionAttributeInfo info;
+                    NPWrapper.Handlers.Matching.GetSessionInviteSessionAttribute("invite", out info);
+                    Assert.Equal(attribute, info.attributeBinValue);
+                }
+            }
+            finally
+            {
+                proxy.Join(5000);
+                listener.Stop();
             }
         }
 

@@ -157,9 +157,9 @@ public static class ExtensionMethods {
   }
 
   /// <summary>
-  /// Vector3 is a struct passed by value, so these assignments do not change the caller's vector.
+  /// A is taken by reference, so the caller's vector itself is rounded.
   /// </summary>
-  public static void RoundInPlace(this Vector3 A, float p) {
+  public static void RoundInPlace(this ref Vector3 A, float p) {
     A.x = Mathf.RoundToInt(A.x * p) / p;
     A.y = Mathf.RoundToInt(A.y * p) / p;
     A.z = Mathf.RoundToInt(A.z * p) / p;

@@ -314,10 +314,7 @@ public class NPWrapper : MonoBehaviour
         {
             requestSocket.ReceiveBufferSize = 4096;
 
-            // The reply has no end mark: it may be longer than one read of 4096 bytes or arrive
-            // over several, so reading goes on until the text is whole JSON or the link closes.
-            Byte[] readData = new Byte[requestSocket.ReceiveBufferSize];
-            string ret = ReadReply(readData);
+            string ret = ReadReply();
 
             Log("\tRESPONSE -> " + ret);
             Response r = JsonMapper.ToObject<Response>(ret);
@@ -387,8 +384,7 @@ public class NPWrapper : MonoBehaviour
         {
             requestSocket.ReceiveBufferSize = 4096;
 
-            Byte[] readData = new Byte[requestSocket.ReceiveBufferSize];
-            string ret = ReadReply(readData);
+            string ret = ReadReply();
 
             Log("\tRESPONSE2 ->" + ret);
             return ret;
@@ -399,8 +395,13 @@ public class NPWrapper : MonoBehaviour
         }
 	}
 
-    static string ReadReply(Byte[] readData)
+    /// <summary>
+    /// The proxy's reply has no end mark: it may be longer than one read of ReceiveBufferSize bytes
+    /// or arrive over several, so reading goes on until the text is whole JSON or the link closes.
+    /// </summary>
+    static string ReadReply()
     {
+        Byte[] readData = new Byte[requestSocket.ReceiveBufferSize];
         string ret = "";
         int read;
         do

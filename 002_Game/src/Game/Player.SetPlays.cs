@@ -164,6 +164,8 @@ namespace Game
                     if (p.x > 0.0f)
                     {
                         limitUp = FlipSignedAngleAboutY(limitUp);
+                        // limitDown is never above 0, so its mirror is -180 - limitDown; the
+                        // helper would take a limit of 0 as +0 and give 180.
                         limitDown = -180.0f - limitDown;
                     }
                 }
